@@ -1,0 +1,5 @@
+public class SpawnPoint 
+{
+	public string Name; 
+	public GridCell Cell;
+}

@@ -1,0 +1,30 @@
+/// <summary>
+/// Represents the gameflow of the battle
+/// </summary>
+public class Gameflow_Ch2_301_SD : GameFlowDescription
+{
+    /// <summary>
+    /// Gets the commands
+    /// </summary>
+    public override Command[] Commands
+    {
+        get
+        {
+            return new Command[]
+            {
+                #region Cutscene 1
+
+                new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, false),
+                new SetEnabledCommand(SetEnabledCommand.OptionType.RightDisbandUnit, false),
+                new WaitCommand(4.0f),
+                new WaitCommand(2.0f),
+                new ObjectiveCommand(LocalizedStringID.Chap2_301_SD_Objective, OriginType.TopLeft, TextPositionYLow ),
+                new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, true),
+                new WaitCommand(1.5f),
+                new ClearUICommand()  
+               
+                #endregion           
+            };
+        }
+    }
+}

@@ -1,0 +1,10 @@
+public class WardrumBattleUnit : BattleUnit
+{
+	public WardrumBattleUnit(int id, BattleUnitDefinition definition, BattleField battleField, Side side, UnitCost buildCost) : base (id, definition, battleField, side, buildCost)
+	{ }
+
+	protected override Atom CreateAtom(BattleUnit battleUnit, int id)
+	{
+		return new WardrumAtom(battleUnit, id);
+	}
+}

@@ -1,0 +1,19 @@
+public class Gameflow_Ch3_80_GP : GameFlowDescription
+{
+	public override Command[] Commands
+	{
+		get
+		{
+			return new Command[]
+			{
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, false),
+				new WaitCommand(4f),
+				new WaitCommand(2f),
+				new ObjectiveCommand(LocalizedStringID.Chap3_80_GP_Objective, OriginType.TopLeft, GameFlowDescription.TextPositionYLow),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, true),
+				new WaitCommand(2f),
+				new ClearUICommand()
+			};
+		}
+	}
+}

@@ -1,0 +1,13 @@
+public class Gameflow_ShowAllUnits : GameFlowDescription
+{
+	public override Command[] Commands
+	{
+		get
+		{
+			return new Command[]
+			{
+				new DyingGeneralCommand()
+			};
+		}
+	}
+}

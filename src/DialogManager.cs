@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace UIDialogs
+{
+	public delegate void DialogInputResponse(string text);
+	public delegate void DialogResponse();
+}

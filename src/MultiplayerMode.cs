@@ -1,0 +1,6 @@
+public enum MultiplayerMode
+{
+	Mode1,
+	Mode2,
+	Mode3
+}

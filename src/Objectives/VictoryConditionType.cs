@@ -1,0 +1,12 @@
+public enum VictoryConditionType
+{
+	None,
+	TimedSurvival,
+	CommandNumberOfTroops,
+	HaveNumberOfBuildings,
+	KillNumberOfUnits,
+	KillNumberOfAnyBuildings,
+	KillNumberOfAnyTroops,
+	BattleUnitOccupiesCell,
+	HaveAmountOfResource
+}

@@ -1,0 +1,7 @@
+public enum OriginType
+{
+	BottomLeft,
+	TopLeft,
+	BottomRight,
+	TopRight
+}

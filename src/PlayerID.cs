@@ -1,0 +1,5 @@
+public enum PlayerID
+{
+	Player1,
+	Player2
+}

@@ -1,0 +1,9 @@
+public enum ProjectileOutcome
+{
+	Miss,
+	Deflect,
+	HitArmour,
+	Kill,
+	HitBuilding,
+	None
+}

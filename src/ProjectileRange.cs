@@ -1,0 +1,7 @@
+public enum ProjectileRange
+{
+	None,
+	Near,
+	Medium,
+	Far
+}

@@ -1,0 +1,11 @@
+public enum ProjectileType
+{
+	None,
+	Arrow,
+	Bullet,
+	Cannonball,
+	FireArrow,
+	Torch,
+	Shuriken,
+	CrimsonFeathersArrow
+}

@@ -1,0 +1,8 @@
+public enum ResourceType
+{
+	None,
+	Gold,
+	Wood,
+	Iron,
+	Honour
+}

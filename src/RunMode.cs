@@ -1,0 +1,7 @@
+public enum RunMode
+{
+	None,
+	Mobile,
+	Steam,
+	XBLA
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+using CellGridGame;
+
+public class Gameflow_Ch1_401_SD : GameFlowDescription
+{
+	public Gameflow_Ch1_401_SD()
+	{
+	}
+
+	public override Command[] Commands
+	{
+		get
+		{
+       		return new Command[]
+       		{
+				new SetEnabledCommand(SetEnabledCommand.OptionType.GeneralIndicator, false),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ResourcesBar, false),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, false),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.LeftDisbandUnit, false),
+
+                new WaitCommand(4f),
+               	new WaitCommand(1.5f),
+				new ObjectiveCommand(LocalizedStringID.Chap1_401_SD_Objective, OriginType.TopLeft, TextPositionYLow),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions, true),
+               	new WaitCommand(1.5f),
+				new ClearUICommand()
+			};
+		} // end get Commands
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+using CellGridGame;
+
+public class Gameflow_Ch1_502_SD : GameFlowDescription
+{
+	public Gameflow_Ch1_502_SD()
+	{
+	}
+
+	public override Command[] Commands
+	{
+		get
+		{
+       		return new Command[]
+       		{
+				new SetEnabledCommand(SetEnabledCommand.OptionType.UpdateVictoryConditions,false),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions,false),
+				new WaitCommand(4f),
+                new WaitCommand(1.5f),
+				new ObjectiveCommand(LocalizedStringID.Chap1_502_SD_Objective, OriginType.TopLeft, TextPositionYLow),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.UpdateVictoryConditions,true),
+				new SetEnabledCommand(SetEnabledCommand.OptionType.ShowVictoryConditions,true),
+                new WaitCommand(1.5f),
+                new ClearUICommand(),
+			};
+		} // end get Commands
+	}
+}

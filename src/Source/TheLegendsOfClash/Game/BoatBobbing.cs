@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class BoatBobbing : MonoBehaviour
+{
+	public float Interval = 7f;
+
+	public float Amplitude = 0.05f;
+
+	public float TiltDegrees = 20f;
+
+	public float AxisScaleX = 1f;
+
+	public float AxisScaleY = 1f;
+
+	public float AxisScaleZ = 1f;
+
+	private float m_time;
+
+	private float m_yStart;
+
+	private Vector3 m_rotations;
+
+	protected virtual void Awake()
+	{
+		m_yStart = base.gameObject.transform.position.y;
+		m_rotations = base.gameObject.transform.rotation.eulerAngles;
+	}
+
+	protected virtual void Update()
+	{
+		m_time += Time.deltaTime;
+		float num = m_time % Interval / Interval;
+		float num2 = Mathf.Cos(num * Mathf.PI * 2f);
+		float num3 = Amplitude * num2;
+		base.gameObject.transform.position = new Vector3
+		{
+			x = base.gameObject.transform.position.x,
+			z = base.gameObject.transform.position.z,
+			y = m_yStart + num3
+		};
+		base.gameObject.transform.rotation = Quaternion.Euler(m_rotations.x + TiltDegrees * AxisScaleX * num2, m_rotations.y + TiltDegrees * AxisScaleY * num2, m_rotations.z + TiltDegrees * AxisScaleZ * num2);
+	}
+}

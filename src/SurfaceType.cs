@@ -1,0 +1,5 @@
+public enum SurfaceType
+{
+	Earth,
+	None
+}

@@ -1,0 +1,9 @@
+public enum PlaceBuildingResultType
+{
+	OK,
+	OutsideGrid,
+	OutsideCamp,
+	Unconnected,
+	NoSpace,
+	AdjacentToHate
+}

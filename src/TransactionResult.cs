@@ -1,0 +1,6 @@
+public enum TransactionResult
+{
+	Failed,
+	Cancelled,
+	Completed
+}

@@ -1,0 +1,7 @@
+public enum MovementOrder
+{
+	Stop,
+	Go,
+	Up,
+	Down
+}

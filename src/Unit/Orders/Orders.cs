@@ -1,0 +1,21 @@
+public enum Orders : int
+{
+	None,
+	Aim,
+	Fire,
+	Misfire,
+	Wait,
+	CombatWait,
+	Walk,
+	Cheer,
+	Die,
+	ThrowTorch,
+	Attack,
+	Defend,
+	EquipContactWeapon,
+	Deflect,
+	VariableJump,
+	WalkSlow,
+	EquipRangeWeapon,
+	Special
+}

@@ -1,0 +1,5 @@
+public enum UpdateResult
+{
+	KeepMe,
+	DestroyMe
+}

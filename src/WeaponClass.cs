@@ -1,0 +1,12 @@
+public enum WeaponClass
+{
+	Katana,
+	DualKatana,
+	Yari,
+	Cavalry,
+	Bow,
+	Gun,
+	Cannon,
+	Shuriken,
+	None
+}
