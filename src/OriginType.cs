@@ -3,5 +3,7 @@ public enum OriginType
 	BottomLeft,
 	TopLeft,
 	BottomRight,
-	TopRight
+	TopRight,
+	Left = BottomLeft,
+	Right = TopRight
 }

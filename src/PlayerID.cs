@@ -1,5 +1,7 @@
 public enum PlayerID
 {
 	Player1,
-	Player2
+	Player2,
+	PlayerOne = Player1,
+	PlayerTwo = Player2
 }

@@ -7,5 +7,8 @@ public enum ProjectileType
 	FireArrow,
 	Torch,
 	Shuriken,
-	CrimsonFeathersArrow
+	CrimsonFeathersArrow,
+	Artillery,
+	MagicBall,
+	BallistaBolt
 }

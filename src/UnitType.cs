@@ -43,5 +43,8 @@ public enum UnitType : int
 	None,
 	CrimsonFeathers,
 	BlackDevils,
-	StoneTempleMonks
+	StoneTempleMonks,
+	Headquarters = HQ,
+	NinjaBomber = Ninja,
+	Wolf = Archer	// the first type after the buildings
 }

@@ -1,5 +1,8 @@
 public enum UpdateResult
 {
 	KeepMe,
-	DestroyMe
+	DestroyMe,
+	AtomStucking,
+	Normal = KeepMe,
+	Continue = KeepMe
 }

@@ -8,5 +8,7 @@ public enum WeaponClass
 	Gun,
 	Cannon,
 	Shuriken,
-	None
+	None,
+	NumberWeaponClasses,
+	Lance = Cavalry
 }

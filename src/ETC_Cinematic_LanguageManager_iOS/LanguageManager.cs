@@ -239,6 +239,9 @@ public class LanguageManager
 		    case "Spanish":
                 return Language.Spanish;
 
+            case "International":
+                return Language.International;
+
             default:
                 return Language.None;
         }

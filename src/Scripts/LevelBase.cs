@@ -595,7 +595,7 @@ public class LevelBase : MonoBehaviour
         return upgradeValue;
     }
 
-    public static void UnitUpgradeRemove(UnitType unitType, UpgradesCatalog.UpgradeType upgradeType, int level)
+    public static void UnitUpgradeRemove(UnitType unitType, UpgradesCatalog.UpgradeType upgradeType, int level = -1)
     {
         bool validCategory = false;
         UpgradesCatalog.Category category = UpgradesCatalog.UnitUpgradeCategory(unitType, ref validCategory);

@@ -5,5 +5,6 @@ public enum PlaceBuildingResultType
 	OutsideCamp,
 	Unconnected,
 	NoSpace,
-	AdjacentToHate
+	AdjacentToHate,
+	Placeable = OK
 }

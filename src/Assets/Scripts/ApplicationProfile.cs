@@ -42,7 +42,8 @@ public class ApplicationProfile
         Shugodai = 1673122,
         Shugo_Daimyo = 1673132,
         Great_Shogun = 1673142,
-        Honorable_Leader = 1693862
+        Honorable_Leader = 1693862,
+        Veteran_Multiplayer_General = 1693872
     }
 
     /// <summary>
@@ -60,8 +61,8 @@ public class ApplicationProfile
         {
         }
 
-        public AchievementID ID { get; private set; }
-        public float Percent { get; private set; }
+        public AchievementID ID { get; set; }
+        public float Percent { get; set; }
     };
 
     /// <summary>
@@ -74,7 +75,7 @@ public class ApplicationProfile
             AchievementEntries = new List<AchievementPercentPair>();
         }
 
-        public List<AchievementPercentPair> AchievementEntries { get; private set; } 
+        public List<AchievementPercentPair> AchievementEntries { get; set; } 
 
         /// <summary>
 		/// 'percent' is a value between 0 and 100
@@ -166,8 +167,8 @@ public class ApplicationProfile
         {
         }
 
-        public string LevelName { get; private set; }
-        public ApplicationProfile.ScoreWithStarRating ScoreAndStarRating { get; private set; }
+        public string LevelName { get; set; }
+        public ApplicationProfile.ScoreWithStarRating ScoreAndStarRating { get; set; }
     }
 
     /// <summary>
@@ -204,8 +205,8 @@ public class ApplicationProfile
         {
         }
 
-        public SummaryResults Results { get; private set; }
-        public int ChaptersLevelIndex { get; private set; }
+        public SummaryResults Results { get; set; }
+        public int ChaptersLevelIndex { get; set; }
     }
 
     /// <summary>
@@ -223,7 +224,7 @@ public class ApplicationProfile
         {
         }
 
-        public int Chapter { get; private set; }
+        public int Chapter { get; set; }
         public readonly List<LevelSummaryResultsPair> SummaryResultsPairs = new List<LevelSummaryResultsPair>();
 
         public SummaryResults ChapterResults()
@@ -284,7 +285,7 @@ public class ApplicationProfile
         }
 
         public readonly List<LevelScoreWithStarRatingPair> BestLevelScoresWithStarRating;
-        public AchievementProgressTracker AchievementsProgress { get; private set; }
+        public AchievementProgressTracker AchievementsProgress { get; set; }
         public long LeaderboardScore { get; set; }
     };
 
@@ -303,7 +304,7 @@ public class ApplicationProfile
         {
         }
 
-        public string AccountName { get; private set; }
+        public string AccountName { get; set; }
         public ApplicationProfile.GameCenterAccountBoundData Data { get; set; }
     }
 

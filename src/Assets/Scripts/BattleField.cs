@@ -1753,7 +1753,7 @@ public class BattleField
 		}
 	}
 
-	public Unit GetClosestUnit(Vector2 screenPosition, Side side, Unit unitToIgnore)
+	public Unit GetClosestUnit(Vector2 screenPosition, Side side, Unit unitToIgnore = null)
 	{
 		Unit result = null;
 		float num = 1E+08f;

@@ -391,7 +391,7 @@ public abstract class Unit : BattleFieldObject
 
 	private float m_appliedPowerDuration; 
 
-	public virtual void ApplyPower(PowerType powerType, bool showPowerIndicator, float time)
+	public virtual void ApplyPower(PowerType powerType, bool showPowerIndicator, float time = 0.0f)
 	{
 		if (ActivePower != PowerType.None)
 		{

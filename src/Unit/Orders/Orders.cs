@@ -17,5 +17,9 @@ public enum Orders : int
 	VariableJump,
 	WalkSlow,
 	EquipRangeWeapon,
-	Special
+	Special,
+	Standoff,
+	Spearwall,
+	Tsk,
+	OhYeah
 }

@@ -70,7 +70,7 @@ public class GeneralBattleUnit : BattleUnit
 	public override UpdateResult TimeStepUpdate(float deltaTime)
 	{
 		UpdateResult updateResult = base.TimeStepUpdate(deltaTime);
-		if (!Level.TheLevel.Multiplayer && updateResult == UpdateResult.Continue && Atoms[0].HealthState == State.Alive && Atoms[0].Fight != null && (ActivePower != PowerType.GeneralSustain || m_powerIndicatorAlpha != 1f))
+		if (!Level.TheLevel.Multiplayer && updateResult == UpdateResult.Continue && Atoms[0].HealthState == Atom.Health.Alive && Atoms[0].Fight != null && (ActivePower != PowerType.GeneralSustain || m_powerIndicatorAlpha != 1f))
 		{
 			Atom enemyAtom = Atoms[0].Fight.GetEnemyAtom(Atoms[0]);
 			if (enemyAtom.MyUnit.ActivePower == PowerType.SlayThemAll || enemyAtom.MyUnit.ActivePower == PowerType.ButcherThemAll)

@@ -18,7 +18,7 @@ public class GeneralBuildingUnit : BuildingUnit
 	{
 		get
 		{
-			return BuildingUnit.DefaultBounds;
+			return base.DefaultBounds;
 		}
 	}
 	public override bool IsSelectable

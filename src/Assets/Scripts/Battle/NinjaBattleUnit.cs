@@ -47,7 +47,7 @@ public class NinjaBattleUnit : BattleUnit
 					Vector3 position = new Vector3(0.3f * (float)base.Side, 0f, -0.2f);
 					for (int i = 0; i < AtomCount; i++)
 					{
-						if (Atoms[i].HealthState == State.Alive)
+						if (Atoms[i].HealthState == Atom.Health.Alive)
 						{
 							m_battleField.CreateOneShotParticleEffect(Side.Left, Atoms[i].Position + position, Level.TroopTuningValues.NinjaCloakEffectPrefab, 5f, true);
 						}
@@ -61,7 +61,7 @@ public class NinjaBattleUnit : BattleUnit
 				{
 					for (int j = 0; j < AtomCount; j++)
 					{
-						if (Atoms[j].HealthState == State.Alive)
+						if (Atoms[j].HealthState == Atom.Health.Alive)
 						{
 							((NinjaAtom)Atoms[j]).Cloak();
 						}

@@ -11,7 +11,8 @@ public abstract class Atom
     public const float ArrowGroundOffset = 0.01f;
     private const float DeathDuration = 3.5f;
 
-    public enum Health { Alive, Dying, Dead };
+    public enum Health { Alive, Dying, Dead, Normal = Alive };
+    public static class State { public const Health Idle = Health.Alive; }
     enum BuffType { None, Offensive, Defensive, Bothensive, Debuff };
     
     public readonly int ID;

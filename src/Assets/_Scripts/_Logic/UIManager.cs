@@ -499,6 +499,47 @@ public class UIManager
         GUI.matrix = prevMatrix;
     }
 
+    /// <summary>
+    /// Draws a label's text in its rectangle (left top, in UI units or in pixels where screen positioned) with the
+    /// current GUI skin, formatting it first to fit the rectangle unless formattedTextScale says it already is.
+    /// </summary>
+    /// <returns>The formatted text, to be passed in again while formattedTextScale stays set</returns>
+    public string DrawText(Rect rect, string text, bool autoResize, bool allowSplitOverLines, bool rotated, TextAnchor alignment,
+                           float textScale, ref float formattedTextScale, bool screenPositioningX, bool screenPositioningY,
+                           ref Vector2 textDimensions, ScaleAxisPriority scaleAxisPriority, bool forDetails)
+    {
+        if (screenPositioningX)
+        {
+            rect.x /= m_scale;
+            rect.width /= m_scale;
+        }
+        if (screenPositioningY)
+        {
+            rect.y /= m_scale;
+            rect.height /= m_scale;
+        }
+
+        if (formattedTextScale == 0f)
+        {
+            // The skin's font is drawn textScale times larger, so fit the text into a rectangle that much smaller
+            GUIStyle style = GUI.skin.label;
+            Rect forRect = new Rect(0, 0, rect.width * m_scale / textScale, rect.height * m_scale / textScale);
+            float fitScale = 1f;
+            textDimensions = autoResize ? FormatString(ref text, style, forRect, allowSplitOverLines, ref fitScale, scaleAxisPriority)
+                                        : style.CalcSize(new GUIContent(text));
+            textDimensions *= textScale;
+            formattedTextScale = textScale * fitScale;
+        }
+
+        if (!forDetails)
+        {
+            Rect textRect = new Rect(rect.x, rect.y, rect.width / formattedTextScale, rect.height / formattedTextScale);
+            DrawText(textRect, new Rect(0, 0, Screen.width / m_scale, Screen.height / m_scale), text, formattedTextScale, rotated);
+        }
+
+        return text;
+    }
+
     static private Vector2 FormatString(ref string stringOut, GUIStyle guiStyle, Rect forRect, bool allowSplitOverLines, ref float scale, ScaleAxisPriority scaleAxisPriority)
     {
         var origString = stringOut;

@@ -806,5 +806,14 @@ public enum LocalizedStringID {
    XBLA_Instruction_ActionBar,
    XBLA_Instruction_Deploy,
    XBLA_Instruction_Focus,
-   XBLA_Instruction_Build
+   XBLA_Instruction_Build,
+   DUMMY,
+   Experience_Title_Desc,
+   Experience_Title_Desc_Challenges,
+   Can_not_build_meditation,
+   Can_not_build_close,
+   CantSellBuildings,
+   CantSellBuildingDueToNoHQ,
+   PC_Text_Credits_Text,
+   PC_Text_Steam_Credits_Text
 }

@@ -818,11 +818,11 @@ public class JapanMap : LevelBase
 
         protected override void PositionButtons()
         {
-            m_buttonAccept.Origin = UnityUtils.OriginType.BottomRight;
+            m_buttonAccept.Origin = OriginType.BottomRight;
             m_buttonAccept.Position = Vector2.zero;
             if (m_buttonReject != null)
             {
-                m_buttonReject.Origin = UnityUtils.OriginType.BottomLeft;
+                m_buttonReject.Origin = OriginType.BottomLeft;
                 m_buttonReject.Position = Vector2.zero;
             }
         }

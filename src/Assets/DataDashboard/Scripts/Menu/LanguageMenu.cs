@@ -169,6 +169,7 @@ public class LanguageMenu : Menu
 		switch (language)
 		{
 		case Language.None:
+		case Language.International:
 			return ManagedTextureID.None;
 		case Language.English:
 			return ManagedTextureID.flag_UK;

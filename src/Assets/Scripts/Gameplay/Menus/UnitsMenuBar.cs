@@ -109,7 +109,7 @@ public class UnitsMenuBar : MenuBar
                                 };
 
             m_buttonShadows[i] = new ButtonShadow(spriteShadow, spriteShadow2);
-            m_buttonShadows[i].SetState(!m_level.Multiplayer, useTints: false);
+            m_buttonShadows[i].SetState(!m_level.Multiplayer, selected: false);
 
             UnitPowerButton button = 
                 new UnitPowerButton(0.0f,
@@ -117,9 +117,9 @@ public class UnitsMenuBar : MenuBar
                                     70.0f,
                                     ManagedTextureID.ArcherAction,
                                     uiManager,
-                                    animatable: true,
+                                    allowTooltip: true,
                                     uiGroupMask: uiGroupMask,
-                                    shadow: m_buttonShadows[i],
+                                    buttonShadow: m_buttonShadows[i],
                                     side: side)
                                 {
                                     Origin = side == Side.Left ? OriginType.BottomLeft : OriginType.TopRight,
@@ -160,7 +160,7 @@ public class UnitsMenuBar : MenuBar
         }
     }
 
-    public override MenuBar.ClickedResult Clicked(Vector2 screenPosition)
+    public override ClickedResult Clicked(Vector2 screenPosition)
     {
         return ClickedResult.None;
     }
@@ -317,7 +317,7 @@ public class UnitsMenuBar : MenuBar
                                    float healthAmount,
                                    UnitCost buildCost,
                                    bool autoBuild,
-                                   float autoBuildProductionTime)
+                                   float autoBuildProductionTime = -1.0f)
     {
         if (unitType == UnitType.None)
         {
@@ -411,7 +411,7 @@ public class UnitsMenuBar : MenuBar
             if ((button.UnitType != UnitType.None || button.PowerType != PowerType.None)
                 && button.FractionComplete < 1.0f && button.AutoBuild)
             {
-                button.UpdateFractionComplete(deltaTime, button.AutoBuildProductionTime, giveUpIfStuck: false);
+                button.UpdateFractionComplete(deltaTime, button.AutoBuildProductionTime, allowSlowProdSkill: false);
             }
         }
     }

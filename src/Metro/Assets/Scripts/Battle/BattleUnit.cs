@@ -2962,6 +2962,9 @@ public abstract partial class BattleUnit : Unit
 		ContactBuildingAttack,
 		SoundTuningStart,
 		SoundTuning,
+		WaitMove = Wait,
+		Walking = Move,
+		Ready = Wait,
 	}
 
 	private enum WalkDirection

@@ -101,10 +101,10 @@ using UnityEngine;
 			}
 			if (Type != UnitType.GeneralBuilding && Type != UnitType.HQ)
 			{
-				m_orphanIconLabel = new UILabels.UILabel(0, 0, 80, ManagedTextureID.BrokenLink, m_level.UIManager);
-				m_flagBonusIconLabel = new UILabels.UILabel(0, 0, 80, ManagedTextureID.FlagBoostIcon, m_level.UIManager);
+				m_orphanIconLabel = new UILabel(0, 0, 80, ManagedTextureID.BrokenLink, m_level.UIManager);
+				m_flagBonusIconLabel = new UILabel(0, 0, 80, ManagedTextureID.FlagBoostIcon, m_level.UIManager);
 			}
-			m_powerBoostIconLabel = new UILabels.UILabel(0, 0, 80, ManagedTextureID.PowerBoostIconBlue, m_level.UIManager);
+			m_powerBoostIconLabel = new UILabel(0, 0, 80, ManagedTextureID.PowerBoostIconBlue, m_level.UIManager);
 		}
 
 		public float RemainingHitPoints { get; private set; }
@@ -967,7 +967,7 @@ using UnityEngine;
 			Transform prefab = BuildingTuningValues.GetBuildingExplosionPrefab(Type, out offset);
 			if (prefab != null)
 			{
-				m_battleField.CreateOneShotParticleEffect(this.Side, Cell.WorldPosition + offset, prefab, ExplosionDuration);
+				m_battleField.CreateOneShotParticleEffect(this.Side, Cell.WorldPosition + offset, prefab, ExplosionDuration, true);
 			}
 		}
 		
@@ -1022,9 +1022,9 @@ using UnityEngine;
 		private Transform m_buildingModel;
 		private Material m_buildingMaterial;
 		private Transform m_shadowModel;
-		private UILabels.UILabel m_orphanIconLabel;
-		private UILabels.UILabel m_flagBonusIconLabel;
-		private UILabels.UILabel m_powerBoostIconLabel;
+		private UILabel m_orphanIconLabel;
+		private UILabel m_flagBonusIconLabel;
+		private UILabel m_powerBoostIconLabel;
 		private TuningParameters m_parameters;
 		private Transform m_currentScaffoldModel;
 		private Transform m_origScaffoldModel;

@@ -120,7 +120,7 @@ public class UnitPowerButton : UIButton
 		base.DrawText();
 	}
 	
-	public void MakeUnitButton(UnitType unitType, UnitCost unitCost, bool showCosts, float fractionComplete, float healthAmount, bool allowTooltip, bool autoBuild, float autoBuildProductionTime)
+	public void MakeUnitButton(UnitType unitType, UnitCost unitCost, bool showCosts, float fractionComplete, float healthAmount = 1.0f, bool allowTooltip = true, bool autoBuild = false, float autoBuildProductionTime = -1f)
 	{
 		this.UnitType = unitType;
 		this.UnitBuildCost = unitCost;
@@ -141,7 +141,7 @@ public class UnitPowerButton : UIButton
 		this.RefreshProgressIndicator();
 	}
 
-	public void MakePowerButton(PowerType powerType, float fractionComplete, bool allowTooltip, bool autoBuild, float autoBuildProductionTime)
+	public void MakePowerButton(PowerType powerType, float fractionComplete, bool allowTooltip = true, bool autoBuild = false, float autoBuildProductionTime = -1f)
 	{
 		this.UnitType = UnitType.None;
 		this.UnitBuildCost = UnitCost.Zero;

@@ -649,7 +649,7 @@ public class UpgradesScreen
 
     private void PurchaseUpgrade(UpgradeInfo upgrade)
     {
-        ApplicationProfile profile = ProfileManager.ActivePlayerProfile;
+        PlayerProfile profile = ProfileManager.ActivePlayerProfile;
         if(profile != null)
         {
             if(upgrade.CanAfford())

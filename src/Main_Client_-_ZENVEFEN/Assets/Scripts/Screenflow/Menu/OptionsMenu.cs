@@ -82,7 +82,7 @@ public class OptionsMenu : Menu
 		m_optionsMenuElements.Add(AddMainButton(MainButtonType.MainButtonBlue, menuController.UIManager, OnLanguageButtonClicked, mtv.OptionsMenuLanguageButtonSound, mtv.OptionsMenuLanguageButtonSoundVolume, MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.LangMenu), Color.white, UISkins.ChineseRocksNormal, false, sliderPosition, true));
 		m_optionsMenuElements.Add(AddMainButton(MainButtonType.MainButtonBrown, menuController.UIManager, OnCreditsButtonClicked, mtv.OptionsMenuCreditsButtonSound, mtv.OptionsMenuCreditsButtonSoundVolume, MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.Credits), Color.white, UISkins.ChineseRocksNormal, false, sliderPosition, true));
 
-		UIButton pcUnlockButton = AddMainButton(MainButtonType.MainButtonBrown, menuController.UIManager, OnPCUnlockButtonClicked, mtv.OptionsMenuSendaiButtonSound, mtv.OptionsMenuSendaiButtonSoundVolume, MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.PC_Unlock), Color.white, UISkins.ChineseRocksNormal, false, sliderPosition, true);
+		UIButton pcUnlockButton = AddMainButton(MainButtonType.MainButtonBrown, menuController.UIManager, OnPCUnlockButtonClicked, mtv.OptionsMenuElnolioButtonSound, mtv.OptionsMenuElnolioButtonSoundVolume, MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.PC_Unlock), Color.white, UISkins.ChineseRocksNormal, false, sliderPosition, true);
 		m_optionsMenuElements.Add(pcUnlockButton);
 		bool pcActivated = !string.IsNullOrEmpty( ProfileManager.ApplicationProfile.PCUnlockCodeString );
 		pcUnlockButton.Active = pcActivated;

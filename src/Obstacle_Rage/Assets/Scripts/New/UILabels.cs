@@ -1,0 +1,4 @@
+// Imported by BuildingUnit; UILabel itself is global.
+namespace UILabels
+{
+}

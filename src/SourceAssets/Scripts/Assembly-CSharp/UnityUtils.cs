@@ -1,0 +1,4 @@
+// Imported by JapanMap and JapanMapHUD; OriginType itself is global.
+namespace UnityUtils
+{
+}
