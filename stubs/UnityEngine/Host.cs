@@ -44,9 +44,9 @@ namespace UnityEngine
         {
             get
             {
-                if (ms_resourcesRoot == null)
+                foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
                 {
-                    for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                    for (DirectoryInfo dir = new DirectoryInfo(start); ms_resourcesRoot == null && dir != null; dir = dir.Parent)
                     {
                         string candidate = Path.Combine(dir.FullName, "src", "Assets", "Resources");
                         if (Directory.Exists(candidate))

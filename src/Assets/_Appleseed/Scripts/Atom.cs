@@ -1033,7 +1033,7 @@ public abstract class Atom
                 else if (m_waitingForRangeTarget)
                 {
                     Atom targetAtom = m_ordersTargetObject as Atom;
-                    if (targetAtom.HealthState != Health.Alive)
+                    if (targetAtom != null && targetAtom.HealthState != Health.Alive)
                     {
                         m_waitingForRangeTarget = false;
                     }

@@ -224,14 +224,14 @@ public class KatanaAtom : Atom
 
     foreach (BattleAction   battleAction in m_attackStateIndices.Keys)
     {
-      for (WeaponClass weaponClass = 0; weaponClass < WeaponClass.NumberWeaponClasses; weaponClass++)
+      for (WeaponClass weaponClass = 0; (int)weaponClass < m_attackStateIndices[battleAction].Length; weaponClass++)
       {
         helper.AddTransition(m_attackStateIndices[battleAction][(int)weaponClass], m_idleStateIndex, Orders.None);
       }
     }
     foreach (BattleAction battleAction in m_defendStateIndices.Keys)
     {
-      for (WeaponClass weaponClass = 0; weaponClass < WeaponClass.NumberWeaponClasses; weaponClass++)
+      for (WeaponClass weaponClass = 0; (int)weaponClass < m_defendStateIndices[battleAction].Length; weaponClass++)
       {
         int   restoreState = (battleAction == BattleAction.Kill) ? m_deadStateIndex : m_idleStateIndex;
         helper.AddTransition(m_defendStateIndices[battleAction][(int)weaponClass], restoreState, Orders.None);

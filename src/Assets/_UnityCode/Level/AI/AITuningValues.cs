@@ -12,8 +12,8 @@ public class AITuningValues : MonoBehaviour
 	public float CreateDefensivePatternScore = 30.0f;  // when the bar holds no defensive pattern
 
 	//Economy
-	public float SpawnBuildingScore = 60.0f;
-	public float BuildWardrumScore = 20.0f;
+	public float SpawnBuildingScore = 60.0f;  // while a building slot is free
+	public float BuildWardrumScore = 30.0f;
 	public float RespawnBodyguardScore = 45.0f;
 	public float RespawnBodyguardGeneralUnderAttackFactor = 2.0f;
 
@@ -24,7 +24,7 @@ public class AITuningValues : MonoBehaviour
 	public int SpawnSearchDepth = 4;  // how many cells back from a target cell to look for spawn cells
 
 	//Defence
-	public float DefendOverTimeScore = 25.0f;  // when a defence point holds no defender
+	public float DefendOverTimeScore = 45.0f;  // when a defence point holds no defender
 	public int DefendersWantedPerPoint = 2;
 	public int DefencePointRadius = 2;  // cells around a defence point in which a unit counts as its defender
 	public float ReactiveDefenceScore = 35.0f;  // per enemy unit at the defence point

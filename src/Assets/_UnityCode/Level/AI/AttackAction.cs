@@ -36,18 +36,20 @@ public class AttackAction : AIAction
 	#region public methods
 
 	/// <summary>
-	/// Worth the full score once the bar holds a whole wave, a part of it for a part of the wave;
-	/// held back for a while after a reactive defence.
+	/// Worth the full score once the bar holds a whole wave and the command power to deploy it is free, a part
+	/// of it for a part of either; held back for a while after a reactive defence.
 	/// </summary>
 	public override float CalculateScore()
 	{
-		int waveSize = WaveSize;
-		if (waveSize <= 0)
+		List<Pattern> wave = NextWave();
+		if (wave.Count == 0)
 		{
 			return 0.0f;
 		}
-		float readiness = Mathf.Min(1.0f, (float)m_director.AvailableAttackingPatterns.Length / waveSize);
-		float score = m_aitv.AttackScore * readiness;
+		int commandPowerNeeded = CommandPowerNeeded(wave);
+		float readiness = (float)wave.Count / WaveSize;
+		float affordability = commandPowerNeeded == 0 ? 1.0f : Mathf.Clamp01((float)CommandPowerAvailableSoon / commandPowerNeeded);
+		float score = m_aitv.AttackScore * readiness * affordability;
 		if (m_director.RecentlyDefended)
 		{
 			score *= m_aitv.AttackRecentlyDefendedFactor;
@@ -57,18 +59,10 @@ public class AttackAction : AIAction
 
 	public override Status ExecuteAction()
 	{
-		int waveSize = WaveSize;
-		Pattern[] patterns = m_director.AvailableAttackingPatterns;
-		if (waveSize <= 0 || patterns.Length < waveSize)
+		List<Pattern> wave = NextWave();
+		if (wave.Count == 0 || wave.Count < WaveSize)
 		{
 			return Status.NoPatternAvailable;
-		}
-
-		// The oldest patterns on the bar go first
-		List<Pattern> wave = new List<Pattern>();
-		for (int index = 0; index < waveSize; index++)
-		{
-			wave.Add(patterns[index]);
 		}
 
 		int commandPowerNeeded = CommandPowerNeeded(wave);
@@ -126,6 +120,20 @@ public class AttackAction : AIAction
 	#endregion
 
 	#region private methods
+
+	/// <summary>
+	/// The patterns of the next wave: the oldest on the bar, as many as the wave takes and the bar holds.
+	/// </summary>
+	private List<Pattern> NextWave()
+	{
+		Pattern[] patterns = m_director.AvailableAttackingPatterns;
+		List<Pattern> wave = new List<Pattern>();
+		for (int index = 0; index < WaveSize && index < patterns.Length; index++)
+		{
+			wave.Add(patterns[index]);
+		}
+		return wave;
+	}
 
 	/// <summary>
 	/// Picks an attack point at random by the points' weights, preferring one not used by this wave yet.

@@ -1,6 +1,6 @@
 /// <summary>
-/// Builds up the defence of the AI's defence points over time: holds a defensive pattern at the point
-/// that lacks defenders the most, weighted by the point's importance.
+/// Builds up the defence of the AI's defence points over time, with spare command power: holds a defensive
+/// pattern at the point that lacks defenders the most, weighted by the point's importance.
 /// </summary>
 public class DefendOverTimeAction : AIAction
 {
@@ -12,7 +12,7 @@ public class DefendOverTimeAction : AIAction
 	public override float CalculateScore()
 	{
 		float need;
-		return MostNeedyPoint(out need) == null ? 0.0f : m_aitv.DefendOverTimeScore * need;
+		return CommandPowerAvailableSoon <= 0 || MostNeedyPoint(out need) == null ? 0.0f : m_aitv.DefendOverTimeScore * need;
 	}
 
 	public override Status ExecuteAction()

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Frees command power for another action by disbanding marching units, the weakest first.
-/// Only run when another action asks for it, so it never scores by itself.
+/// Frees command power for another action by trading marching units that have lost men for fresh ones:
+/// disbands the weakened units, the weakest first. Only run when another action asks for it, so it never
+/// scores by itself.
 /// </summary>
 public class DisbandUnitAction : AIAction
 {
@@ -29,7 +30,8 @@ public class DisbandUnitAction : AIAction
 		List<BattleUnit> candidates = new List<BattleUnit>();
 		foreach (BattleUnit battleUnit in m_director.UnitsOnField)
 		{
-			if (!battleUnit.IsDisbanding && !battleUnit.HasSkill(SkillType.NoCommand) && m_director.CanDisband(battleUnit))
+			if (!battleUnit.IsDisbanding && !battleUnit.HasSkill(SkillType.NoCommand) && m_director.CanDisband(battleUnit)
+				&& battleUnit.AliveAtomCount < battleUnit.InitialAtomCount)
 			{
 				candidates.Add(battleUnit);
 			}
@@ -49,6 +51,6 @@ public class DisbandUnitAction : AIAction
 
 	private static int CompareStrength(BattleUnit first, BattleUnit second)
 	{
-		return first.AliveAtomCount.CompareTo(second.AliveAtomCount);
+		return ((float)first.AliveAtomCount / first.InitialAtomCount).CompareTo((float)second.AliveAtomCount / second.InitialAtomCount);
 	}
 }

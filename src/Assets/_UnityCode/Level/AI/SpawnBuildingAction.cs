@@ -3,13 +3,16 @@
 /// </summary>
 public class SpawnBuildingAction : AIAction
 {
+	private int m_failedAttempts;  // since the last building went up
+
 	public SpawnBuildingAction(AIDirector director, AITuningValues aitv)
 		: base(director, aitv, AIActionType.SpawnBuilding)
 	{
 	}
 
 	/// <summary>
-	/// Worth the more the more slots are empty; nothing without a headquarters to build from.
+	/// Worth the score while a slot is free and a headquarters stands to build from; a slot that could not be
+	/// built (something stands on it) is tried the less eagerly the more often it failed.
 	/// </summary>
 	public override float CalculateScore()
 	{
@@ -17,7 +20,7 @@ public class SpawnBuildingAction : AIAction
 		{
 			return 0.0f;
 		}
-		return m_aitv.SpawnBuildingScore * (m_director.MaxBuildings - m_director.BuildingsDeployed.Count) / m_director.MaxBuildings;
+		return m_aitv.SpawnBuildingScore / (1 + m_failedAttempts);
 	}
 
 	public override Status ExecuteAction()
@@ -25,8 +28,10 @@ public class SpawnBuildingAction : AIAction
 		AIBuildingSlot buildingSlot = m_director.GetNextPendingBuildingSlot();
 		if (buildingSlot == null || !m_director.TryDeployBuilding(buildingSlot))
 		{
+			m_failedAttempts++;
 			return Status.Failed;
 		}
+		m_failedAttempts = 0;
 		return Status.Success;
 	}
 }

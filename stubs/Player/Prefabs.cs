@@ -1,0 +1,159 @@
+// The player's prefab table: what the game loads with Resources.Load/LoadAll as a GameObject. Each prefab is the
+// object with the components and children the scripts look up; the art fields a prefab's inspector would have
+// filled get blank placeholders (Art.Fill), and the text assets the data files of src/Assets/Resources.
+using System;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Prefabs
+    {
+        // Number of AudioSources on the UI audio player: the UI sounds that can play at once.
+        private const int UIAudioSourceCount = 4;
+
+        // The troop prefabs BattleUnitDefinition loads, under Prefabs/Units/Troops/.
+        private static readonly string[] ms_troops =
+        {
+            "samurai/samurai_retainer", "samurai/samurai_retainer_right", "samurai/samurai", "samurai/samurai_right",
+            "samurai/samurai_elite", "samurai/samurai_elite_right", "body_guard/body_guard", "body_guard/body_guard_right",
+            "general/general_player", "general/general_right", "archer/Archer", "archer/Archer_right",
+            "archer/Archer_consumable", "archer/Archer_elite", "archer/Archer_elite_right",
+            "monks/monk_archer/monk_archer", "monks/monk_archer/monk_archer_right",
+            "monks/monk_archer/monk_archer_elite", "monks/monk_archer/monk_archer_elite_right",
+            "yari/Yari_heimin", "yari/Yari_heimin_right", "yari/Yari", "yari/Yari_right", "yari/Yari_elite", "yari/Yari_elite_right",
+            "monks/monk_naginata/monk_naginata", "monks/monk_naginata/monk_naginata_right", "monks/monk_consumable",
+            "monks/monk_naginata/monk_naginata_elite", "monks/monk_naginata/monk_naginata_elite_right",
+            "matchlock/matchlock", "matchlock/matchlock_right", "matchlock/matchlock_elite", "matchlock/matchlock_elite_right",
+            "monks/monk_matchlock/monk_matchlock", "monks/monk_matchlock/monk_matchlock_right",
+            "monks/monk_matchlock/monk_matchlock_elite", "monks/monk_matchlock/monk_matchlock_elite_right",
+            "cannon/cannon and cannoneer", "cannon/cannon and cannoneer_right",
+            "cannon/cannon and cannoneer_elite", "cannon/cannon and cannoneer_right_elite",
+            "cavalry/cavalry_samurai", "cavalry/cavalry_samurai_right", "cavalry/cavalry_samurai_elite", "cavalry/cavalry_samurai_elite_right",
+            "cavalry/cavalry_monk", "cavalry/cavalry_monk_right", "cavalry/cavalry_monk_elite", "cavalry/cavalry_monk_elite_right",
+            "ninja/ninja", "ninja/ninja_right", "ninja/ninja_elite", "ninja/ninja_elite_right",
+            "warbanner/warbanner_boost_flag", "drum/drum_with_drummer_left", "drum/drum_with_drummer_right"
+        };
+
+        // The building prefabs BuildingUnitDefinition loads, under Prefabs/Units/Buildings/.
+        private static readonly string[] ms_buildings =
+        {
+            "barracks/barracks", "barracks/barracks_scaffold", "dojo/dojo", "dojo/dojo_scaffold",
+            "monastery/monastery", "monastery/monastery_scaffold", "HQ/HQ", "HQ/HQ_scaffolding",
+            "blacksmith/blacksmith", "blacksmith/blacksmith_scaffold", "lumber/lumber_yard", "lumber/lumber_yard_scaffold",
+            "market/market", "market/market_scaffold", "shrine/shrine", "shrine/shrine_scaffold",
+            "watchtower/watchtower_right", "general's_windbreaker/general's_windbreaker"
+        };
+
+        // Puts every prefab in the host's table (call after Host.Reset).
+        public static void RegisterAll()
+        {
+            // The children of the object LevelBase builds from Resources.LoadAll("MandatoryDataPrefabs").
+            Host.RegisterPrefab("MandatoryDataPrefabs/UITuningValues", () => Tuning<UITuningValues>("UITuningValues", ui =>
+            {
+                ui.UIAtlases = new[] { UIAtlas() };
+                ui.UnitsBarShelfShadowsDown = Models("UnitsBarShelfShadowDown", 8);
+                ui.UnitsBarShelfShadowsUp = Models("UnitsBarShelfShadowUp", 8);
+            }));
+            Host.RegisterPrefab("MandatoryDataPrefabs/GameTuningValues", () => Tuning<GameTuningValues>("GameTuningValues", game =>
+            {
+                game.PCAssetValues = Tuning<PCAssetValues>("PCAssetValues", null);
+                game.TuningParametersTextAsset = Text("TuningParameters");
+                game.LocalizedStringsMobile = Text("LocalizedStringsMobile");
+                game.LocalizedStringsPCMac = Text("LocalizedStringsPCMac");
+                game.LocalizedStoryStrings = Text("LocalizedStoryStrings");
+                game.LevelsList = Text("LevelsList");
+                game.UpgradesExport = Text("UpgradesExport");
+                game.AudioVariations = Text("AudioVariations");
+            }));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesVolumes", () => Tuning<SoundTuningValuesVolumes>("SoundTuningValuesVolumes", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/UIAudioPlayer", () =>
+            {
+                GameObject player = new GameObject("UIAudioPlayer");
+                for (int i = 0; i < UIAudioSourceCount; ++i)
+                {
+                    player.AddComponent<AudioSource>();
+                }
+                return player;
+            });
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues2D", () => Tuning<SoundTuningValues2D>("SoundTuningValues2D", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues3D", () => Tuning<SoundTuningValues3D>("SoundTuningValues3D", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesBuildings", () => Tuning<SoundTuningValuesBuildings>("SoundTuningValuesBuildings", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesProjectiles", () => Tuning<SoundTuningValuesProjectiles>("SoundTuningValuesProjectiles", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/TroopTuningValues", () => Tuning<TroopTuningValues>("TroopTuningValues", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/BuildingTuningValues", () => Tuning<BuildingTuningValues>("BuildingTuningValues", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/LevelTypeTuningValues", () => Tuning<LevelTypeTuningValues>("LevelTypeTuningValues", null));
+
+            // Loaded by name.
+            Host.RegisterPrefab("MenuTuningValues", () => Tuning<MenuTuningValues>("MenuTuningValues", null));
+            Host.RegisterPrefab("LevelPresentationTuningValues", () => Tuning<LevelPresentationTuningValues>("LevelPresentationTuningValues", null));
+            foreach (string path in ms_troops)
+            {
+                Host.RegisterPrefab("Prefabs/Units/Troops/" + path, () => Troop(Name(path)));
+            }
+            foreach (string path in ms_buildings)
+            {
+                Host.RegisterPrefab("Prefabs/Units/Buildings/" + path, () => Art.Model(Name(path)));
+            }
+        }
+
+        // An object holding one tuning component, filled by `fill` and then with placeholder art.
+        private static GameObject Tuning<T>(string name, Action<T> fill) where T : Component
+        {
+            GameObject prefab = new GameObject(name);
+            T component = prefab.AddComponent<T>();
+            if (fill != null)
+            {
+                fill(component);
+            }
+            Art.Fill(component);
+            return prefab;
+        }
+
+        private static TextAsset Text(string name)
+        {
+            return (TextAsset)Resources.Load(name, typeof(TextAsset));
+        }
+
+        private static string Name(string path)
+        {
+            return path.Substring(path.LastIndexOf('/') + 1);
+        }
+
+        private static Transform[] Models(string name, int count)
+        {
+            Transform[] models = new Transform[count];
+            for (int i = 0; i < count; ++i)
+            {
+                models[i] = Art.Model(name + i).transform;
+            }
+            return models;
+        }
+
+        // The UI atlas: one sprite for every ManagedTextureID, named after it.
+        private static tk2dSpriteCollectionData UIAtlas()
+        {
+            tk2dSpriteCollectionData atlas = new GameObject("UIAtlas").AddComponent<tk2dSpriteCollectionData>();
+            string[] names = Enum.GetNames(typeof(ManagedTextureID));
+            atlas.SpriteDefinitions = Array.ConvertAll(names, name => new tk2dSpriteDefinition { name = name, width = 64, height = 32, uvs = new Vector2[4] });
+            atlas.TextureName = "UIAtlas";
+            atlas.Transparent = true;
+            return atlas;
+        }
+
+        // A character: its animation, the skeleton the atoms mix animations on (Root/Hips/Spine) and a skinned mesh.
+        private static GameObject Troop(string name)
+        {
+            GameObject troop = new GameObject(name);
+            troop.AddComponent<Animation>();
+            Transform root = new GameObject("Root").transform;
+            root.parent = troop.transform;
+            Transform hips = new GameObject("Hips").transform;
+            hips.parent = root;
+            new GameObject("Spine").transform.parent = hips;
+            GameObject mesh = new GameObject(name + "_mesh");
+            mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
+            mesh.transform.parent = troop.transform;
+            return troop;
+        }
+    }
+}

@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+// Reads the data files of src/Assets/Resources with the game's own loaders, as LevelBase and Main hand them
+// the TextAssets of GameTuningValues.
+[Collection("Engine")]
+public class DataTests
+{
+    private static TextAsset Load(string name, [CallerFilePath] string testFile = "")
+    {
+        Host.ResourcesRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
+        TextAsset asset = (TextAsset)Resources.Load(name, typeof(TextAsset));
+        Assert.NotNull(asset);
+        return asset;
+    }
+
+    private static LanguageManager LoadLanguages(Language language, string gameTextFile, LanguageManager.OnLanguageChanged onChanged)
+    {
+        LanguageManager languageManager = new LanguageManager(language, onChanged);
+        Assert.True(languageManager.LoadLocalizedGameTextStrings(Load(gameTextFile)));
+        Assert.True(languageManager.LoadLocalizedStoryStrings(Load("LocalizedStoryStrings")));
+        return languageManager;
+    }
+
+    [Fact]
+    public void EveryStringAndLetterResolvesInEveryLanguageAndFormats()
+    {
+        foreach (string gameTextFile in new[] { "LocalizedStringsPCMac", "LocalizedStringsMobile" })
+        {
+            // International is what LevelBase starts with when the profile has no language yet
+            foreach (Language language in new[] { Language.International, Language.English, Language.French, Language.German, Language.Italian, Language.Spanish })
+            {
+                LanguageManager languageManager = LoadLanguages(language, gameTextFile, null);
+                foreach (LocalizedStringID id in Enum.GetValues(typeof(LocalizedStringID)))
+                {
+                    if (id != LocalizedStringID.None)
+                    {
+                        Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", gameTextFile + " " + language + " " + id);
+                    }
+                }
+                foreach (LocalizedStoryStringID id in Enum.GetValues(typeof(LocalizedStoryStringID)))
+                {
+                    if (id != LocalizedStoryStringID.None)
+                    {
+                        Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", language + " " + id);
+                    }
+                }
+
+                // The strings the callers string.Format
+                Assert.Contains("1234", string.Format(languageManager.GetLocalizedString(LocalizedStringID.BestScore), 1234));
+                Assert.Contains("42", string.Format(languageManager.GetLocalizedString(LocalizedStringID.Experience_Points), 42));
+                string improved = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ImprovedBestScore), 900, 700);
+                Assert.True(improved.Contains("900") && improved.Contains("700"), improved);
+                string confirm = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ConfirmTransaction), "500 EXP", "USD 0.49");
+                Assert.True(confirm.Contains("500 EXP") && confirm.Contains("USD 0.49"), confirm);
+            }
+        }
+    }
+
+    [Fact]
+    public void ChoosingAnotherLanguageSwitchesTheTextButNotTheCredits()
+    {
+        int changes = 0;
+        LanguageManager languageManager = LoadLanguages(Language.English, "LocalizedStringsPCMac", () => changes++);
+        string english = languageManager.GetLocalizedString(LocalizedStringID.Victory);
+
+        languageManager.Language = Language.French;
+
+        Assert.Equal(1, changes);
+        Assert.NotEqual(english, languageManager.GetLocalizedString(LocalizedStringID.Victory));
+        Assert.Equal(english, languageManager.GetNonLocalizedEnglishString(LocalizedStringID.Victory));
+        Assert.Equal(languageManager.GetNonLocalizedEnglishString(LocalizedStringID.PC_Text_Credits_Text), LoadLanguages(Language.German, "LocalizedStringsPCMac", null).GetNonLocalizedEnglishString(LocalizedStringID.PC_Text_Credits_Text));
+        Assert.Contains("Tap", LoadLanguages(Language.English, "LocalizedStringsMobile", null).GetLocalizedString(LocalizedStringID.Taptoskip));
+    }
+
+    [Fact]
+    public void TuningGivesEveryUnitBuildingPowerAndPatternTheBattleAsksFor()
+    {
+        Dictionary<UnitType, BuildingUnit.TuningParameters> buildings;
+        Dictionary<UnitType, BattleUnitDefinition.TuningParameters> units;
+        SkillTuningParameters skills;
+        Dictionary<PowerType, PowerTuningParameters> powers;
+        Dictionary<AttackingPatternType, Pattern> attacking;
+        Dictionary<DefensivePatternType, Pattern> defensive;
+        UnitTuningParametersLoader.LoadUnitTuningParameters(Load("TuningParameters"), out buildings, out units, out skills, out powers, out attacking, out defensive);
+
+        foreach (UnitType type in Enum.GetValues(typeof(UnitType)))
+        {
+            if (Unit.IsBuildingUnit(type))
+            {
+                Assert.True(buildings[type].HitPoints > 0, type.ToString());
+            }
+            else if (Unit.IsBattleUnit(type))
+            {
+                BattleUnitDefinition.TuningParameters unit = units[type];
+                Assert.InRange(unit.AtomCount, 1, 4);  // BattleUnit holds four atoms
+                Assert.True(unit.AtomHitPointCount >= 1, type.ToString());
+                bool fights = unit.ContactAttackHitChance > 0 || unit.RangeAttackHitChance > 0;
+                Assert.True(fights || type == UnitType.Warbanner || type == UnitType.Wardrum, type.ToString());
+            }
+        }
+        foreach (PowerType power in Enum.GetValues(typeof(PowerType)))
+        {
+            Assert.True(power == PowerType.None || powers[power].TimeToFocus > 0, power.ToString());
+        }
+        foreach (AttackingPatternType pattern in Enum.GetValues(typeof(AttackingPatternType)))
+        {
+            Assert.True(pattern == AttackingPatternType.None || attacking[pattern].Units.Count > 0, pattern.ToString());
+        }
+        foreach (DefensivePatternType pattern in Enum.GetValues(typeof(DefensivePatternType)))
+        {
+            Assert.True(pattern == DefensivePatternType.None || defensive[pattern].Units.Count > 0, pattern.ToString());
+        }
+
+        // Resource buildings produce what their upgrades enhance; units cost what the buildings produce
+        Assert.Equal(ResourceType.Gold, buildings[UnitType.Market].ResourceProduced);
+        Assert.Equal(ResourceType.Wood, buildings[UnitType.LumberCamp].ResourceProduced);
+        Assert.Equal(ResourceType.Iron, buildings[UnitType.Blacksmith].ResourceProduced);
+        Assert.Equal(ResourceType.Honour, buildings[UnitType.Shrine].ResourceProduced);
+        Assert.Equal(ClutterType.Forest, buildings[UnitType.Barracks].BonusClutterType);
+        Assert.Equal(new UnitCost { ResourceType1 = ResourceType.Gold, ResourceAmount1 = 40, ResourceType2 = ResourceType.Iron, ResourceAmount2 = 20 }, units[UnitType.Samurai].BuildCost);
+
+        // The skill table's percentages become chance factors; the weapon triangle is in the units' skills
+        Assert.Equal(6, skills.ArrowsRangeMax);
+        Assert.Equal(0.7f, skills.SwordSpearDefendChanceReduction, 3);
+        Assert.Equal(1.5f, skills.FocusBuffIncreaseFactor, 3);
+        Assert.Equal(0.5f, powers[PowerType.SlayThemAll].Value, 3);
+        Assert.Equal(0.4f, powers[PowerType.RainOfSteel].Value, 3);
+        Assert.Equal(-1f, powers[PowerType.Reinforce].Duration);
+        Assert.True(units[UnitType.Yari].Skills[(int)SkillType.Spear] && units[UnitType.Cavalry].Skills[(int)SkillType.Mounted] && units[UnitType.Samurai].Skills[(int)SkillType.Sword]);
+        Assert.True(units[UnitType.General].IsUniqueUnit && !units[UnitType.Samurai].IsUniqueUnit);
+    }
+
+    [Fact]
+    public void EliteUnitsAddToTheUnitTheyArePromotedFrom()
+    {
+        Dictionary<UnitType, BuildingUnit.TuningParameters> buildings;
+        Dictionary<UnitType, BattleUnitDefinition.TuningParameters> units;
+        SkillTuningParameters skills;
+        Dictionary<PowerType, PowerTuningParameters> powers;
+        Dictionary<AttackingPatternType, Pattern> attacking;
+        Dictionary<DefensivePatternType, Pattern> defensive;
+        UnitTuningParametersLoader.LoadUnitTuningParameters(Load("TuningParameters"), out buildings, out units, out skills, out powers, out attacking, out defensive);
+
+        foreach (UnitType type in Enum.GetValues(typeof(UnitType)))
+        {
+            if (!Unit.IsEliteBattleUnit(type))
+            {
+                continue;
+            }
+            BattleUnitDefinition.TuningParameters elite = units[type];
+            BattleUnitDefinition.TuningParameters baseUnit = units[Unit.GetBaseType(type)];
+            Assert.Equal(baseUnit.BuildCost, elite.BuildCost);
+            Assert.True(elite.ContactAttackHitChance >= baseUnit.ContactAttackHitChance && elite.ContactDefendParryChance >= baseUnit.ContactDefendParryChance, type.ToString());
+            Assert.True(elite.ContactAttackHitChance + elite.RangeAttackHitChance > baseUnit.ContactAttackHitChance + baseUnit.RangeAttackHitChance, type.ToString());
+            for (int skill = 0; skill < baseUnit.Skills.Length; ++skill)
+            {
+                Assert.True(elite.Skills[skill] || !baseUnit.Skills[skill], type + " lost " + (SkillType)skill);
+            }
+        }
+        Assert.True(units[UnitType.EliteMatchlock].Skills[(int)SkillType.Wheellocks] && !units[UnitType.Matchlock].Skills[(int)SkillType.Wheellocks]);
+    }
+
+    [Fact]
+    public void UpgradesExportFillsEveryUpgradeLineOfEveryCategory()
+    {
+        UpgradesCatalog catalog = new UpgradesCatalog(Load("UpgradesExport"));
+
+        foreach (UpgradesCatalog.Category category in Enum.GetValues(typeof(UpgradesCatalog.Category)))
+        {
+            int lines = 0;
+            foreach (UpgradesCatalog.UpgradeType upgrade in Enum.GetValues(typeof(UpgradesCatalog.UpgradeType)))
+            {
+                int lineIndex = catalog.CategoryUpgradeLineIndex(category, upgrade);
+                if (lineIndex < 0)
+                {
+                    continue;
+                }
+                lines++;
+                UpgradeLine line = catalog.CategoryUpgradeLines[(int)category][lineIndex];
+                Assert.Equal(category, line.Category);
+                // The file's lines are in the catalog's order: line n of a category is <Category>_Upgrade_<n+1>
+                Assert.Equal(category + "_Upgrade_" + (lineIndex + 1) + "_Name", line.Upgrades[0].NameLabel.ToString());
+                Assert.True(catalog.UpgradeBonus(line.Upgrades[0], 0) > 0, category + " " + upgrade);
+                Assert.False(line.Upgrades[0].Invalid());
+            }
+            Assert.Equal(lines, catalog.CategoryUpgradeLines[(int)category].Count);
+        }
+
+        // Percentages are written as fractions; an on/off upgrade has a single level worth 100
+        int timeLine = catalog.CategoryUpgradeLineIndex(UpgradesCatalog.Category.Barracks, UpgradesCatalog.UpgradeType.ProductionTimeEnhancement);
+        UpgradeLine productionTime = catalog.CategoryUpgradeLines[(int)UpgradesCatalog.Category.Barracks][timeLine];
+        Assert.Equal(10f, productionTime.Upgrades[0].BonusValue);
+        Assert.True(productionTime.Upgrades[0].PercentageValues);
+        int instantLine = catalog.CategoryUpgradeLineIndex(UpgradesCatalog.Category.Shrine, UpgradesCatalog.UpgradeType.WarBannerProductionTimeInstant);
+        UpgradeLine instant = catalog.CategoryUpgradeLines[(int)UpgradesCatalog.Category.Shrine][instantLine];
+        Assert.Equal(100f, instant.Upgrades[0].BonusValue);
+        Assert.True(instant.Upgrades[1].Invalid() && instant.Upgrades[2].Invalid());
+    }
+
+    [Fact]
+    public void AudioVariationsNameClipsForEverySoundTheAudioSystemLoads()
+    {
+        // LevelBase.Awake seeds the visual random numbers the audio system picks variations with
+        FieldInfo visualRandom = typeof(LevelBase).GetField("ms_visualRandom", BindingFlags.Static | BindingFlags.NonPublic);
+        if (visualRandom.GetValue(null) == null)
+        {
+            visualRandom.SetValue(null, new RandomGenerator(1));
+        }
+        GameObject tuning = new GameObject("SoundTuning");
+
+        DynamicAudioSystem audioSystem = new DynamicAudioSystem(int.MaxValue, Load("AudioVariations"), tuning.AddComponent<SoundTuningValues3D>(), tuning.AddComponent<SoundTuningValuesProjectiles>());
+
+        Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.Footstep, SurfaceType.Earth, ProjectileType.None, ProjectileRange.None));
+        Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.FireProjectile, SurfaceType.None, ProjectileType.Bullet, ProjectileRange.Far));
+        Assert.NotNull(audioSystem.GetProjectileImpactSoundVariation(ProjectileType.Arrow, SurfaceType.None, ProjectileOutcome.Kill));
+    }
+
+    [Fact]
+    public void LevelsListSortsTheMenusLevelsAndEachIsALevelOfTheGame()
+    {
+        // Main reads GameTuningValues.LevelsList when its scene starts; only that reading is run here
+        Main main = (Main)RuntimeHelpers.GetUninitializedObject(typeof(Main));
+        GameTuningValues gameTuningValues = new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
+        gameTuningValues.LevelsList = Load("LevelsList");
+        typeof(LevelBase).GetProperty("GameTuningValues").SetValue(main, gameTuningValues);
+        List<string>[] lists = new List<string>[3];
+        string[] listFields = { "m_mainLevelList", "m_sideLevelList", "m_multiplayerLevelList" };
+        for (int i = 0; i < lists.Length; ++i)
+        {
+            lists[i] = new List<string>();
+            typeof(Main).GetField(listFields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, lists[i]);
+        }
+
+        typeof(Main).GetMethod("ReadLevelsFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+
+        // The campaign starts with the tutorial levels, in their order
+        Assert.Equal(Main.TutorialLevelNames, lists[0].GetRange(0, Main.TutorialLevelNames.Length));
+        int campaignLevels = 0;
+        foreach (LevelBase.LevelDescription description in LevelBase.LevelDescriptions)
+        {
+            if (description.IsGameplayLevel && !description.IsSkirmish)
+            {
+                campaignLevels++;
+            }
+        }
+        Assert.Equal(campaignLevels, lists[0].Count + lists[1].Count - 1 + lists[2].Count);  // Okinawa is a side level but no gameplay level
+        Assert.Equal(3, lists[2].Count);
+        foreach (List<string> list in lists)
+        {
+            foreach (string level in list)
+            {
+                Assert.NotNull(LevelBase.LevelDescriptionForLevel(level));
+            }
+        }
+    }
+}
