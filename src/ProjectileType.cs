@@ -7,8 +7,5 @@ public enum ProjectileType
 	FireArrow,
 	Torch,
 	Shuriken,
-	CrimsonFeathersArrow,
-	Artillery,
-	MagicBall,
-	BallistaBolt
+	CrimsonFeathersArrow
 }

@@ -43,8 +43,5 @@ public enum UnitType : int
 	None,
 	CrimsonFeathers,
 	BlackDevils,
-	StoneTempleMonks,
-	Headquarters = HQ,
-	NinjaBomber = Ninja,
-	Wolf = Archer	// the first type after the buildings
+	StoneTempleMonks
 }

@@ -108,7 +108,7 @@ internal class WatchtowerAtom : Atom
 		position.y += 1.5f;
 		bool specialProjectileAvailable = MyUnit.Enemies.Count > 0 &&
 										  MyUnit.Enemies[0] is BuildingUnit;
-		ProjectileType projectileType = specialProjectileAvailable ? ProjectileType.BallistaBolt : ProjectileType.Arrow;
+		ProjectileType projectileType = specialProjectileAvailable ? ProjectileType.FireArrow : ProjectileType.Arrow;
 
 		Projectile projectile = ShootOrderedProjectile(projectileType, position, m_ordersProjectileOutcome);
 		projectile.OnDestroy += m_ordersProjectileDestroyCallback;

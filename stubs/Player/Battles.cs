@@ -1,8 +1,8 @@
 // The battle scenes. Every battle level gets one plain layout: a 24 x 5 hex grid centred on the world's origin,
-// each side's camp (headquarters and general) at its end of the grid, the camp limits, the AI's attack and defence
-// points, and the spawn points and hex tags the game flows name. What differs by level is derived from the
-// level's description and name: its game flow ("Chap2_30_GP" runs Gameflow_Ch2_30_GP, "Sk_01_Village"
-// Gameflow_Sk_01), and who plays the right side (the AI, or a second player in a multiplayer level).
+// each side's camp at its end of the grid (headquarters and general; a barracks on the right), the camp limits,
+// the AI's attack and defence points, and the spawn points and hex tags the game flows name. What differs by
+// level is derived from the level's description and name: its game flow ("Chap2_30_GP" runs Gameflow_Ch2_30_GP,
+// "Sk_01_Village" Gameflow_Sk_01), and who plays the right side (the AI, or a second player in a multiplayer level).
 using System;
 using UnityEngine;
 
@@ -18,13 +18,18 @@ namespace Player
         // taking the cell under it.
         private static readonly Vector3 ms_tentOriginOffset = new Vector3(-0.5f, 0f, -0.5f);
         private static readonly Vector3 ms_generalOriginOffset = new Vector3(-0.5f, 0f, 0.5f);
+        private static readonly Vector3 ms_barracksOriginOffset = new Vector3(-0.3f, 0f, -0.3f);
+
+        private static int ms_nextRebuildOrder;
 
         public static void Build(LevelBase.LevelDescription description)
         {
+            ms_nextRebuildOrder = 0;
             Level level = Scenes.Script<Level>("Level", new Vector3(0f, 9f, -12f), 40f);
             GameObject levelObject = level.gameObject;
             Scenes.AudioPlayers();
 
+            // The scoring and what the player may build are set in each level's scene; here every level offers the same
             GPSetup setup = levelObject.AddComponent<GPSetup>();
             setup.CompletionBonus = 1000;
             setup.MaxCompletionSeconds = 600;
@@ -49,7 +54,11 @@ namespace Player
             }
             else
             {
-                levelObject.AddComponent<AIDirector>().Side = Side.Right;
+                // The AI may use every pattern of the tuning parameters
+                AIDirector ai = levelObject.AddComponent<AIDirector>();
+                ai.Side = Side.Right;
+                ai.AttackingPatternNames = Array.FindAll(Enum.GetNames(typeof(AttackingPatternType)), name => name != "None");
+                ai.DefensivePatternNames = Array.FindAll(Enum.GetNames(typeof(DefensivePatternType)), name => name != "None");
             }
 
             HexGrid grid = new GameObject("HexGrid").AddComponent<HexGrid>();
@@ -63,6 +72,7 @@ namespace Player
             Building(grid, "GeneralBuilding", 3, 2, 180f, ms_generalOriginOffset);
             Building(grid, "Tent", 22, 3, 0f, ms_tentOriginOffset);
             Building(grid, "GeneralBuilding", 20, 2, 0f, ms_generalOriginOffset);
+            Building(grid, "Barracks", 22, 0, 0f, ms_barracksOriginOffset);
             foreach (int y in new[] { 1, 3 })
             {
                 Marker(grid, "DefencePoint", 4, y).AddComponent<StrategyPoint>().Weight = StrategyPointWeight;
@@ -107,13 +117,14 @@ namespace Player
             return marker;
         }
 
-        // A building template whose origin cell is (x, y), turned by `yRotation` degrees.
+        // A building template whose origin cell is (x, y), turned by `yRotation` degrees. The AI rebuilds the
+        // buildings in the order they are placed (each has its own rebuild order).
         private static void Building(HexGrid grid, string tag, int x, int y, float yRotation, Vector3 originOffset)
         {
             GameObject building = Marker(grid, tag, x, y);
             building.transform.rotation = Quaternion.Euler(0f, yRotation, 0f);
             building.transform.position -= Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, yRotation - 180f, 0f), Vector3.one).MultiplyVector(originOffset);
-            building.AddComponent<BuildingTemplate>();
+            building.AddComponent<BuildingTemplate>().RebuildOrder = ms_nextRebuildOrder++;
         }
     }
 }

@@ -28,12 +28,6 @@ namespace Player
             string scriptPath = args.Length > 1 ? args[1] : "-";
             TextReader script = scriptPath == "-" ? Console.In : new StreamReader(scriptPath);
 
-            // Built elsewhere (e.g. with --artifacts-path), the player finds the data files from the folder it runs in
-            string resources = Path.Combine(Environment.CurrentDirectory, "src", "Assets", "Resources");
-            if (!Directory.Exists(Host.ResourcesRoot) && Directory.Exists(resources))
-            {
-                Host.ResourcesRoot = resources;
-            }
             Host.PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityPlayer");
             Prefabs.RegisterAll();
             Host.SetSceneBuilder(name => Scenes.Build(name));

@@ -124,14 +124,14 @@ namespace Player
             Dictionary<string, Transform> nodes = new Dictionary<string, Transform>();
             for (int i = 0; i < mainLevels.Count; ++i)
             {
-                float x = Mathf.Lerp(-9f, 8.5f, (float)i / (mainLevels.Count - 1));
+                float x = Mathf.Lerp(-16f, 16f, (float)i / (mainLevels.Count - 1));
                 nodes[mainLevels[i]] = Node(mainLevels[i], "marker", markers, new Vector3(x, 0f, 0f));
             }
             foreach (string level in levels.FindAll(level => level.StartsWith("Chap") && level.EndsWith("_SD")))
             {
                 // Chap1_302_SD follows Chap1_301_SD, which follows Chap1_30_GP
                 string number = level.Substring(6, 3);
-                string previous = level.Substring(0, 6) + (number[2] == '1' ? number.Substring(0, 2) + "0_GP" : number.Substring(0, 2) + (char)(number[2] - 1) + "_SD");
+                string previous = level.Substring(0, 6) + number.Substring(0, 2) + (number[2] == '1' ? "_GP" : (char)(number[2] - 1) + "_SD");
                 Transform parent;
                 if (nodes.TryGetValue(previous, out parent))
                 {

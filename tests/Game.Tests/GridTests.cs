@@ -1,10 +1,17 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
+// The hex grid's geometry, building shapes, the units' path finding and the placement switch; then the victory
+// conditions of this area, on a battle scene built as the player's scene table builds one.
+[Collection("Engine")]
 public class GridTests
 {
     private static HexGrid MakeGrid()
     {
+        Host.Reset();
         GameObject gridObject = new GameObject("HexGrid");
         gridObject.transform.position = new Vector3(-10f, 0f, 2f);
         return gridObject.AddComponent<HexGrid>();
@@ -149,5 +156,185 @@ public class GridTests
         Assert.True(grid.GetCell(7, 1).CanPlaceUnit);
         Assert.True(indicatedCell.CanPlaceUnit);
         Assert.False(generalCell.CanPlaceUnit);
+    }
+
+    private static GameObject Prefab<T>(string name, Action<T> fill) where T : Component
+    {
+        GameObject prefab = new GameObject(name);
+        T component = prefab.AddComponent<T>();
+        if (fill != null)
+            fill(component);
+        return prefab;
+    }
+
+    private static Transform Model(string name)
+    {
+        GameObject model = new GameObject(name);
+        model.AddComponent<MeshRenderer>();
+        return model.transform;
+    }
+
+    private static void RegisterPrefabs()
+    {
+        Host.RegisterPrefab("MandatoryDataPrefabs/UITuningValues", () => Prefab<UITuningValues>("UITuningValues", ui =>
+        {
+            tk2dSpriteCollectionData atlas = new GameObject("Atlas").AddComponent<tk2dSpriteCollectionData>();
+            atlas.SpriteDefinitions = Array.ConvertAll(Enum.GetNames(typeof(ManagedTextureID)), name => new tk2dSpriteDefinition { name = name, width = 64, height = 32, uvs = new Vector2[4] });
+            ui.UIAtlases = new[] { atlas };
+            ui.Clarendo = ui.Clarendo_50 = ui.Clarendo_200 = (GUISkin)Resources.Load("GUI/Clarendo", typeof(GUISkin));
+            ui.ChineseRocks = ui.ChineseRocks_50 = ui.ChineseRocks_200 = (GUISkin)Resources.Load("GUI/ChineseRocks", typeof(GUISkin));
+            ui.ChineseRocksLevel = ui.ChineseRocksLevel_50 = ui.ChineseRocksLevel_200 = (GUISkin)Resources.Load("GUI/ChineseRocksLevel", typeof(GUISkin));
+            ui.UnitsBarShelfBackground = Model("Shelf");
+            ui.UnitsBarShelfShadowsUp = new Transform[8];
+            ui.UnitsBarShelfShadowsDown = new Transform[8];
+            for (int i = 0; i < 8; ++i)
+            {
+                ui.UnitsBarShelfShadowsUp[i] = Model("ShadowUp" + i);
+                ui.UnitsBarShelfShadowsDown[i] = Model("ShadowDown" + i);
+            }
+        }));
+        Host.RegisterPrefab("MandatoryDataPrefabs/GameTuningValues", () => Prefab<GameTuningValues>("GameTuningValues", game =>
+        {
+            game.PCAssetValues = Prefab<PCAssetValues>("PCAssetValues", null);
+            game.TuningParametersTextAsset = (TextAsset)Resources.Load("TuningParameters", typeof(TextAsset));
+            game.LocalizedStringsMobile = (TextAsset)Resources.Load("LocalizedStringsMobile", typeof(TextAsset));
+            game.LocalizedStringsPCMac = (TextAsset)Resources.Load("LocalizedStringsPCMac", typeof(TextAsset));
+            game.LocalizedStoryStrings = (TextAsset)Resources.Load("LocalizedStoryStrings", typeof(TextAsset));
+            game.LevelsList = (TextAsset)Resources.Load("LevelsList", typeof(TextAsset));
+            game.UpgradesExport = (TextAsset)Resources.Load("UpgradesExport", typeof(TextAsset));
+            game.AudioVariations = (TextAsset)Resources.Load("AudioVariations", typeof(TextAsset));
+        }));
+        foreach (Type tuning in new[] { typeof(SoundTuningValuesVolumes), typeof(SoundTuningValues2D), typeof(SoundTuningValues3D), typeof(SoundTuningValuesBuildings),
+                                        typeof(SoundTuningValuesProjectiles), typeof(TroopTuningValues), typeof(BuildingTuningValues), typeof(LevelTypeTuningValues) })
+        {
+            Host.RegisterPrefab("MandatoryDataPrefabs/" + tuning.Name, () => { GameObject prefab = new GameObject(tuning.Name); prefab.AddComponent(tuning); return prefab; });
+        }
+        Host.RegisterPrefab("MandatoryDataPrefabs/UIAudioPlayer", () => Prefab<AudioSource>("UIAudioPlayer", null));
+        foreach (string model in new[] { "HQ/HQ", "HQ/HQ_scaffolding", "market/market", "market/market_scaffold", "blacksmith/blacksmith", "blacksmith/blacksmith_scaffold" })
+        {
+            string path = "Prefabs/Units/Buildings/" + model;
+            Host.RegisterPrefab(path, () => Model(path).gameObject);
+        }
+        foreach (string model in new[] { "samurai/samurai", "samurai/samurai_right" })
+        {
+            string path = "Prefabs/Units/Troops/" + model;
+            Host.RegisterPrefab(path, () =>
+            {
+                GameObject unitModel = Prefab<Animation>(path, null);
+                Transform spine = new GameObject("Spine").transform;
+                spine.parent = new GameObject("Hips").transform;
+                spine.parent.parent = new GameObject("Root").transform;
+                spine.parent.parent.parent = unitModel.transform;
+                return unitModel;
+            });
+        }
+    }
+
+    // A battle whose objective is `condition`; the scene marks cell (8, 2) with the tag "HexTag1".
+    private static Level LoadBattle(VictoryConditionType condition, UnitType unitType, string target, [CallerFilePath] string testFile = "")
+    {
+        Host.Reset();
+        Host.LogWriter = null;
+        Host.ResourcesRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
+        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "grid-tests");
+        RegisterPrefabs();
+        Host.SetSceneBuilder(name =>
+        {
+            GameObject mainCamera = new GameObject("Main Camera");
+            mainCamera.AddComponent<Camera>();
+            mainCamera.transform.position = new Vector3(0f, 10f, -10f);
+            new GameObject("UI Camera").AddComponent<Camera>();
+            HexGrid grid = new GameObject("HexGrid").AddComponent<HexGrid>();
+            grid.transform.position = new Vector3(-16f, 0f, 0f);
+            new GameObject("Tag") { tag = "HexTag1" }.transform.position = grid.GetCellCentreInWorldSpace(8, 2) + new Vector3(0.3f, 0f, 0.2f);
+
+            GameObject levelObject = new GameObject("Level");
+            levelObject.AddComponent<GPSetup>();
+            Level level = levelObject.AddComponent<Level>();
+            level.ConditionType = condition;
+            level.ConditionUnitType = unitType;
+            level.ConditionTarget = target;
+        });
+        Host.LoadScene("Chap1_40_GP");
+        Host.RunFrame();
+        Assert.True(Level.TheLevel != null && Level.TheLevel.LevelStarted, string.Join("\n", Host.LogLines));
+        return Level.TheLevel;
+    }
+
+    private static BattleUnit Deploy(Level level, UnitType unitType, int x, int y, Side side)
+    {
+        return level.TryPlaceBattleUnit(unitType, -1, level.BattleField.GetGridCell(x, y), side, UnitCost.Zero, true, false, false);
+    }
+
+    // Commanding two samurai wins: the enemy's troops do not count, nor a troop that is gone.
+    [Fact]
+    public void CommandingTheTroopsTheObjectiveAsksForWinsTheBattle()
+    {
+        Level level = LoadBattle(VictoryConditionType.CommandNumberOfTroops, UnitType.Samurai, "2");
+        bool victory;
+        Deploy(level, UnitType.Samurai, 9, 2, Side.Right);
+        BattleUnit lost = Deploy(level, UnitType.Samurai, 2, 1, Side.Left);
+        Host.RunFrame();
+        level.BattleField.DestroyUnit(lost);
+        Deploy(level, UnitType.Samurai, 2, 3, Side.Left);
+        Host.RunFrame();
+        Assert.False(level.LevelEnded(out victory));
+
+        Deploy(level, UnitType.Samurai, 1, 2, Side.Left);
+        Host.RunFrame();
+        Assert.True(level.LevelEnded(out victory));
+        Assert.True(victory);
+    }
+
+    // The battle is won when a troop of the player walks into the tagged cell; an enemy standing there does not win it.
+    [Fact]
+    public void ATroopReachingTheTaggedCellWinsTheBattle()
+    {
+        Level level = LoadBattle(VictoryConditionType.BattleUnitOccupiesCell, UnitType.None, "HexTag1");
+        bool victory;
+        GridCell taggedCell = level.BattleField.GetGridCell("HexTag1");
+        Assert.Same(level.BattleField.GetGridCell(8, 2), taggedCell);
+        BattleUnit enemy = Deploy(level, UnitType.Samurai, 8, 2, Side.Right);
+        enemy.Stop();
+        Host.RunFrames(5);
+        Assert.False(level.LevelEnded(out victory));
+        level.BattleField.DestroyUnit(enemy);
+
+        BattleUnit troop = Deploy(level, UnitType.Samurai, 6, 2, Side.Left);
+        troop.Go();
+        for (int frame = 0; frame < 3000 && !level.LevelEnded(out victory); frame++)
+        {
+            Host.RunFrame();
+        }
+        Assert.True(level.LevelEnded(out victory));
+        Assert.True(victory);
+        Assert.Same(taggedCell, troop.Cell);
+    }
+
+    // A building needs its parent building next to it: away from it, it is orphaned, and so are the buildings that
+    // need it in turn; a parent placed next to it connects the chain again.
+    [Fact]
+    public void BuildingsAwayFromTheBuildingTheyNeedAreOrphaned()
+    {
+        Level level = LoadBattle(VictoryConditionType.TimedSurvival, UnitType.None, "1000");
+        BattleField battleField = level.BattleField;
+        level.CreateBuildingUnit(UnitType.HQ, -1, 1f, 3, 1, Side.Left, 0, true);
+        BuildingUnit market = level.CreateBuildingUnit(UnitType.Market, -1, 1f, 10, 1, Side.Left, 0, true);
+        BuildingUnit blacksmith = level.CreateBuildingUnit(UnitType.Blacksmith, -1, 1f, 12, 1, Side.Left, 0, true);
+        battleField.CalculateBuildingDisruptions(Side.Left);
+        Assert.True(market.IsOrphaned);
+        Assert.True(blacksmith.IsOrphaned);
+
+        // a market's reticule is connected next to the headquarters' cells only
+        BuildingShape reticule = BuildingUnit.CreateBuildingShape(UnitType.Market, battleField.HexGrid, true);
+        reticule.Position = battleField.GetGridCell(5, 1).WorldPosition;
+        Assert.Equal(PlaceBuildingResultType.OK, battleField.PlaceBuildingUnitQuery(reticule, true, true, true, true, true, true, false, Side.None));
+        reticule.Position = battleField.GetGridCell(6, 3).WorldPosition;
+        Assert.Equal(PlaceBuildingResultType.Unconnected, battleField.PlaceBuildingUnitQuery(reticule, true, true, true, true, true, true, false, Side.None));
+
+        level.CreateBuildingUnit(UnitType.HQ, -1, 1f, 8, 1, Side.Left, 0, true);
+        battleField.CalculateBuildingDisruptions(Side.Left);
+        Assert.False(market.IsOrphaned);
+        Assert.False(blacksmith.IsOrphaned);
     }
 }

@@ -229,13 +229,13 @@ public class BowAtom : KatanaAtom
         }
         else
         {
-            this.ProjectileType = (enemyType == UnitType.Watchtower) ? global::ProjectileType.Artillery : global::ProjectileType.Arrow;
+            this.ProjectileType = (enemyType == UnitType.Watchtower) ? global::ProjectileType.FireArrow : global::ProjectileType.Arrow;
         }
     }
 
     protected override void EquipBuildingAttackAmmo()
     {
-        this.ProjectileType = (MyUnit.Type == UnitType.CrimsonFeathers) ? global::ProjectileType.MagicBall : global::ProjectileType.Artillery;
+        this.ProjectileType = (MyUnit.Type == UnitType.CrimsonFeathers) ? global::ProjectileType.CrimsonFeathersArrow : global::ProjectileType.FireArrow;
     }
 
     protected override void OnAnimationEvent(AnimationEventType eventType, Vector3 worldPosition, bool showParticleEffect)

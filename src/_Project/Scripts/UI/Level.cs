@@ -1711,7 +1711,7 @@ public class Level : LevelBase
     {
         BuildingShape shape = BuildingUnit.CreateBuildingShape(buildingType, BattleField.HexGrid, false);
         for (int step = 0; step < rotation; ++step)
-            shape.Rotate(true);
+            shape.Rotate(false);
         shape.Position = cell.WorldPosition;
         return shape;
     }

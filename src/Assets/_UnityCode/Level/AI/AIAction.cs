@@ -65,11 +65,6 @@ public abstract class AIAction
 		get { return Executed ? (m_director.CurrentDecisionTime - LastDecisionTime) * m_director.TurnTime : float.MaxValue; }
 	}
 
-	protected BattleField BattleField
-	{
-		get { return Level.TheLevel.BattleField; }
-	}
-
 	#endregion
 
 	#region public methods
@@ -133,11 +128,11 @@ public abstract class AIAction
 	/// <summary>
 	/// Deploys the units of the pattern in its order, each in the first of the cells that takes it.
 	/// </summary>
-	/// <returns>The units deployed.</returns>
+	/// <returns>The number of units deployed.</returns>
 	/// <param name="hold">Keep the units where they are deployed instead of marching.</param>
-	protected List<BattleUnit> DeployPattern(Pattern pattern, IEnumerable<GridCell> cells, bool hold)
+	protected int DeployPattern(Pattern pattern, IEnumerable<GridCell> cells, bool hold)
 	{
-		List<BattleUnit> deployed = new List<BattleUnit>();
+		int deployed = 0;
 		if (cells == null)
 		{
 			return deployed;
@@ -155,7 +150,7 @@ public abstract class AIAction
 					{
 						battleUnit.Stop();
 					}
-					deployed.Add(battleUnit);
+					deployed++;
 					break;
 				}
 			}
@@ -181,31 +176,16 @@ public abstract class AIAction
 	}
 
 	/// <summary>
-	/// Takes the first defensive pattern off the bar; an attacking one if allowed and there is no defensive one.
-	/// </summary>
-	protected Pattern NextDefendingPattern(bool allowAttackingPattern)
-	{
-		Pattern[] defensivePatterns = m_director.AvailableDefensivePatterns;
-		if (defensivePatterns.Length != 0)
-		{
-			return defensivePatterns[0];
-		}
-		Pattern[] attackingPatterns = m_director.AvailableAttackingPatterns;
-		if (allowAttackingPattern && attackingPatterns.Length != 0)
-		{
-			return attackingPatterns[0];
-		}
-		return null;
-	}
-
-	/// <summary>
 	/// Deploys the next defending pattern of the bar on and behind the target cell and its adjacent lines.
 	/// </summary>
 	/// <param name="hold">Keep the defenders there instead of marching.</param>
 	/// <param name="allowAttackingPattern">Use an attacking pattern when the bar holds no defensive one.</param>
 	protected Status DefendCell(GridCell targetCell, bool hold, bool allowAttackingPattern)
 	{
-		Pattern pattern = NextDefendingPattern(allowAttackingPattern);
+		Pattern[] defensivePatterns = m_director.AvailableDefensivePatterns;
+		Pattern[] attackingPatterns = m_director.AvailableAttackingPatterns;
+		Pattern pattern = defensivePatterns.Length != 0 ? defensivePatterns[0]
+			: allowAttackingPattern && attackingPatterns.Length != 0 ? attackingPatterns[0] : null;
 		if (pattern == null)
 		{
 			return Status.NoPatternAvailable;
@@ -216,37 +196,10 @@ public abstract class AIAction
 		}
 
 		GridCell[] spawnCells = m_director.GetSpawnLocationsForTarget(targetCell, m_aitv.SpawnSearchDepth, true, true, true, false);
-		if (DeployPattern(pattern, spawnCells, hold).Count == 0)
+		if (DeployPattern(pattern, spawnCells, hold) == 0)
 		{
 			return Status.NoSpawnLocation;
 		}
-		PatternDeployed(pattern);
-		return Status.Success;
-	}
-
-	/// <summary>
-	/// What a defence needs to go on: a defensive pattern on the bar, or command power.
-	/// </summary>
-	protected static AIActionType NextDefenceActionType(Status status, out bool needsImmediateReevaluation)
-	{
-		needsImmediateReevaluation = true;
-		switch (status)
-		{
-			case Status.NoPatternAvailable:
-				return AIActionType.CreateDefensivePattern;
-			case Status.InsufficientCommandPower:
-				return AIActionType.DisbandUnit;
-			default:
-				needsImmediateReevaluation = false;
-				return AIActionType.None;
-		}
-	}
-
-	/// <summary>
-	/// Removes a deployed pattern from the bar it was on.
-	/// </summary>
-	protected void PatternDeployed(Pattern pattern)
-	{
 		if (pattern.AttackingType != AttackingPatternType.None)
 		{
 			m_director.RemoveAttackingPattern(pattern);
@@ -255,6 +208,27 @@ public abstract class AIAction
 		{
 			m_director.RemoveDefensivePattern(pattern);
 		}
+		return Status.Success;
+	}
+
+	/// <summary>
+	/// The action that makes up for what an action lacked: a pattern (made by the given action), or command power.
+	/// The action that lacked it is worth executing again once it is there.
+	/// </summary>
+	protected static AIActionType ActionForShortage(Status status, AIActionType createPatternAction, out bool needsImmediateReevaluation)
+	{
+		AIActionType nextActionType = status == Status.NoPatternAvailable ? createPatternAction
+			: status == Status.InsufficientCommandPower ? AIActionType.DisbandUnit : AIActionType.None;
+		needsImmediateReevaluation = nextActionType != AIActionType.None;
+		return nextActionType;
+	}
+
+	/// <summary>
+	/// The share of a bar of the given size still free, from 0 to 1.
+	/// </summary>
+	protected static float FreeShare(int used, int size)
+	{
+		return size <= 0 ? 0.0f : Mathf.Clamp01((float)(size - used) / size);
 	}
 
 	#endregion

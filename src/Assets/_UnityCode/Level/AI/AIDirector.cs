@@ -516,7 +516,7 @@ public class AIDirector : MonoBehaviour
 
 	public void BuildingCreated(BuildingUnit buildingUnit)
 	{
-		if (buildingUnit.Type == UnitType.Headquarters)
+		if (buildingUnit.Type == UnitType.HQ)
 		{
 			HeadQuarters = buildingUnit;
 		}
@@ -1191,7 +1191,7 @@ public class AIDirector : MonoBehaviour
 			GridCell spawnCell = m_ninjaSpawnCells[cellIndex % 100 - 1];
 			if (spawnCell.InvisibleBattleUnit == null)
 			{
-				BattleUnit ninja = Level.TheLevel.TryPlaceBattleUnit(cellIndex >= 100 ? UnitType.NinjaBomber : UnitType.Ninja, -1, spawnCell, Side, UnitCost.Zero, true, false, !Level.Debugging.DebugSuppressCheerOnDeploy);
+				BattleUnit ninja = Level.TheLevel.TryPlaceBattleUnit(cellIndex >= 100 ? UnitType.EliteNinja : UnitType.Ninja, -1, spawnCell, Side, UnitCost.Zero, true, false, !Level.Debugging.DebugSuppressCheerOnDeploy);
 				if (ninja != null)
 				{
 					ninja.Go();

@@ -90,7 +90,7 @@ public class AttackAction : AIAction
 				spawnCells = m_director.GetSpawnRangeForLine(Level.GameStateRandom(0, LineCount), m_aitv.SpawnSearchDepth, true, false, false);
 			}
 
-			if (DeployPattern(pattern, spawnCells, false).Count != 0)
+			if (DeployPattern(pattern, spawnCells, false) != 0)
 			{
 				m_director.RemoveAttackingPattern(pattern);
 				deployed = true;
@@ -104,17 +104,7 @@ public class AttackAction : AIAction
 	/// </summary>
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
-		needsImmediateReevaluation = true;
-		switch (status)
-		{
-			case Status.NoPatternAvailable:
-				return AIActionType.CreateAttackingPattern;
-			case Status.InsufficientCommandPower:
-				return AIActionType.DisbandUnit;
-			default:
-				needsImmediateReevaluation = false;
-				return AIActionType.None;
-		}
+		return ActionForShortage(status, AIActionType.CreateAttackingPattern, out needsImmediateReevaluation);
 	}
 
 	#endregion

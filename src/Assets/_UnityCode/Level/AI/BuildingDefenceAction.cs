@@ -118,7 +118,7 @@ public class BuildingDefenceAction : AIAction
 
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
-		return NextDefenceActionType(status, out needsImmediateReevaluation);
+		return ActionForShortage(status, AIActionType.CreateDefensivePattern, out needsImmediateReevaluation);
 	}
 
 	#endregion

@@ -13,12 +13,7 @@ public class CreateAttackingPatternAction : AIAction
 	/// </summary>
 	public override float CalculateScore()
 	{
-		if (m_director.MaxAttackingPatterns <= 0)
-		{
-			return 0.0f;
-		}
-		int free = m_director.MaxAttackingPatterns - m_director.AvailableAttackingPatterns.Length;
-		return free <= 0 ? 0.0f : m_aitv.CreateAttackingPatternScore * free / m_director.MaxAttackingPatterns;
+		return m_aitv.CreateAttackingPatternScore * FreeShare(m_director.AvailableAttackingPatterns.Length, m_director.MaxAttackingPatterns);
 	}
 
 	public override Status ExecuteAction()

@@ -13,12 +13,7 @@ public class CreateDefensivePatternAction : AIAction
 	/// </summary>
 	public override float CalculateScore()
 	{
-		if (m_director.MaxDefensivePatterns <= 0)
-		{
-			return 0.0f;
-		}
-		int free = m_director.MaxDefensivePatterns - m_director.AvailableDefensivePatterns.Length;
-		return free <= 0 ? 0.0f : m_aitv.CreateDefensivePatternScore * free / m_director.MaxDefensivePatterns;
+		return m_aitv.CreateDefensivePatternScore * FreeShare(m_director.AvailableDefensivePatterns.Length, m_director.MaxDefensivePatterns);
 	}
 
 	public override Status ExecuteAction()

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Builds up the defence of the AI's defence points over time, with spare command power: holds a defensive
 /// pattern at the point that lacks defenders the most, weighted by the point's importance.
@@ -28,7 +30,7 @@ public class DefendOverTimeAction : AIAction
 
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
-		return NextDefenceActionType(status, out needsImmediateReevaluation);
+		return ActionForShortage(status, AIActionType.CreateDefensivePattern, out needsImmediateReevaluation);
 	}
 
 	/// <summary>
@@ -49,7 +51,7 @@ public class DefendOverTimeAction : AIAction
 			if (missing > 0)
 			{
 				float pointNeed = (float)missing / m_aitv.DefendersWantedPerPoint;
-				float priority = pointNeed * (1 + UnityEngine.Mathf.Max(0, point.DefenceWeight));
+				float priority = pointNeed * (1 + Mathf.Max(0, point.DefenceWeight));
 				if (priority > bestPriority)
 				{
 					bestPriority = priority;

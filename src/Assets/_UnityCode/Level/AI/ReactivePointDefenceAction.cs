@@ -39,7 +39,7 @@ public class ReactivePointDefenceAction : AIAction
 
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
-		return NextDefenceActionType(status, out needsImmediateReevaluation);
+		return ActionForShortage(status, AIActionType.CreateDefensivePattern, out needsImmediateReevaluation);
 	}
 
 	/// <summary>
@@ -52,7 +52,7 @@ public class ReactivePointDefenceAction : AIAction
 		{
 			int range = Mathf.Max(1, m_aitv.ReactiveDefenceRange);
 			float threat = 0.0f;
-			foreach (Unit unit in BattleField.Units)
+			foreach (Unit unit in Level.TheLevel.BattleField.Units)
 			{
 				BattleUnit enemy = unit as BattleUnit;
 				if (enemy == null || enemy.Side == m_director.Side || !enemy.IsAlive || !enemy.IsVisible || enemy.Cell == null || Mathf.Abs(enemy.Cell.Y - m_point.Y) > 1)

@@ -48,8 +48,7 @@ public class RespawnBodyguardAction : AIAction
 
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
-		needsImmediateReevaluation = status == Status.InsufficientCommandPower;
-		return needsImmediateReevaluation ? AIActionType.DisbandUnit : AIActionType.None;
+		return ActionForShortage(status, AIActionType.None, out needsImmediateReevaluation);
 	}
 
 	private bool CanAfford

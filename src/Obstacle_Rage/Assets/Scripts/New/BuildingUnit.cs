@@ -182,7 +182,7 @@ using UnityEngine;
 				foreach(UnitType unitType in availableUnits)
 				{
 					UnitType eliteType = Unit.GetEliteType(unitType);
-					if (eliteType != unitType)
+					if (eliteType != UnitType.None && availableUnits.Contains(eliteType))
 					{
 						unitsToRemove.Add(unitType);
 					}
@@ -372,7 +372,7 @@ using UnityEngine;
 			{
 				bool upgradeEnablesResourceProduction = false;
 				bool matchingUpgradeFound = false;
-				for (UnitType unitType = UnitType.HQ; unitType < UnitType.Wolf; unitType++)
+				for (UnitType unitType = UnitType.HQ; unitType < UnitType.Archer; unitType++)
 				{
 					if (clutterType == Level.TheLevel.BuildingUnitTuningParameters[unitType].BonusClutterType)
 					{

@@ -109,6 +109,7 @@ public class UIElement
             GameObject.Destroy(m_mesh.gameObject);
             m_mesh = null;
         }
+        // A cleared UIManager still lists the element: once destroyed it is neither drawn nor given input
         m_enabled = false;
     }
 
