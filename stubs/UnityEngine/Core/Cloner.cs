@@ -54,6 +54,15 @@ namespace UnityEngine
                     }
                 }
                 rootCopy.name = sourceRoot.name + "(Clone)";
+                // Unity 3.x: an instance comes out active whatever the original's state (the game clones its
+                // deactivated unit templates and never activates the copies).
+                foreach (object copy in map.Values)
+                {
+                    if (copy is GameObject)
+                    {
+                        ((GameObject)copy).active = true;
+                    }
+                }
                 if (position.HasValue)
                 {
                     rootCopy.transform.m_localPosition = position.Value;
