@@ -14,6 +14,10 @@ public class OptionsTests
         Host.Reset();
         Host.LogWriter = null;
         Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+        Player.Prefabs.RegisterAll();
+        Host.SetSceneBuilder(scene => Player.Scenes.Build(scene));
+        Host.LoadScene("title_menu");
+        Host.RunFrames(2);
         if (!ProfileManager.ProfileExists(name))
             ProfileManager.CreateProfile(name);
         ProfileManager.ActivateProfile(name);
