@@ -80,23 +80,65 @@ namespace Player
                 Marker(grid, "AttackPoint", 16, y).AddComponent<StrategyPoint>().Weight = StrategyPointWeight;
                 Marker(grid, "DefencePoint", 19, y).AddComponent<StrategyPoint>().Weight = StrategyPointWeight;
             }
-            // Spawn points 1 to 5 on the right edge, 6 to 10 in front of the right camp, 11 and 12 on the left edge
+            // Spawn points 1 to 5 on the right edge, 6 to 10 in front of the right camp, 11 and 12 on the left edge;
+            // hex tags 1 to 5 in the left camp, in front of its buildings (where the tutorials have the player deploy
+            // units and buildings), 6 to 10 past the middle of the field (the targets they point at)
             for (int i = 0; i < 5; ++i)
             {
                 Marker(grid, "SpawnPoint" + (i + 1), grid.CellCountX - 1, i);
                 Marker(grid, "SpawnPoint" + (i + 6), RightCampLimitX + 1, i);
-                Marker(grid, "HexTag" + (i + 1), 10, i);
+                Marker(grid, "HexTag" + (i + 1), LeftCampLimitX - 1, i);
                 Marker(grid, "HexTag" + (i + 6), 13, i);
             }
             Marker(grid, "SpawnPoint11", 0, 0);
             Marker(grid, "SpawnPoint12", 0, 4);
+            Scenery();
         }
 
-        // The game flow class of a level: Chap<c>_<n> runs Gameflow_Ch<c>_<n>, Sk_<nn>_<place> Gameflow_Sk_<nn>.
+        // The living scenery around the field: trees that Flora sways in the wind (leaves and trunk), Fauna's
+        // flocks, a windmill, a boat on the water (drawn in its own render queue), butterflies, a river heard from
+        // its spot, and the particle systems prewarmed at the start.
+        private static void Scenery()
+        {
+            new GameObject("Flora").AddComponent<Flora>().WindType = Flora.Wind.Mild;
+            foreach (float x in new[] { -14f, 14f })
+            {
+                Transform tree = Scenes.Model("tree", new Vector3(x, 0f, 7f));
+                tree.tag = "AnimatedFlora";
+                tree.renderer.materials = new[] { (Material)Resources.Load("tree_leaves", typeof(Material)), (Material)Resources.Load("tree_trunk", typeof(Material)) };
+            }
+            new GameObject("Fauna").AddComponent<Fauna>().FormationType = Fauna.Formation.Crane;
+
+            Transform windmill = Scenes.Model("windmill", new Vector3(-8f, 0f, 9f));
+            Scenes.Model("windmill_blades", windmill.position + new Vector3(0f, 3f, -0.5f)).parent = windmill;
+            windmill.gameObject.AddComponent<WindMill>();
+            Scenes.Model("water", new Vector3(0f, -0.2f, -9f)).gameObject.AddComponent<CustomRenderQueue>().RenderQueue = 2001;
+            Scenes.Model("boat", new Vector3(6f, 0f, -9f)).gameObject.AddComponent<BoatBobbing>();
+
+            GameObject butterflies = new GameObject("butterflies");
+            butterflies.transform.position = new Vector3(-4f, 0.5f, 5f);
+            butterflies.AddComponent<ParticleEmitter>();
+            butterflies.AddComponent<butterfly_emit>();
+
+            GameObject river = new GameObject("SpotSource");
+            river.tag = "SpotSource";
+            river.transform.position = new Vector3(0f, 0f, -9f);
+            river.AddComponent<AudioSource>().loop = true;
+            river.AddComponent<SpotSource>().AudioClipName = "River";
+
+            new GameObject("PrewarmParticleSystems").AddComponent<PrewarmParticleSystems>();
+        }
+
+        // The game flow class of a level: Chap<c>_<n> runs Gameflow_Ch<c>_<n>, Sk_<nn>_<place> Gameflow_Sk_<nn>;
+        // Chap3_50_GP runs Gameflow_Swamps_Main (the flow that shows its objectives).
         private static Type GameFlowType(string levelName)
         {
             string name = levelName;
-            if (name.StartsWith("Chap"))
+            if (name == "Chap3_50_GP")
+            {
+                name = "Swamps_Main";
+            }
+            else if (name.StartsWith("Chap"))
             {
                 name = "Ch" + name.Substring("Chap".Length);
             }

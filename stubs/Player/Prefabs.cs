@@ -2,6 +2,7 @@
 // object with the components and children the scripts look up; the art fields a prefab's inspector would have
 // filled get blank placeholders (Art.Fill), and the text assets the data files of src/Assets/Resources.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace Player
@@ -56,7 +57,9 @@ namespace Player
             }));
             Host.RegisterPrefab("MandatoryDataPrefabs/GameTuningValues", () => Tuning<GameTuningValues>("GameTuningValues", game =>
             {
-                game.PCAssetValues = Tuning<PCAssetValues>("PCAssetValues", null);
+                // the gallery's screenshots: a still one and one of each scrolling kind
+                game.PCAssetValues = Tuning<PCAssetValues>("PCAssetValues", pc => pc.GalleryScreenshots = Array.ConvertAll(
+                    new[] { "gallery_01", "gallery_02_horizontal", "gallery_03_vertical" }, name => (Texture)Resources.Load(name, typeof(Texture))));
                 game.TuningParametersTextAsset = Text("TuningParameters");
                 game.LocalizedStringsMobile = Text("LocalizedStringsMobile");
                 game.LocalizedStringsPCMac = Text("LocalizedStringsPCMac");
@@ -64,6 +67,9 @@ namespace Player
                 game.LevelsList = Text("LevelsList");
                 game.UpgradesExport = Text("UpgradesExport");
                 game.AudioVariations = Text("AudioVariations");
+                game.CraneModel = Bird("crane");
+                game.CrowModel = Bird("crow");
+                game.SeagullModel = Bird("seagull");
             }));
             Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesVolumes", () => Tuning<SoundTuningValuesVolumes>("SoundTuningValuesVolumes", null));
             Host.RegisterPrefab("MandatoryDataPrefabs/UIAudioPlayer", () =>
@@ -76,10 +82,15 @@ namespace Player
                 return player;
             });
             Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues2D", () => Tuning<SoundTuningValues2D>("SoundTuningValues2D", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues3D", () => Tuning<SoundTuningValues3D>("SoundTuningValues3D", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesBuildings", () => Tuning<SoundTuningValuesBuildings>("SoundTuningValuesBuildings", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesProjectiles", () => Tuning<SoundTuningValuesProjectiles>("SoundTuningValuesProjectiles", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/TroopTuningValues", () => Tuning<TroopTuningValues>("TroopTuningValues", null));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues3D", () => Tuning<SoundTuningValues3D>("SoundTuningValues3D", SoundTuning));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesBuildings", () => Tuning<SoundTuningValuesBuildings>("SoundTuningValuesBuildings", SoundTuning));
+            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesProjectiles", () => Tuning<SoundTuningValuesProjectiles>("SoundTuningValuesProjectiles", SoundTuning));
+            Host.RegisterPrefab("MandatoryDataPrefabs/TroopTuningValues", () => Tuning<TroopTuningValues>("TroopTuningValues", troops =>
+            {
+                troops.CannonFireEffectPrefab = CannonFire("CannonFireEffect");
+                troops.CannonFireGrapeShotEffectPrefab = CannonFire("CannonFireGrapeShotEffect");
+                troops.GeneralStoolPrefabLeft = Stool("GeneralStoolPrefabLeft");
+            }));
             Host.RegisterPrefab("MandatoryDataPrefabs/BuildingTuningValues", () => Tuning<BuildingTuningValues>("BuildingTuningValues", null));
             Host.RegisterPrefab("MandatoryDataPrefabs/LevelTypeTuningValues", () => Tuning<LevelTypeTuningValues>("LevelTypeTuningValues", null));
 
@@ -92,8 +103,81 @@ namespace Player
             }
             foreach (string path in ms_buildings)
             {
-                Host.RegisterPrefab("Prefabs/Units/Buildings/" + path, () => Art.Model(Name(path)));
+                Host.RegisterPrefab("Prefabs/Units/Buildings/" + path, () => Building(Name(path)));
             }
+        }
+
+        // A building: a blank model whose mesh is a box over its cell, so that the player can pick it on the
+        // screen (BattleField.GetClosestUnit hits the model's bounds).
+        private static GameObject Building(string name)
+        {
+            GameObject building = Art.Model(name);
+            if (building.GetComponent<MeshFilter>() == null)
+            {
+                Mesh box = new Mesh { vertices = new[] { new Vector3(-0.75f, 0f, -0.75f), new Vector3(0.75f, 1f, 0.75f) } };
+                building.AddComponent<MeshFilter>().mesh = box;
+            }
+            return building;
+        }
+
+        // The sounds' settings that the prefab's inspector would have given: where one is left at zero, the value
+        // of a new AudioSource (volume and pitch 1, heard from 1 to 500 metres).
+        private static void SoundTuning(Component tuning)
+        {
+            foreach (FieldInfo field in tuning.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType != typeof(float) || (float)field.GetValue(tuning) != 0f)
+                {
+                    continue;
+                }
+                if (field.Name.EndsWith("Volume") || field.Name.EndsWith("Pitch") || field.Name.EndsWith("MinDistance"))
+                {
+                    field.SetValue(tuning, 1f);
+                }
+                else if (field.Name.EndsWith("MaxDistance"))
+                {
+                    field.SetValue(tuning, 500f);
+                }
+            }
+        }
+
+        // A bird of Fauna's flocks: its wings' "flap" animation and its "body".
+        private static GameObject Bird(string name)
+        {
+            GameObject bird = new GameObject(name);
+            bird.AddComponent<Animation>().AddClip((AnimationClip)Resources.Load(name + "_flap", typeof(AnimationClip)), "flap");
+            GameObject body = new GameObject("body");
+            body.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
+            body.transform.parent = bird.transform;
+            return bird;
+        }
+
+        // The general's stool: a model with the animation it plays when the general stands up to fight.
+        private static Transform Stool(string name)
+        {
+            GameObject stool = new GameObject(name);
+            stool.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
+            stool.AddComponent<Animation>();
+            return stool.transform;
+        }
+
+        // The cannon's muzzle effect: the long and short flashes and the smoke, each an emitter that its script
+        // stops after a moment.
+        private static Transform CannonFire(string name)
+        {
+            GameObject effect = new GameObject(name);
+            Emitter<cannon_shot_long>("shot_long", effect);
+            Emitter<cannon_shot_short>("shot_short", effect);
+            Emitter<cannon_smoke>("smoke", effect);
+            return effect.transform;
+        }
+
+        private static void Emitter<T>(string name, GameObject parent) where T : MonoBehaviour
+        {
+            GameObject emitter = new GameObject(name);
+            emitter.AddComponent<ParticleEmitter>();
+            emitter.AddComponent<T>();
+            emitter.transform.parent = parent.transform;
         }
 
         // An object holding one tuning component, filled by `fill` and then with placeholder art.

@@ -10,7 +10,7 @@
 //                       for one frame, then release it for one frame
 //   type text           type the characters (one frame)
 //   dump                print what the last frame showed
-//   quit                stop
+//   quit                close the window (the game gets OnApplicationQuit) and stop
 // Coordinates in the script and in the dump are GUI pixels: origin at the top-left of the screen (the player
 // turns them into Input.mousePosition, whose origin is bottom-left). Debug.Log output goes to stdout.
 using System;
@@ -28,7 +28,7 @@ namespace Player
             string scriptPath = args.Length > 1 ? args[1] : "-";
             TextReader script = scriptPath == "-" ? Console.In : new StreamReader(scriptPath);
 
-            Host.PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityPlayer");
+            Host.PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "UnityPlayer");
             Prefabs.RegisterAll();
             Host.SetSceneBuilder(name => Scenes.Build(name));
             Host.LoadScene(scene);
@@ -100,6 +100,7 @@ namespace Player
                     Dump();
                     return true;
                 case "quit":
+                    Host.CloseWindow();
                     return true;
             }
             return false;

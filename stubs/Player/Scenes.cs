@@ -94,18 +94,40 @@ namespace Player
             camera.cullingMask = 1 << UILayer;
             camera.depth = 1f;
 
+            // The Steam plug-in's object (it runs the purchases): Startup's scene holds it and it keeps itself across
+            // loads, so a run that starts from a later scene gets it with the first scene it loads
+            if (UnityEngine.Object.FindObjectOfType(typeof(SteamInterface)) == null)
+            {
+                new GameObject("SteamInterface").AddComponent<SteamInterface>();
+            }
+
             T script = new GameObject(name).AddComponent<T>();
             Art.Fill(script);
             return script;
         }
 
-        // The players LevelBase finds by name: the music (an AudioSource and its MusicPlayer) and the ambience.
+        // The players LevelBase finds by name: the music (an AudioSource and its MusicPlayer, with a track for each
+        // state of a battle; a menu plays the tension track) and the ambience, a loop playing from the start.
         internal static void AudioPlayers()
         {
             GameObject music = new GameObject("MusicPlayer");
             music.AddComponent<AudioSource>();
-            music.AddComponent<MusicPlayer>();
-            new GameObject("AmbientPlayer").AddComponent<AudioSource>().volume = 1f;
+            MusicPlayer player = music.AddComponent<MusicPlayer>();
+            player.TensionTracks = new[] { Sound("Music/Tension") };
+            player.MobilizeTracks = new[] { Sound("Music/Mobilize") };
+            player.BattleTracks = new[] { Sound("Music/Battle") };
+            player.VictoryTracks = new[] { Sound("Music/Victory") };
+            player.DefeatTracks = new[] { Sound("Music/Defeat") };
+            AudioSource ambience = new GameObject("AmbientPlayer").AddComponent<AudioSource>();
+            ambience.volume = 1f;
+            ambience.clip = Sound("Audio/Ambience");
+            ambience.loop = true;
+            ambience.Play();
+        }
+
+        private static AudioClip Sound(string name)
+        {
+            return (AudioClip)Resources.Load(name, typeof(AudioClip));
         }
 
         // The campaign map: its game flow on the JapanMap object, the map model and the "markers" folder, with a
@@ -120,7 +142,9 @@ namespace Player
             Transform markers = new GameObject("markers").transform;
 
             List<string> levels = new List<string>(((TextAsset)Resources.Load("LevelsList", typeof(TextAsset))).text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
-            List<string> mainLevels = levels.FindAll(level => level.StartsWith("Chap") && level.EndsWith("_GP"));
+            // the tutorials share the first level's marker (JapanMap reads it as the last tutorial)
+            List<string> mainLevels = levels.FindAll(level => level.StartsWith("Chap") && level.EndsWith("_GP")
+                && (!Main.IsTutorialLevelName(level) || level == Main.TutorialLevelNames[0]));
             Dictionary<string, Transform> nodes = new Dictionary<string, Transform>();
             for (int i = 0; i < mainLevels.Count; ++i)
             {

@@ -148,6 +148,19 @@ namespace UnityEngine
             }
         }
 
+        // The application goes to the background (true) or comes back (false): the scripts get OnApplicationPause.
+        public static void PauseApplication(bool paused)
+        {
+            Engine.Broadcast("OnApplicationPause", paused);
+        }
+
+        // The user closes the player's window: the scripts get OnApplicationQuit and the preferences are saved.
+        public static void CloseWindow()
+        {
+            Engine.Broadcast("OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
         public static void RunFrames(int count)
         {
             for (int i = 0; i < count && !ms_quitRequested; ++i)

@@ -1437,6 +1437,10 @@ public class BattleField
 
 	public bool SideHasUnitProductionDependency(Side side, UnitType producerType)
 	{
+		if (producerType == UnitType.None)
+		{
+			return true; // no dependency (as BuildingUnitMenuBar reads it)
+		}
 		foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 		{
 			if (buildingUnit.Type == producerType && buildingUnit.Side == side && !buildingUnit.IsOrphaned)

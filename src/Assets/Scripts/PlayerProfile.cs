@@ -152,7 +152,7 @@ public class PlayerProfile
     public int RainOfFirePowerCount { get; set; }
     public int ButcherThemAllPowerCount { get; set; }
 
-    public readonly bool[] m_experiencePurchaseHistory = new bool[135];
+    public bool[] m_experiencePurchaseHistory = new bool[135];
 
     public void ResetLevelProgress()
     {

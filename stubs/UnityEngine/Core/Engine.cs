@@ -466,6 +466,30 @@ namespace UnityEngine
             Call(RunningScripts(), message);
         }
 
+        // A message with one argument (such as OnApplicationPause(bool)) to every running script that has it.
+        internal static void Broadcast(string message, object argument)
+        {
+            foreach (MonoBehaviour mb in RunningScripts())
+            {
+                for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    MethodInfo method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { argument.GetType() }, null);
+                    if (method != null)
+                    {
+                        try
+                        {
+                            method.Invoke(mb, new[] { argument });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
+                        break;
+                    }
+                }
+            }
+        }
+
         // One frame after the host has applied the input: Start (for scripts not started yet), Update,
         // coroutines, animation, LateUpdate, the cameras' OnPreRender/OnPostRender, OnGUI for each GUI event
         // and a final Repaint, then the deferred destruction.

@@ -34,6 +34,8 @@ namespace UnityEngine
                     m_sharedMaterials = new Material[1];
                 }
                 m_sharedMaterials[0] = value;
+                // as in Unity, the material assigned is not this renderer's own copy: reading `material` makes one
+                m_materialsInstanced = false;
             }
         }
 

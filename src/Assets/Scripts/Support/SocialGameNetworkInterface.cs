@@ -7,8 +7,9 @@ using UnityEngine;
 /// <summary>
 /// The game's side of the social game network (achievements, leaderboard, dashboard), reached through Steam on
 /// this platform. Requests go out through SteamInterface; the answers come back as messages that the
-/// UnityMessageInterface dispatches here. Nothing is sent until the network says the active profile's player
-/// has signed in.
+/// UnityMessageInterface dispatches here. An unlocked achievement goes to the network at once (Steam keeps it for
+/// its user); the leaderboard score and the profile's whole list wait until the network says the active profile's
+/// player has signed in.
 /// </summary>
 public class SocialGameNetworkInterface : AsynchronousInterface
 {
@@ -52,10 +53,7 @@ public class SocialGameNetworkInterface : AsynchronousInterface
 
 	public static void SendAchievementToSocialGameNetwork(ApplicationProfile.AchievementID achievementID, float percent)
 	{
-		if (AuthenticatedActiveProfilesAccount)
-		{
-			SteamInterface.UpdateAchievementProgress(achievementID, percent);
-		}
+		SteamInterface.UpdateAchievementProgress(achievementID, percent);
 	}
 
 	public static void SendAchievementsToSocialGameNetwork()

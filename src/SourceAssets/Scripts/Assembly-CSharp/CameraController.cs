@@ -92,7 +92,7 @@ public class CameraController
         m_basePosition = camera.transform.position;
         m_baseRotation = camera.transform.rotation;
         m_baseForward = camera.transform.TransformDirection(new Vector3(0.0f, 0.0f, 1.0f));
-        m_positionX = Mathf.Clamp(m_basePosition.x, m_scroll.MinimumX, m_scroll.MaximumX);
+        m_positionX = ClampToLimits(m_basePosition.x);
         ApplyToCamera();
     }
 
@@ -113,7 +113,7 @@ public class CameraController
         get { return m_positionX; }
         set
         {
-            m_positionX = Mathf.Clamp(value, m_scroll.MinimumX, m_scroll.MaximumX);
+            m_positionX = ClampToLimits(value);
             m_velocity = 0.0f;
             ApplyToCamera();
         }
@@ -153,7 +153,7 @@ public class CameraController
     {
         m_forcedScroll = true;
         m_forcedScrollStartX = m_positionX;
-        m_forcedScrollTargetX = Mathf.Clamp(targetPositionX, m_scroll.MinimumX, m_scroll.MaximumX);
+        m_forcedScrollTargetX = ClampToLimits(targetPositionX);
         m_forcedScrollDuration = duration;
         m_forcedScrollTime = 0.0f;
         m_velocity = 0.0f;
@@ -174,7 +174,7 @@ public class CameraController
     /// </summary>
     public Vector2 ConstrainedCameraPosition(Vector2 position, float normalizedZoom)
     {
-        return new Vector2(Mathf.Clamp(position.x, m_scroll.MinimumX, m_scroll.MaximumX), position.y);
+        return new Vector2(ClampToLimits(position.x), position.y);
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public class CameraController
                 newPositionX = m_positionX;
                 m_velocity = 0.0f;
             }
-            m_positionX = Mathf.Clamp(newPositionX, m_scroll.MinimumX, m_scroll.MaximumX);
+            m_positionX = ClampToLimits(newPositionX);
         }
 
         if (m_forcedZoom)
@@ -234,6 +234,21 @@ public class CameraController
         }
 
         ApplyToCamera();
+    }
+
+    /// <summary>
+    /// Keeps an x position within the scroll limits: the level's own, or those its game flow has set (CameraLimitsCommand).
+    /// </summary>
+    private float ClampToLimits(float positionX)
+    {
+        float minimumX;
+        float maximumX;
+        if (!CameraLimitsCommand.GetLimits(out minimumX, out maximumX))
+        {
+            minimumX = m_scroll.MinimumX;
+            maximumX = m_scroll.MaximumX;
+        }
+        return Mathf.Clamp(positionX, minimumX, maximumX);
     }
 
     private void ApplyToCamera()

@@ -32,7 +32,7 @@ public class Level : LevelBase
     public string ConditionTarget = "0";         // Comma separated: one target per difficulty
     public BodyguardType LeftBodyguard;
     public BodyguardType RightBodyguard;
-    public UnitType UnlockedUnitType;            // The reinforcement that winning this level unlocks
+    public UnitType UnlockedUnitType = UnitType.None;   // The reinforcement that winning this level unlocks
     public PowerType UnlockedPowerType;
     public int UnlockedExperience;               // Experience the first victory gives
     public float CameraMinimumX = -10.0f;
@@ -342,8 +342,13 @@ public class Level : LevelBase
             Multiplayer = IsMultiPlayerLevel(Application.loadedLevelName);
             if (!IsSkirmishLevel(Application.loadedLevelName))
                 Difficulty = Difficulty.None;
-            if (Multiplayer && MultiplayerGameInfo != null && m_multiplayerGameFlow != null)
+            if (Multiplayer && m_multiplayerGameFlow != null)
+            {
+                // A multiplayer level started without the multiplayer menu plays one round of the scene's mode
+                if (MultiplayerGameInfo == null)
+                    MultiplayerGameInfo = new MultiplayerGameInfo(m_multiplayerGameFlow.MultiplayerMode, 1);
                 m_multiplayerGameFlow.MultiplayerMode = MultiplayerGameInfo.Mode;
+            }
 
             ms_gameStateRandom = new RandomGenerator(Debugging.FixedRandomSeed ? FixedRandomSeed : new System.Random().Next());
             m_timeMultiplier = Debugging.InitialTimeMultiplier;
@@ -426,6 +431,14 @@ public class Level : LevelBase
 
             m_inputCollector.AddHandler(HandleLevelInput, 0);
             LevelStarted = true;
+
+            // A battle saved when the application was paused or quit continues where it was, once
+            string savedGameState = TryGetValidSavedGameState;
+            if (savedGameState != null && GetSavedGameStateLevel() == Application.loadedLevelName)
+            {
+                LoadGameState(savedGameState);
+                DeleteGameStateFile();
+            }
         }
         catch (Exception exception)
         {
@@ -503,6 +516,8 @@ public class Level : LevelBase
         {
             for (int player = 0; player < playerCount; ++player)
             {
+                // The rounds each player has won, between the slots of the player's bar
+                new RoundsDisplay(m_unitsMenuBars[player]);
                 foreach (UnitType unitType in m_multiplayerGameFlow.InitialUnitsInUnitsBar)
                     m_unitsMenuBars[player].AddUnit(unitType, BuildingUnit.GetBuildCost(unitType));
                 foreach (PowerType powerType in m_multiplayerGameFlow.InitialPowersInUnitsBar)
@@ -647,7 +662,7 @@ public class Level : LevelBase
         {
             foreach (SelectInputBehaviour selectInputBehaviour in m_selectInputBehaviours)
             {
-                if (!Paused || selectInputBehaviour.UpdateWhenPaused())
+                if (!Paused || Tooltip.Enabled || selectInputBehaviour.UpdateWhenPaused())
                     selectInputBehaviour.FrameStepUpdate(deltaGameTime, deltaRealTime);
             }
         }
@@ -677,7 +692,9 @@ public class Level : LevelBase
         if (m_levelMenu.Enabled)
             m_levelMenu.FrameStepUpdate(deltaGameTime);
 
-        m_cameraController.Update(RealTime, deltaGameTime, deltaRealTime);
+        // Leaving the level (CreateLevelNamePresentation) drops the camera controller for the frames before the load
+        if (m_cameraController != null)
+            m_cameraController.Update(RealTime, deltaGameTime, deltaRealTime);
         UpdateWavePanItems();
 
         if (m_ambientAudioSource != null)
@@ -969,6 +986,143 @@ public class Level : LevelBase
             m_pauseButtons[player].Enabled = show && m_pauseButtonEnabled;
     }
 
+    // ---- Saving and resuming
+
+    // The battle is saved when the application goes to the background; it is not needed once it comes back
+    private new void OnApplicationPause(bool pause)
+    {
+        base.OnApplicationPause(pause);
+        if (!pause)
+            DeleteGameStateFile();
+        else if (LevelStarted && !m_levelEnded)
+            SaveGameState();
+    }
+
+    private void OnApplicationQuit()
+    {
+        if (LevelStarted && !m_levelEnded)
+            SaveGameState();
+    }
+
+    /// <summary>
+    /// The battle's own state before the camera and the game flow: its clock, the resources, every unit standing
+    /// (with where it stands, then its own state), the battle field and the players' units bars.
+    /// </summary>
+    protected override void SaveState(StreamWriter writer)
+    {
+        // A whole save ends with "eof" and a CR LF, as TryGetValidSavedGameState reads it
+        writer.NewLine = "\r\n";
+        writer.WriteLine("level start");
+        writer.WriteLine(string.Format("{0} {1} {2} {3} {4}", "state", m_gameTime, GameplayTimer, VictoryConditionTimer, UnitLossesCountPlayer1));
+        for (int player = 0; player < m_resources.Length; ++player)
+            writer.WriteLine("resources " + player + " " + string.Join(" ", Array.ConvertAll(m_resources[player], amount => amount.ToString())));
+
+        foreach (Unit unit in BattleField.Units)
+        {
+            // A watchtower's archers come back with their tower
+            if (!unit.IsAlive || unit.Type == UnitType.Watchtower)
+                continue;
+            BuildingUnit buildingUnit = unit as BuildingUnit;
+            int rotation = buildingUnit != null ? BuildingShapeRotation(buildingUnit) : 0;
+            bool visible = !(unit is BattleUnit) || ((BattleUnit)unit).IsVisible;
+            writer.WriteLine(string.Format("{0} {1} {2} {3} {4} {5} {6} {7}", "unit", unit.Type, unit.ID, unit.Cell.X, unit.Cell.Y, unit.Side, rotation, visible));
+            unit.SaveState(writer);
+        }
+
+        writer.WriteLine("battlefield");
+        BattleField.SaveState(writer);
+        for (int player = 0; player < m_unitsMenuBars.Length; ++player)
+        {
+            writer.WriteLine("unitsmenubar " + player);
+            m_unitsMenuBars[player].SaveState(writer);
+        }
+        writer.WriteLine("level end");
+        base.SaveState(writer);
+    }
+
+    protected override void LoadState(TextReader reader)
+    {
+        reader.ReadLine(); // header
+        List<int> savedUnitIDs = new List<int>();
+        bool done = false;
+        while (!done)
+        {
+            string[] words = reader.ReadWords(' ');
+            switch (words[0])
+            {
+                case "state":
+                    m_gameTime = float.Parse(words[1]);
+                    GameplayTimer = float.Parse(words[2]);
+                    VictoryConditionTimer = float.Parse(words[3]);
+                    UnitLossesCountPlayer1 = int.Parse(words[4]);
+                    break;
+                case "resources":
+                    float[] resources = m_resources[int.Parse(words[1])];
+                    for (int i = 0; i < resources.Length; ++i)
+                        resources[i] = float.Parse(words[2 + i]);
+                    break;
+                case "unit":
+                    UnitType unitType = (UnitType)Enum.Parse(typeof(UnitType), words[1]);
+                    int id = int.Parse(words[2]);
+                    Unit unit = BattleField.GetUnit(id) ?? CreateSavedUnit(unitType, id, int.Parse(words[3]), int.Parse(words[4]),
+                        (Side)Enum.Parse(typeof(Side), words[5]), int.Parse(words[6]), bool.Parse(words[7]));
+                    if (unit != null)
+                    {
+                        savedUnitIDs.Add(id);
+                        unit.LoadState(reader);
+                    }
+                    else
+                    {
+                        SkipSavedSection(reader);
+                    }
+                    break;
+                case "battlefield":
+                    BattleField.LoadState(reader);
+                    break;
+                case "unitsmenubar":
+                    m_unitsMenuBars[int.Parse(words[1])].LoadState(reader);
+                    break;
+                default:
+                    done = true;
+                    break;
+            }
+        }
+
+        // What the scene starts with and was gone when the battle was saved
+        foreach (Unit unit in new List<Unit>(BattleField.Units))
+        {
+            if (!savedUnitIDs.Contains(unit.ID) && unit.Type != UnitType.Watchtower)
+                BattleField.DestroyUnit(unit);
+        }
+        base.LoadState(reader);
+    }
+
+    private Unit CreateSavedUnit(UnitType unitType, int id, int cellX, int cellY, Side side, int rotation, bool visible)
+    {
+        if (Unit.IsBuildingUnit(unitType))
+            return CreateBuildingUnit(unitType, id, 1.0f, cellX, cellY, side, rotation, true);
+        return CreateInitialBattleUnit(unitType, cellX, cellY, side, id, visible);
+    }
+
+    // A unit's state is one section ("... start" to "... end") of lines
+    private static void SkipSavedSection(TextReader reader)
+    {
+        string line;
+        while ((line = reader.ReadLine()) != null && !line.EndsWith(" end"))
+        {
+        }
+    }
+
+    // The steps of 60 degrees a placed building is turned by from its shape's first direction
+    private static int BuildingShapeRotation(BuildingUnit buildingUnit)
+    {
+        GridCell.Direction[][] directions = BuildingShape.GetDirections(buildingUnit.Type);
+        if (buildingUnit.Shape == null || directions.Length == 0 || directions[0].Length == 0)
+            return 0;
+        int count = (int)GridCell.Direction.Count;
+        return ((int)buildingUnit.Shape.ComponentsDirections[0][0] - (int)directions[0][0] + count) % count;
+    }
+
     // ---- Input
 
     public bool FingerDown(FingerID finger)
@@ -1012,9 +1166,10 @@ public class Level : LevelBase
             int player = 0;
             if (Multiplayer)
             {
-                // Player 2 plays from the top half of the screen
+                // Player 2 plays from the top half of the screen; a finger put down belongs to one player only
                 if (inputEvent.Type == InputEvent.EventType.FingerDown)
                 {
+                    ClearPlayersTrackingFinger(finger);
                     if (position.y >= 0.5f * Screen.height)
                         TrackingFingerPlayer2 = finger;
                     else
@@ -1028,7 +1183,8 @@ public class Level : LevelBase
             }
 
             SelectInputBehaviour selectInputBehaviour = m_selectInputBehaviours[player];
-            if ((!Paused || selectInputBehaviour.UpdateWhenPaused()) && selectInputBehaviour.HandleInput(inputEvent, finger))
+            // An open tooltip pauses the battle and still takes the finger that closes it
+            if ((!Paused || Tooltip.Enabled || selectInputBehaviour.UpdateWhenPaused()) && selectInputBehaviour.HandleInput(inputEvent, finger))
             {
                 m_previousFingerPosition = position;
                 return true;

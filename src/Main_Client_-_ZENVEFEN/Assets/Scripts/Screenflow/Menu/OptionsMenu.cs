@@ -434,6 +434,7 @@ public class OptionsMenu : Menu
 			if (seconds > 10)
 			{
 				m_dialog.Dismiss();
+				return;	// reverting reloads the title menu and has destroyed this menu
 			}
 			else
 			{

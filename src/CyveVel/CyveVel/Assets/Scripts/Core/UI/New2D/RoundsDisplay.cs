@@ -104,7 +104,7 @@ public class RoundsDisplay
 
 			UILabel roundDisplayLabel = new UILabel ( ox, y, 89f, managedTextureId, Level.TheLevel.UIManager, menuBar.Side == Side.Right ) 
 			{ 
-                Origin = (menuBar.Side == Side.Left ? OriginType.TopLeft : OriginType.TopRight),
+                Origin = (menuBar.Side == Side.Left ? OriginType.BottomLeft : OriginType.TopRight),
                 UIGroupMask = groupMask,
                 Enabled = true
 			};

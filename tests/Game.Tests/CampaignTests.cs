@@ -1,0 +1,145 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The campaign map (1024x768): the markers from the levels list and the profile's progress, a level's presentation
+// and letter on the way to its battle, the upgrades HUD and screen, the store and the way back to the title menu.
+[Collection("Engine")]
+public class CampaignTests
+{
+    // A new player who has finished the tutorials (and, if `mapTutorialDone`, the map's own tutorial) opens the
+    // campaign from the title menu.
+    private static string OpenMap(bool mapTutorialDone)
+    {
+        string data = Play.NewPlayer("Hanzo");
+        // the game flow's switches of the HUD as a new process has them (a test before may have left a tutorial half-way)
+        typeof(UpgradesHUDAbstractInterface).TypeInitializer.Invoke(null, null);
+        typeof(UpgradesScreenAbstractInterface).TypeInitializer.Invoke(null, null);
+        foreach (string tutorial in Main.TutorialLevelNames)
+            ProfileManager.LevelCompleted(tutorial, Difficulty.None, 0, 0);
+        if (mapTutorialDone)
+            ProfileManager.JapanMapTutorialCompleted();
+        Play.Click(248, 744, 200);  // campaign
+        Assert.Equal(Main.JapanMapLevelName, Application.loadedLevelName);
+        return data;
+    }
+
+    // A click on the object `name` found under `parent` (or anywhere), where the camera that shows it puts it.
+    private static void ClickOn(Transform parent, string name, int frames)
+    {
+        Transform target = parent != null ? parent.Find(name) : Array.Find(Host.SceneObjects, go => go.name == name).transform;
+        Camera camera = Array.Find(Camera.allCameras, c => (c.cullingMask & (1 << target.gameObject.layer)) != 0);
+        Vector3 p = camera.WorldToScreenPoint(target.position);
+        Play.Click(p.x, Screen.height - p.y, frames);
+    }
+
+    private static Transform Node(string level)
+    {
+        return GameObject.Find("node_" + level).transform;
+    }
+
+    [Fact]
+    public void OnlyTheNextLevelOpensAndItsLetterLeadsToItsBattle()
+    {
+        OpenMap(true);
+        JapanMap map = JapanMap.TheJapanMap;
+        string presented = Play.Text(LocalizedStringID.Map_name_Chap1_GP30);
+        Assert.StartsWith(map.MarkerLevelCompleted.name, Node("Chap1_10_GP").Find("marker").renderer.sharedMaterial.name);
+        Assert.StartsWith(map.MarkerNormalLevelUncompleted.name, Node("Chap1_30_GP").Find("marker").renderer.sharedMaterial.name);
+        Assert.StartsWith(map.MarkerNormalLevelUnavailable.name, Node("Chap1_31_GP").Find("unavailable").renderer.sharedMaterial.name);
+
+        ClickOn(Node("Chap1_31_GP"), "unavailable", 30);    // locked: nothing opens
+        Assert.False(Play.Shows(Play.Text(LocalizedStringID.Map_name_Chap1_GP31)));
+        ClickOn(Node("Chap1_30_GP"), "marker", 30);
+        Assert.True(Play.Shows(presented));
+        Play.Click(44, 612, 30);    // cancel
+        Assert.False(Play.Shows(presented));
+
+        ClickOn(Node("Chap1_30_GP"), "marker", 30);
+        Play.Click(980, 612, 300);  // accept
+        Assert.Equal(LetterScreen.LetterLevelName, Application.loadedLevelName);
+        Assert.Equal(LocalizedStoryStringID.Chap1_30_letter, LetterScreen.LetterTextStringID);
+        Host.RunFrames(200);        // the next button shows after a while
+        ClickOn(null, "letter_next", 300);
+        Assert.Equal("Chap1_30_GP", Application.loadedLevelName);
+        Assert.True(Level.TheLevel.LevelStarted);
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void BackReturnsToTheTitleMenuOnlyOnceConfirmed()
+    {
+        OpenMap(true);
+        string question = Play.Text(LocalizedStringID.ExitToMainFromJapan);
+        Play.Click(52, 20, 10);     // back
+        Assert.True(Play.Shows(question));
+        Play.Click(44, 656, 10);    // cancel
+        Assert.False(Play.Shows(question));
+        Play.Click(52, 20, 10);
+        Play.Click(980, 656, 400);  // accept
+        Assert.StartsWith("title_menu", Application.loadedLevelName);
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Campaign)));
+        Play.AssertNoException();
+    }
+
+    // The map's first visit teaches the upgrades: it has the player buy the Dojo's second line's first upgrade.
+    // Once done, the next upgrade of that line is refused for want of points, the bought one is kept and the next
+    // battle recruits its elite Samurai.
+    [Fact]
+    public void AnUpgradeBoughtWithThePointsIsKeptAndUsedByTheNextBattleAndOneTheyDoNotCoverIsRefused()
+    {
+        string data = OpenMap(false);
+        PlayerProfile profile = ProfileManager.ActivePlayerProfile;
+        float points = profile.Experience;
+        for (int frame = 0; frame < 1200 && !UpgradesHUDAbstractInterface.GameFlowAllowsUpgradesButton; ++frame)
+            Host.RunFrame();        // the tutorial's texts, then it points at the upgrades button
+        Play.Click(892, 20, 200);
+        Play.Click(512, 490, 100);  // continue
+        Play.Click(600, 544, 100);  // the Dojo
+        Play.Click(184, 260, 100);  // its second line's first upgrade
+        Play.Click(954, 260, 100);  // buy
+        Assert.Equal(points - 100, profile.Experience);
+        Assert.True(profile.IsUpgradePurchased((int)UpgradesCatalog.Category.Dojo, 1, 0));
+        Play.Click(512, 490, 150);  // continue
+        Play.Click(52, 20, 100);    // back, as the tutorial asks
+        Assert.True(profile.CompletedJapanMapTutorial);
+
+        Play.Click(892, 20, 60);
+        Play.Click(600, 544, 30);
+        Play.Click(184, 324, 30);   // the next upgrade of the line: 300 points
+        Play.Click(954, 324, 30);
+        Assert.Equal(points - 100, profile.Experience);
+        Assert.False(profile.IsUpgradePurchased((int)UpgradesCatalog.Category.Dojo, 1, 1));
+
+        Host.RunFrames(10);         // the profile is saved
+        Play.Restart("Chap1_30_GP", data);
+        Host.RunFrames(30);
+        Assert.Equal(points - 100, ProfileManager.ActivePlayerProfile.Experience);
+        Assert.Equal(1, Level.TheLevel.RemainingEliteUpgrades(UnitType.Samurai));
+        Assert.Equal(0, Level.TheLevel.RemainingEliteUpgrades(UnitType.Archer));
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void TheStoreCannotBeReachedAndAPurchaseThroughTheStandInsEndsUnpaid()
+    {
+        OpenMap(true);
+        float points = ProfileManager.ActivePlayerProfile.Experience;
+        Assert.False(InGamePurchasingInterface.CanBuyProductsNow());
+        Play.Click(972, 20, 10);    // the store
+        Assert.Contains(Host.Draws, draw => draw.Text != null && draw.Text.StartsWith(Play.Text(LocalizedStringID.StoreAccessFailed)));
+        Play.Click(512, 506, 10);   // ok
+
+        var results = new System.Collections.Generic.List<TransactionResult>();
+        InGameProduct product = InGamePurchasingInterface.ClosestProductForRequiredExperience(300);
+        Assert.Equal("500xp_test", product.ID);
+        InGamePurchasingInterface.BuyProduct(product.ID, (result, description) => results.Add(result));
+        Assert.True(InGamePurchasingInterface.HasPendingTransaction);
+        Host.RunFrames(30);
+        Assert.False(InGamePurchasingInterface.HasPendingTransaction);
+        Assert.DoesNotContain(TransactionResult.Completed, results);
+        Assert.Equal(points, ProfileManager.ActivePlayerProfile.Experience);
+        Assert.Equal(0, ProfileManager.ApplicationProfile.PurchasedExperience);
+        Play.AssertNoException();
+    }
+}
