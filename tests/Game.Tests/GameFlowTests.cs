@@ -38,6 +38,28 @@ public class GameFlowTests
         return GameFlowController.CreateGameFlowController(null, flow, null, null, 0, null, 0);
     }
 
+    // The player's battle scene of a level without a game flow, whose level runs `commands` as its flow.
+    internal static void StartLevelFlow(params Command[] commands)
+    {
+        Play.Start("99_GP_Okinawa_Jungle");
+        Level.TheLevel.gameObject.AddComponent<TestFlow>().TestCommands = commands;
+        Host.RunFrame();
+    }
+
+    // Clicks the middle of the label that shows `text`, then runs the two frames in which the level takes the click.
+    internal static void ClickText(string text)
+    {
+        foreach (GUIDraw draw in Host.Draws)
+        {
+            if (draw.Text == text)
+            {
+                Play.Click(draw.Rect.x + 0.5f * draw.Rect.width, draw.Rect.y + 0.5f * draw.Rect.height, 1);
+                return;
+            }
+        }
+        Assert.Fail("'" + text + "' is not shown");
+    }
+
     [Fact]
     public void CommandsRunInOrderAndWaitsTakeGameTime()
     {
@@ -70,5 +92,50 @@ public class GameFlowTests
         UpgradesHUDAbstractInterface.BackButtonClicked();
         controller.Update(0.1f);
         Assert.Equal(new[] { "back" }, log);
+    }
+
+    [Fact]
+    public void ATextCommandShowsItsLocalisedTextUntilCleared()
+    {
+        StartLevelFlow(new TextCommand(LocalizedStringID.GP_05_Tuto_06, OriginType.TopLeft, GameFlowDescription.TextPositionYLow, false),
+                       new WaitCommand(3), new ClearUICommand(),
+                       new TextCommand(LocalizedStringID.GP_05_Tuto_09, OriginType.TopLeft, GameFlowDescription.TextPositionYLow, true, true),
+                       new ClearUICommand(), new WaitCommand(100));
+        string text = Play.Text(LocalizedStringID.GP_05_Tuto_06);
+        Host.RunFrames(150);
+        Assert.True(Play.Shows(text));
+        Host.RunFrames(60);
+        Assert.False(Play.Shows(text));
+
+        // A text to read holds the flow for its reading time, unless the player clicks it
+        string toRead = Play.Text(LocalizedStringID.GP_05_Tuto_09);
+        Host.RunFrames(60);
+        Assert.True(Play.Shows(toRead));
+        ClickText(toRead);
+        Assert.False(Play.Shows(toRead));
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void SkippingACutsceneJumpsToItsEndCutsceneCommand()
+    {
+        var log = new List<string>();
+        StartLevelFlow(new StartCutsceneCommand(),
+                       new TextCommand(LocalizedStringID.GP_10_Cutscene_01, LocalizedStringID.GP_10_Cutscene_02, OriginType.BottomLeft, 200),
+                       new ClearUICommand(), new MarkCommand(log, "cutscene"),
+                       new TextCommand(LocalizedStringID.GP_10_Cutscene_03, OriginType.BottomLeft, 200),
+                       new EndCutsceneCommand(), new MarkCommand(log, "after"), new WaitCommand(100));
+        string skip = Play.Text(LocalizedStringID.Taptoskip);
+        string text = Play.Text(LocalizedStringID.GP_10_Cutscene_01) + "\n" + Play.Text(LocalizedStringID.GP_10_Cutscene_02);
+        Host.RunFrames(170);
+        Assert.True(Play.Shows(text));
+        Assert.False(Play.Shows(skip));     // the skip bar shows after 3 seconds
+        Host.RunFrames(30);
+
+        ClickText(skip);
+        Assert.Equal(new[] { "after" }, log);
+        Assert.False(Play.Shows(skip));
+        Assert.False(Play.Shows(text));
+        Play.AssertNoException();
     }
 }

@@ -34,6 +34,7 @@ public static class Play
         Player.Prefabs.RegisterAll();
         Host.SetSceneBuilder(name => Player.Scenes.Build(name));
         Host.LoadScene(scene);
+        ProfileManager.DestroyAllProfiles();    // the constructor keeps an active profile when it finds none
         DynamicMethod rerun = new DynamicMethod("RerunProfileManager", null, Type.EmptyTypes, typeof(ProfileManager).Module, true);
         ILGenerator il = rerun.GetILGenerator();
         il.Emit(OpCodes.Call, typeof(ProfileManager).TypeInitializer);

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Local multiplayer (1024x768): two players on the one screen, player 1 at the bottom bar, player 2 at the top bar;
+// the multiplayer menu's map, mode and rounds, and a match played round by round back to the menu.
+[Collection("Engine")]
+public class MultiplayerTests
+{
+    // The general of `side` falls; the round ends and its summary is shown.
+    private static void GeneralFalls(Side side)
+    {
+        foreach (Unit unit in Level.TheLevel.BattleField.Units)
+        {
+            if (unit.Type == UnitType.General && unit.Side == side)
+            {
+                foreach (Atom atom in ((BattleUnit)unit).Atoms)
+                {
+                    if (atom != null)
+                        atom.Die();
+                }
+            }
+        }
+        Host.RunFrames(400);
+    }
+
+    private static bool Showing(string name)
+    {
+        return Array.Exists(Host.SceneObjects, go => go.name == name && go.renderer != null && go.renderer.enabled);
+    }
+
+    [Fact]
+    public void AMatchChosenInTheMultiplayerMenuIsPlayedRoundByRoundAndEndsBackAtTheMenu()
+    {
+        string data = Play.NewPlayer("Hanzo");
+        Level.MultiplayerGameInfo = null;
+        // A multiplayer map started on its own plays one round; its end leads to the multiplayer menu
+        Play.Restart("Local_multi_map1", data);
+        Host.RunFrames(30);
+        Assert.Equal(1, Level.MultiplayerGameInfo.Rounds);
+        GeneralFalls(Side.Right);
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));
+        Play.Click(979, 655, 100);  // next
+        Assert.StartsWith("title_menu", Application.loadedLevelName);
+        Assert.Null(Level.MultiplayerGameInfo);
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Local_Multiplayer_Menu_map1)));
+
+        Play.Click(417, 267, 5);    // the third map
+        Play.Click(511, 205, 5);    // the second mode
+        Play.Click(605, 267, 5);    // best of 5 rounds
+        Play.Click(981, 741, 60);   // go
+        Assert.Equal("Local_multi_map3", Application.loadedLevelName);
+        MultiplayerGameInfo match = Level.MultiplayerGameInfo;
+        Assert.Equal(MultiplayerMode.Mode2, match.Mode);
+        Assert.Equal(5, match.Rounds);
+        Assert.Equal(MultiplayerMode.AdvancedDomination, Level.TheLevel.GetComponent<MultiplayerGameFlow>().MultiplayerMode);
+
+        // 0-1, 1-1, 2-1: the match goes on and each round's level shows the rounds won; 3-1 ends it a round early
+        foreach (Side loser in new[] { Side.Left, Side.Right, Side.Right, Side.Right })
+        {
+            Assert.True(Level.TheLevel.LevelStarted);
+            GeneralFalls(loser);
+            Play.Click(979, 655, 60);
+            if (match.RoundsWonPlayer1 < 3)
+            {
+                Assert.Equal("Local_multi_map3", Application.loadedLevelName);
+                Assert.Same(match, Level.MultiplayerGameInfo);
+                Assert.True(Showing("mp_filledCounterBlue"));
+                Assert.Equal(match.RoundsWonPlayer1 > 0, Showing("mp_filledCounterRed"));
+            }
+        }
+        Assert.Equal(3, match.RoundsWonPlayer1);
+        Assert.Equal(1, match.RoundsWonPlayer2);
+        Assert.Equal(1, match.RemainingRounds);
+        Assert.StartsWith("title_menu", Application.loadedLevelName);
+        Assert.Null(Level.MultiplayerGameInfo);
+        // The menu opens on the last match's choices
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Local_Multiplayer_Menu_map3)));
+        Assert.Equal(MultiplayerMode.Mode2, ProfileManager.ApplicationProfile.PreviousMultiplayerMode);
+        Assert.Equal(2, ProfileManager.ApplicationProfile.PreviousMultiplayerRoundsIndex);
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void EachModeFillsBothBarsFromItsOwnListsAndTheSideWhoseGeneralFallsLosesTheRound()
+    {
+        string data = Play.NewPlayer("Hanzo");
+        foreach (MultiplayerMode mode in new[] { MultiplayerMode.Mode1, MultiplayerMode.Mode2, MultiplayerMode.Mode3 })
+        {
+            Level.MultiplayerGameInfo = new MultiplayerGameInfo(mode, 3);
+            Play.Restart("Local_multi_map2", data);
+            // The scene sets each mode's lists; only the chosen mode's are played
+            Type modeType = mode == MultiplayerMode.Mode1 ? typeof(MultiplayerGameMode1) : mode == MultiplayerMode.Mode2 ? typeof(MultiplayerGameMode2) : typeof(MultiplayerGameMode3);
+            Component chosen = Level.TheLevel.GetComponent(modeType);
+            modeType.GetField("InitialUnitsInUnitsBar").SetValue(chosen, new List<UnitType> { UnitType.Cannon });
+            modeType.GetField("UnitSpawnPool").SetValue(chosen, new List<UnitType> { UnitType.Ninja });
+            Host.RunFrames(30);
+
+            foreach (Side side in new[] { Side.Left, Side.Right })
+            {
+                UnitsMenuBar bar = Level.TheLevel.UnitsMenuBarForSide(side);
+                Assert.True(bar.ContainsUnitType(UnitType.Cannon, true), mode + " " + side);
+                Assert.True(bar.ContainsUnitType(UnitType.Ninja, false), mode + " " + side);
+                Assert.False(bar.ContainsUnitType(UnitType.Ninja, true), mode + " " + side);
+                Assert.False(bar.ContainsUnitType(UnitType.Archer, false), mode + " " + side);
+            }
+
+            GeneralFalls(Side.Left);
+            MultiplayerGameInfo match = Level.MultiplayerGameInfo;
+            Assert.Equal(0, match.RoundsWonPlayer1);
+            Assert.Equal(1, match.RoundsWonPlayer2);
+            Assert.Equal(2, match.RemainingRounds);
+            Level finished = Level.TheLevel;
+            Play.Click(979, 655, 60);   // next: the following round
+            Assert.Equal("Local_multi_map2", Application.loadedLevelName);
+            Assert.NotSame(finished, Level.TheLevel);
+            Assert.Same(match, Level.MultiplayerGameInfo);
+        }
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void BothPlayersDeployFromTheirOwnBarWhateverTouchedTheScreenLast()
+    {
+        string data = Play.NewPlayer("Hanzo");
+        Level.MultiplayerGameInfo = new MultiplayerGameInfo(MultiplayerMode.Mode1, 1);
+        Play.Restart("Local_multi_map1", data);
+        Host.RunFrames(30);
+
+        Play.Drag(909, 111, 760, 330);  // player 2: the archer of the top bar
+        Host.RunFrames(5);
+        Play.Drag(233, 655, 300, 388);  // player 1: the samurai of the bottom bar
+        Host.RunFrames(5);
+        Play.Drag(909, 111, 700, 330);  // player 2 again: the samurai now first in the top bar
+        Host.RunFrames(5);
+
+        List<string> deployed = new List<string>();
+        foreach (Unit unit in Level.TheLevel.BattleField.Units)
+        {
+            if (unit is BattleUnit && unit.Type != UnitType.General)
+                deployed.Add(unit.Side + " " + unit.Type);
+        }
+        deployed.Sort();
+        Assert.Equal(new[] { "Left Samurai", "Right Archer", "Right Samurai" }, deployed);
+        Play.AssertNoException();
+    }
+}
