@@ -13,6 +13,7 @@ namespace Player
         private const int LeftCampLimitX = 6;
         private const int RightCampLimitX = 17;
         private const int StrategyPointWeight = 50;
+        private const int ExperienceLevelReward = 100;
 
         // BattleField.CreateInitialBuildings moves a building template by these offsets (turned with it) before
         // taking the cell under it.
@@ -39,6 +40,12 @@ namespace Player
             setup.BuildingsAvailableToPlayer = new[] { UnitType.Market, UnitType.Blacksmith, UnitType.LumberCamp, UnitType.Shrine, UnitType.Dojo, UnitType.Monastery, UnitType.Barracks };
             setup.UnitsAvailableToPlayer = new[] { UnitType.Archer, UnitType.Samurai, UnitType.Yari, UnitType.Cavalry, UnitType.Heimin, UnitType.Ronin, UnitType.Matchlock, UnitType.Cannon, UnitType.Ninja, UnitType.Warbanner, UnitType.Wardrum, UnitType.ArcherMonk, UnitType.MatchlockMonk, UnitType.NaginataMonk, UnitType.NaginataCavalry };
             setup.PowersAvailableToPlayer = new[] { PowerType.Reinforce, PowerType.SlayThemAll, PowerType.Sustain, PowerType.RainOfSteel };
+
+            // An experience level (a side level, "_SD") gives experience for its first victory: the price of a first upgrade
+            if (description.FileName.Contains("_SD"))
+            {
+                level.UnlockedExperience = ExperienceLevelReward;
+            }
 
             Type gameFlow = GameFlowType(description.FileName);
             if (gameFlow != null)

@@ -4,7 +4,8 @@
 // absent or "-", from standard input. One command a line ('#' starts a comment):
 //   frames N            run N frames
 //   move X Y            move the mouse, then one frame
-//   click X Y           move there and press the left button (one frame), release it (one frame)
+//   click X Y [N]       move there and press the left button for N frames (default 1; a hold opens a
+//                       tooltip), release it (one frame)
 //   drag X1 Y1 X2 Y2    press at the first point, move to the second over 10 frames, release
 //   key Name            press a key (a KeyCode name, e.g. Escape, Return) or a virtual button (e.g. XBox A)
 //                       for one frame, then release it for one frame
@@ -77,10 +78,10 @@ namespace Player
                     Host.RunFrame();
                     return true;
                 case "click":
-                    if (n == null || n.Length != 2) return false;
+                    if (n == null || n.Length < 2 || n.Length > 3) return false;
                     MoveTo(n[0], n[1]);
                     Host.MouseDown(0);
-                    Host.RunFrame();
+                    Host.RunFrames(n.Length == 3 ? (int)n[2] : 1);
                     Host.MouseUp(0);
                     Host.RunFrame();
                     return true;

@@ -267,6 +267,7 @@ public class Level : LevelBase
     private float m_timeStepRemainder;
     private Vector2 m_previousFingerPosition;
     private int m_selectedBuildingIndex = -1;
+    private DebugMenu m_debugMenu;
 
     private readonly List<DelayedCallback> m_delayedCallbacks = new List<DelayedCallback>();
 
@@ -587,14 +588,20 @@ public class Level : LevelBase
             RealTime += deltaRealTime;
 
             // The battle itself, in fixed steps
+            SimpleProfiler.BeginFrame();
             m_timeStepRemainder += deltaGameTime;
             while (m_timeStepRemainder >= TimeStep)
             {
                 m_timeStepRemainder -= TimeStep;
+                SimpleProfiler.BeginSection("TimeStepUpdate");
                 TimeStepUpdate(TimeStep);
+                SimpleProfiler.EndSection();
             }
 
+            SimpleProfiler.BeginSection("FrameStepUpdate");
             FrameStepUpdate(deltaGameTime, deltaRealTime);
+            SimpleProfiler.EndSection();
+            SimpleProfiler.EndFrame();
 
             if (!m_levelEnded)
             {
@@ -1223,8 +1230,33 @@ public class Level : LevelBase
             case InputEvent.EventType.SelectMonastery: return SelectPlayerBuilding(UnitType.Monastery);
             case InputEvent.EventType.SelectNextBuilding: return SelectNextPlayerBuilding(1);
             case InputEvent.EventType.SelectPrevBuilding: return SelectNextPlayerBuilding(-1);
+            case InputEvent.EventType.DebugMenu:
+                m_debugMenu = m_debugMenu == null ? CreateDebugMenu() : null;
+                return true;
+            case InputEvent.EventType.DebugTimeFaster: m_timeMultiplier *= 2.0f; return true;
+            case InputEvent.EventType.DebugTimeSlower: m_timeMultiplier *= 0.5f; return true;
+            case InputEvent.EventType.DebugStates: Debugging.DebugLogAtomStates = !Debugging.DebugLogAtomStates; return true;
+            case InputEvent.EventType.SaveGameState: SaveGameState(); return true;
         }
         return false;
+    }
+
+    // The debug menu's options do what the debug input events do
+    private DebugMenu CreateDebugMenu()
+    {
+        DebugMenu debugMenu = new DebugMenu(UITuningValues.DebugMenuSkin);
+        debugMenu.AddOption("Faster", () => m_timeMultiplier *= 2.0f);
+        debugMenu.AddOption("Slower", () => m_timeMultiplier *= 0.5f);
+        debugMenu.AddOption("Atom states", () => Debugging.DebugLogAtomStates = !Debugging.DebugLogAtomStates);
+        debugMenu.AddOption("Save", SaveGameState);
+        return debugMenu;
+    }
+
+    protected override void OnGUI()
+    {
+        base.OnGUI();
+        if (m_debugMenu != null)
+            m_debugMenu.OnGUI();
     }
 
     private void DragCamera(InputEvent.EventType eventType, Vector2 position)

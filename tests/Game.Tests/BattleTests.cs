@@ -1,0 +1,148 @@
+using UnityEngine;
+using Xunit;
+
+// Battles played from the player's battle scenes with clicks and drags: the headquarters builds a trading post,
+// the trading post hires ronin, the ronin are deployed from the units bar.
+[Collection("Engine")]
+public class BattleTests
+{
+    private const string Skirmish = "Sk_01_Village";
+    private const string ExperienceLevel = "Chap1_401_SD";
+
+    // Where the scene's layout puts things on a 1024x768 screen: the first button of a selected building's bar (the
+    // headquarters' trading post), the trading post's ronin, the first slot of the units bar, the OK of a building
+    // placement, and grid cells.
+    private static readonly Vector2 FirstBuildButton = new Vector2(412, 166);
+    private static readonly Vector2 RoninBuildButton = new Vector2(512, 166);
+    private static readonly Vector2 FirstSlot = new Vector2(566, 636);
+    private static readonly Vector2 PlacementOK = new Vector2(788, 622);
+    private static readonly Vector2 CellNextToHQ = new Vector2(109, 339);     // (2, 3)
+    private static readonly Vector2 CellAwayFromHQ = new Vector2(145, 384);   // (4, 1)
+    private static readonly Vector2 CellInCamp = new Vector2(233, 360);       // (5, 2)
+
+    // Scene `scene` loaded for the player who has the active profile, its level won by commanding `troops` ronin.
+    private static Level LoadBattle(string scene, string troops)
+    {
+        Host.SetSceneBuilder(name =>
+        {
+            Player.Scenes.Build(name);
+            Level level = (Level)Object.FindObjectOfType(typeof(Level));
+            if (level != null)
+            {
+                level.ConditionType = VictoryConditionType.CommandNumberOfTroops;
+                level.ConditionUnitType = UnitType.Ronin;
+                level.ConditionTarget = troops;
+            }
+        });
+        Host.LoadScene(scene);
+        Host.RunFrames(30);
+        return Level.TheLevel;
+    }
+
+    private static void Click(Vector2 position, int frames)
+    {
+        Play.Click(position.x, position.y, frames);
+    }
+
+    private static float Resource(ResourceType type)
+    {
+        return Level.TheLevel.GetResourceAmount(Side.Left, type);
+    }
+
+    [Fact]
+    public void TroopsDeployedFromTheUnitsBarWinTheBattleAndTheProfileKeepsTheVictory()
+    {
+        string data = Play.NewPlayer("Hanzo");
+        float experience = ProfileManager.ActivePlayerProfile.Experience;
+        Level level = LoadBattle(ExperienceLevel, "1");
+        BattleField field = level.BattleField;
+
+        Play.Key(KeyCode.Alpha1, 5);
+        Click(FirstBuildButton, 700);
+        Assert.Equal(50f, Resource(ResourceType.Wood));
+        Play.Drag(FirstSlot.x, FirstSlot.y, CellNextToHQ.x, CellNextToHQ.y);
+        Click(PlacementOK, 700);
+        Assert.Contains(field.BuildingUnits, building => building.Type == UnitType.Market && building.Side == Side.Left);
+
+        float gold = Resource(ResourceType.Gold);
+        Play.Key(KeyCode.Alpha2, 5);
+        Click(RoninBuildButton, 1);
+        Assert.Equal(gold - 40f, Resource(ResourceType.Gold), 0);
+        Host.RunFrames(600);
+        Assert.True(Resource(ResourceType.Gold) > gold - 40f + 5f);   // the trading post's gold
+        Play.Drag(FirstSlot.x, FirstSlot.y, CellInCamp.x, CellInCamp.y);
+        Host.RunFrames(300);
+
+        Assert.Contains(field.Units, unit => unit.Type == UnitType.Ronin && unit.Side == Side.Left && unit.Cell.X == 5);
+        bool victory;
+        Assert.True(level.LevelEnded(out victory) && victory);
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));
+        Assert.True(ProfileManager.IsCompletedLevel(ExperienceLevel, Difficulty.None));
+        Assert.True(ProfileManager.StarCount(ExperienceLevel) > 0);
+        Assert.True(level.UnlockedExperience > 0);
+        Assert.Equal(experience + level.UnlockedExperience, ProfileManager.ActivePlayerProfile.Experience);
+
+        // The details, the experience won, then the campaign map
+        Click(new Vector2(512, 654), 60);
+        Click(new Vector2(980, 656), 60);
+        Assert.True(Play.Shows(string.Format(Play.Text(LocalizedStringID.Experience_Points), level.UnlockedExperience)));
+        Click(new Vector2(980, 656), 120);
+        Assert.Equal(Main.JapanMapLevelName, Application.loadedLevelName);
+        Play.AssertNoException();
+
+        Play.Restart(Main.JapanMapLevelName, data);
+        Host.RunFrames(2);
+        Assert.True(ProfileManager.IsCompletedLevel(ExperienceLevel, Difficulty.None));
+        Assert.Equal(experience + level.UnlockedExperience, ProfileManager.ActivePlayerProfile.Experience);
+    }
+
+    [Fact]
+    public void WhatThePlayerCannotPayOrPlaceIsRefusedWithItsReason()
+    {
+        Play.NewPlayer("Hanzo");
+        LoadBattle(Skirmish, "5");
+
+        // Two trading posts take all the wood; a third is refused
+        Play.Key(KeyCode.Alpha1, 5);
+        Click(FirstBuildButton, 5);
+        Click(FirstBuildButton, 5);
+        Click(FirstBuildButton, 5);
+        Assert.Equal(0f, Resource(ResourceType.Wood));
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.NeedMoreWood)));
+        Assert.False(Level.TheLevel.UnitsMenuBarForSide(Side.Left).IsFull());
+        Assert.True(Level.TheLevel.UnitsBarContainsUnitType(UnitType.Market, false));
+
+        // A trading post away from the camp's buildings is not placed; its slot stays
+        Host.RunFrames(1300);
+        Play.Drag(FirstSlot.x, FirstSlot.y, CellAwayFromHQ.x, CellAwayFromHQ.y);
+        Click(PlacementOK, 5);
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Can_not_build_disco)));
+        Assert.DoesNotContain(Level.TheLevel.BattleField.BuildingUnits, building => building.Type == UnitType.Market);
+        Play.AssertNoException();
+    }
+
+    [Fact]
+    public void ATooltipHeldOpenPausesTheBattleUntilItIsClosed()
+    {
+        Play.NewPlayer("Hanzo");
+        Level level = LoadBattle(Skirmish, "5");
+
+        Play.Key(KeyCode.Alpha1, 5);
+        Host.MouseMove(FirstBuildButton.x, Screen.height - FirstBuildButton.y);
+        Host.MouseDown(0);
+        Host.RunFrames(60);
+        Host.MouseUp(0);
+        Host.RunFrame();
+        Assert.True(level.Tooltip.Enabled);
+        Assert.True(Play.Shows(level.GetUnitOrPowerName(UnitType.Market, PowerType.None) + " [2]"));
+        float gameTime = level.GameTime;
+        Host.RunFrames(30);
+        Assert.Equal(gameTime, level.GameTime);
+
+        Click(new Vector2(936, 634), 30);   // its close button
+        Assert.False(level.Tooltip.Enabled);
+        Assert.True(level.GameTime > gameTime);
+        Assert.False(level.UnitsBarContainsUnitType(UnitType.Market, false));   // holding did not produce
+        Play.AssertNoException();
+    }
+}

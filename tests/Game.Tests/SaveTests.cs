@@ -1,0 +1,101 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// A battle interrupted (the application paused or closed) is saved and continues where it was at the level's next
+// start. The desktop game keeps its save in the working folder, as GameState.txt.
+[Collection("Engine")]
+public class SaveTests
+{
+    private const string Skirmish = "Sk_01_Village";
+    private const string SaveFile = "GameState.txt";
+
+    // The battle a while after its start: a trading post in production and the camera scrolled to the right.
+    private static string PlayForAWhile()
+    {
+        File.Delete(SaveFile);
+        string data = Play.Start(Skirmish);
+        Host.RunFrames(30);
+        Play.Key(KeyCode.Alpha1, 5);
+        Play.Click(412, 166, 600);
+        Host.KeyDown(KeyCode.RightArrow);
+        Host.RunFrames(60);
+        Host.KeyUp(KeyCode.RightArrow);
+        Host.RunFrames(10);
+        return data;
+    }
+
+    private static int FlowPosition(Level level)
+    {
+        object flow = typeof(LevelBase).GetField("m_gameFlowController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+        return (int)flow.GetType().GetField("m_currentCommandIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(flow);
+    }
+
+    [Fact]
+    public void ABattleClosedMidwayContinuesWhereItWasAtTheLevelsNextStart()
+    {
+        try
+        {
+            string data = PlayForAWhile();
+            Level level = Level.TheLevel;
+            float gameTime = level.GameTime;
+            float cameraX = level.Camera.transform.position.x;
+            int flowPosition = FlowPosition(level);
+            Assert.True(cameraX > 0.5f && flowPosition > 0);
+
+            Host.CloseWindow();
+            Assert.True(File.Exists(SaveFile));
+
+            Play.Restart(Skirmish, data);
+            Host.RunFrame();
+            level = Level.TheLevel;
+            Assert.Equal(gameTime, level.GameTime, 1);
+            Assert.Equal(cameraX, level.Camera.transform.position.x, 2);
+            Assert.Equal(flowPosition, FlowPosition(level));
+            Assert.Equal(50f, level.GetResourceAmount(Side.Left, ResourceType.Wood));
+            Assert.True(level.UnitsBarContainsUnitType(UnitType.Market, true));
+            Assert.False(File.Exists(SaveFile));   // used once
+            Play.AssertNoException();
+        }
+        finally
+        {
+            File.Delete(SaveFile);
+        }
+    }
+
+    [Fact]
+    public void OnlyAWholeSaveOfTheSameLevelIsResumed()
+    {
+        try
+        {
+            string data = PlayForAWhile();
+            Host.PauseApplication(true);
+            string save = File.ReadAllText(SaveFile);
+
+            // Truncated: ignored
+            File.WriteAllText(SaveFile, save.Substring(0, save.LastIndexOf("eof")));
+            Play.Restart(Skirmish, data);
+            Host.RunFrame();
+            Assert.True(Level.TheLevel.GameTime < 1f);
+
+            // Another level's start leaves it
+            File.WriteAllText(SaveFile, save);
+            Play.Restart("Sk_02_Snow", data);
+            Host.RunFrame();
+            Assert.True(Level.TheLevel.GameTime < 1f);
+            Assert.True(File.Exists(SaveFile));
+
+            // The application coming back to the battle has no more use for it
+            Host.PauseApplication(true);
+            Assert.True(File.Exists(SaveFile));
+            Host.PauseApplication(false);
+            Assert.False(File.Exists(SaveFile));
+            Play.AssertNoException();
+        }
+        finally
+        {
+            File.Delete(SaveFile);
+        }
+    }
+}
