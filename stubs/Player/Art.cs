@@ -1,5 +1,5 @@
-// Blank art for what a scene or a prefab would have been given in the editor: placeholder textures, sounds,
-// materials, shaders, skins and meshes named after the field, and blank models (an object with a renderer).
+// The player's blank art for what a scene or a prefab would have been given in the editor: placeholder textures,
+// sounds, materials, shaders and skins named after the field, and blank models (an object with a renderer).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -8,11 +8,10 @@ namespace Player
 {
     public static class Art
     {
-        // The kinds of asset Resources.Load gives a placeholder for.
+        // The kinds of art field the scripts have that Resources.Load gives a placeholder for.
         private static readonly Type[] ms_placeholderTypes =
         {
-            typeof(Texture), typeof(Texture2D), typeof(AudioClip), typeof(Material), typeof(Shader), typeof(GUISkin),
-            typeof(Mesh), typeof(AnimationClip)
+            typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Shader), typeof(GUISkin)
         };
 
         // Gives each empty public art field of the component a placeholder named after the field: a model for a
@@ -52,15 +51,18 @@ namespace Player
             GameObject model = (GameObject)Resources.Load(path, typeof(GameObject));
             if (model == null)
             {
-                Host.RegisterPrefab(path, () =>
-                {
-                    GameObject blank = new GameObject(name);
-                    blank.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
-                    return blank;
-                });
+                Host.RegisterPrefab(path, () => Blank(name));
                 model = (GameObject)Resources.Load(path, typeof(GameObject));
             }
             return model;
+        }
+
+        // A new object named `name` with a renderer drawing the placeholder material of that name.
+        public static GameObject Blank(string name)
+        {
+            GameObject blank = new GameObject(name);
+            blank.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
+            return blank;
         }
 
         private static bool IsPlaceholder(Type type)

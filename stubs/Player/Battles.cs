@@ -1,8 +1,9 @@
-// The battle scenes. Every battle level gets one plain layout: a 24 x 5 hex grid centred on the world's origin,
-// each side's camp at its end of the grid (headquarters and general; a barracks on the right), the camp limits,
-// the AI's attack and defence points, and the spawn points and hex tags the game flows name. What differs by
-// level is derived from the level's description and name: its game flow ("Chap2_30_GP" runs Gameflow_Ch2_30_GP,
-// "Sk_01_Village" Gameflow_Sk_01), and who plays the right side (the AI, or a second player in a multiplayer level).
+// The player's battle scenes. Every battle level gets one plain layout: a 24 x 5 hex grid centred on the world's
+// origin, each side's camp at its end of the grid (headquarters and general; a barracks on the right), the camp
+// limits, the AI's attack and defence points, and the spawn points and hex tags the game flows name. What differs
+// by level is derived from the level's description and name: its game flow ("Chap2_30_GP" runs Gameflow_Ch2_30_GP,
+// "Sk_01_Village" Gameflow_Sk_01), and who plays the right side (the AI, or a second player in a multiplayer
+// level).
 using System;
 using UnityEngine;
 

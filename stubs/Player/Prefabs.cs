@@ -12,6 +12,9 @@ namespace Player
         // Number of AudioSources on the UI audio player: the UI sounds that can play at once.
         private const int UIAudioSourceCount = 4;
 
+        // The folder of the prefabs LevelBase builds its object "MandatoryDataPrefab" from (Resources.LoadAll).
+        private const string Mandatory = "MandatoryDataPrefabs/";
+
         // The troop prefabs BattleUnitDefinition loads, under Prefabs/Units/Troops/.
         private static readonly string[] ms_troops =
         {
@@ -48,17 +51,16 @@ namespace Player
         // Puts every prefab in the host's table (call after Host.Reset).
         public static void RegisterAll()
         {
-            // The children of the object LevelBase builds from Resources.LoadAll("MandatoryDataPrefabs").
-            Host.RegisterPrefab("MandatoryDataPrefabs/UITuningValues", () => Tuning<UITuningValues>("UITuningValues", ui =>
+            RegisterTuning<UITuningValues>(Mandatory, ui =>
             {
                 ui.UIAtlases = new[] { UIAtlas() };
                 ui.UnitsBarShelfShadowsDown = Models("UnitsBarShelfShadowDown", 8);
                 ui.UnitsBarShelfShadowsUp = Models("UnitsBarShelfShadowUp", 8);
-            }));
-            Host.RegisterPrefab("MandatoryDataPrefabs/GameTuningValues", () => Tuning<GameTuningValues>("GameTuningValues", game =>
+            });
+            RegisterTuning<GameTuningValues>(Mandatory, game =>
             {
                 // the gallery's screenshots: a still one and one of each scrolling kind
-                game.PCAssetValues = Tuning<PCAssetValues>("PCAssetValues", pc => pc.GalleryScreenshots = Array.ConvertAll(
+                game.PCAssetValues = Tuning<PCAssetValues>(pc => pc.GalleryScreenshots = Array.ConvertAll(
                     new[] { "gallery_01", "gallery_02_horizontal", "gallery_03_vertical" }, name => (Texture)Resources.Load(name, typeof(Texture))));
                 game.TuningParametersTextAsset = Text("TuningParameters");
                 game.LocalizedStringsMobile = Text("LocalizedStringsMobile");
@@ -70,9 +72,9 @@ namespace Player
                 game.CraneModel = Bird("crane");
                 game.CrowModel = Bird("crow");
                 game.SeagullModel = Bird("seagull");
-            }));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesVolumes", () => Tuning<SoundTuningValuesVolumes>("SoundTuningValuesVolumes", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/UIAudioPlayer", () =>
+            });
+            RegisterTuning<SoundTuningValuesVolumes>(Mandatory, null);
+            Host.RegisterPrefab(Mandatory + "UIAudioPlayer", () =>
             {
                 GameObject player = new GameObject("UIAudioPlayer");
                 for (int i = 0; i < UIAudioSourceCount; ++i)
@@ -81,22 +83,22 @@ namespace Player
                 }
                 return player;
             });
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues2D", () => Tuning<SoundTuningValues2D>("SoundTuningValues2D", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValues3D", () => Tuning<SoundTuningValues3D>("SoundTuningValues3D", SoundTuning));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesBuildings", () => Tuning<SoundTuningValuesBuildings>("SoundTuningValuesBuildings", SoundTuning));
-            Host.RegisterPrefab("MandatoryDataPrefabs/SoundTuningValuesProjectiles", () => Tuning<SoundTuningValuesProjectiles>("SoundTuningValuesProjectiles", SoundTuning));
-            Host.RegisterPrefab("MandatoryDataPrefabs/TroopTuningValues", () => Tuning<TroopTuningValues>("TroopTuningValues", troops =>
+            RegisterTuning<SoundTuningValues2D>(Mandatory, null);
+            RegisterTuning<SoundTuningValues3D>(Mandatory, SoundTuning);
+            RegisterTuning<SoundTuningValuesBuildings>(Mandatory, SoundTuning);
+            RegisterTuning<SoundTuningValuesProjectiles>(Mandatory, SoundTuning);
+            RegisterTuning<TroopTuningValues>(Mandatory, troops =>
             {
                 troops.CannonFireEffectPrefab = CannonFire("CannonFireEffect");
                 troops.CannonFireGrapeShotEffectPrefab = CannonFire("CannonFireGrapeShotEffect");
                 troops.GeneralStoolPrefabLeft = Stool("GeneralStoolPrefabLeft");
-            }));
-            Host.RegisterPrefab("MandatoryDataPrefabs/BuildingTuningValues", () => Tuning<BuildingTuningValues>("BuildingTuningValues", null));
-            Host.RegisterPrefab("MandatoryDataPrefabs/LevelTypeTuningValues", () => Tuning<LevelTypeTuningValues>("LevelTypeTuningValues", null));
+            });
+            RegisterTuning<BuildingTuningValues>(Mandatory, null);
+            RegisterTuning<LevelTypeTuningValues>(Mandatory, null);
 
             // Loaded by name.
-            Host.RegisterPrefab("MenuTuningValues", () => Tuning<MenuTuningValues>("MenuTuningValues", null));
-            Host.RegisterPrefab("LevelPresentationTuningValues", () => Tuning<LevelPresentationTuningValues>("LevelPresentationTuningValues", null));
+            RegisterTuning<MenuTuningValues>(string.Empty, null);
+            RegisterTuning<LevelPresentationTuningValues>(string.Empty, null);
             foreach (string path in ms_troops)
             {
                 Host.RegisterPrefab("Prefabs/Units/Troops/" + path, () => Troop(Name(path)));
@@ -155,8 +157,7 @@ namespace Player
         // The general's stool: a model with the animation it plays when the general stands up to fight.
         private static Transform Stool(string name)
         {
-            GameObject stool = new GameObject(name);
-            stool.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
+            GameObject stool = Art.Blank(name);
             stool.AddComponent<Animation>();
             return stool.transform;
         }
@@ -180,10 +181,16 @@ namespace Player
             emitter.transform.parent = parent.transform;
         }
 
-        // An object holding one tuning component, filled by `fill` and then with placeholder art.
-        private static GameObject Tuning<T>(string name, Action<T> fill) where T : Component
+        // Registers under `folder` the prefab of tuning component T, named after its class.
+        private static void RegisterTuning<T>(string folder, Action<T> fill) where T : Component
         {
-            GameObject prefab = new GameObject(name);
+            Host.RegisterPrefab(folder + typeof(T).Name, () => Tuning(fill));
+        }
+
+        // An object named after tuning component T and holding one, filled by `fill` and then with placeholder art.
+        private static GameObject Tuning<T>(Action<T> fill) where T : Component
+        {
+            GameObject prefab = new GameObject(typeof(T).Name);
             T component = prefab.AddComponent<T>();
             if (fill != null)
             {

@@ -10,6 +10,7 @@
 //   key Name            press a key (a KeyCode name, e.g. Escape, Return) or a virtual button (e.g. XBox A)
 //                       for one frame, then release it for one frame
 //   type text           type the characters (one frame)
+//   scroll D            turn the mouse wheel by D (positive: away from the user) for one frame
 //   dump                print what the last frame showed
 //   quit                close the window (the game gets OnApplicationQuit) and stop
 // Coordinates in the script and in the dump are GUI pixels: origin at the top-left of the screen (the player
@@ -95,6 +96,11 @@ namespace Player
                     return true;
                 case "type":
                     Host.Type(rest);
+                    Host.RunFrame();
+                    return true;
+                case "scroll":
+                    if (n == null || n.Length != 1) return false;
+                    Host.SetAxis("Mouse ScrollWheel", n[0]);
                     Host.RunFrame();
                     return true;
                 case "dump":

@@ -64,17 +64,16 @@ namespace Player
             return name;
         }
 
-        // Builds scene `name` (UnityEngine.Host calls this for Application.LoadLevel); false if it is unknown.
-        public static bool Build(string name)
+        // Builds scene `name` (UnityEngine.Host calls this for Application.LoadLevel).
+        public static void Build(string name)
         {
             Action builder;
             if (!ms_builders.TryGetValue(name, out builder))
             {
                 Debug.LogWarning("Scene '" + name + "' is not known: empty scene");
-                return false;
+                return;
             }
             builder();
-            return true;
         }
 
         // The cameras every level looks up ("Main Camera", "UI Camera") and the object holding the level's script,
@@ -82,7 +81,6 @@ namespace Player
         internal static T Script<T>(string name, Vector3 cameraPosition, float cameraPitch) where T : LevelBase
         {
             GameObject mainCamera = new GameObject("Main Camera");
-            mainCamera.tag = "MainCamera";
             mainCamera.AddComponent<Camera>();
             mainCamera.AddComponent<AudioListener>();
             mainCamera.transform.position = cameraPosition;
@@ -107,7 +105,7 @@ namespace Player
         }
 
         // The players LevelBase finds by name: the music (an AudioSource and its MusicPlayer, with a track for each
-        // state of a battle; a menu plays the tension track) and the ambience, a loop playing from the start.
+        // state of a battle; a menu plays the tension track) and the ambience's AudioSource.
         internal static void AudioPlayers()
         {
             GameObject music = new GameObject("MusicPlayer");
@@ -118,11 +116,7 @@ namespace Player
             player.BattleTracks = new[] { Sound("Music/Battle") };
             player.VictoryTracks = new[] { Sound("Music/Victory") };
             player.DefeatTracks = new[] { Sound("Music/Defeat") };
-            AudioSource ambience = new GameObject("AmbientPlayer").AddComponent<AudioSource>();
-            ambience.volume = 1f;
-            ambience.clip = Sound("Audio/Ambience");
-            ambience.loop = true;
-            ambience.Play();
+            new GameObject("AmbientPlayer").AddComponent<AudioSource>();
         }
 
         private static AudioClip Sound(string name)
@@ -178,10 +172,9 @@ namespace Player
         // A scene object with a renderer and its material.
         internal static Transform Model(string name, Vector3 position)
         {
-            GameObject model = new GameObject(name);
-            model.AddComponent<MeshRenderer>().sharedMaterial = (Material)Resources.Load(name, typeof(Material));
-            model.transform.position = position;
-            return model.transform;
+            Transform model = Art.Blank(name).transform;
+            model.position = position;
+            return model;
         }
     }
 }

@@ -4,14 +4,9 @@
    uploaded and no purchase is ever authorised. Unlocked achievements are only recorded here.
    C# `bool` crosses as a 4-byte int. */
 #include <stdint.h>
-#include <stdlib.h>
 #include <string.h>
 
 #define EXPORT __attribute__((visibility("default")))
-
-typedef void (*UnityMessageCallback)(const char *message);
-typedef void (*MicroTxnAuthorisedCallback)(uint32_t appID, uint64_t orderID, int authorised);
-typedef void (*GameOverlayActivatedCallback)(int active);
 
 /* ---- steam_api ---- */
 
@@ -30,11 +25,6 @@ EXPORT int SteamAPI_RestartAppIfNecessary(uint32_t appID)
 static int ms_initialised;
 static char ms_achievements[MAX_ACHIEVEMENTS][MAX_NAME];
 static int ms_achievementCount;
-static UnityMessageCallback ms_playerAuthenticated;
-static UnityMessageCallback ms_leaderboardEntryRetrieved;
-static UnityMessageCallback ms_achievementUpdateSuccess;
-static MicroTxnAuthorisedCallback ms_microTxnAuthorised;
-static GameOverlayActivatedCallback ms_gameOverlayActivated;
 
 /* The client interfaces come up (offline), with no user logged on. */
 EXPORT int PluginInitialiseSteam(void)
@@ -47,11 +37,13 @@ EXPORT void PluginPostInitialise(void)
 {
 }
 
-EXPORT void SetPlayerAuthenticatedCallback(UnityMessageCallback callback) { ms_playerAuthenticated = callback; }
-EXPORT void SetLeaderboardEntryRetrievedCallback(UnityMessageCallback callback) { ms_leaderboardEntryRetrieved = callback; }
-EXPORT void SetAchievementUpdateSuccessCallback(UnityMessageCallback callback) { ms_achievementUpdateSuccess = callback; }
-EXPORT void SetMicroTxnAuthorisedCallback(MicroTxnAuthorisedCallback callback) { ms_microTxnAuthorised = callback; }
-EXPORT void SetGameOverlayActivatedCallback(GameOverlayActivatedCallback callback) { ms_gameOverlayActivated = callback; }
+/* The game's callbacks: with nobody signed in, no event ever calls them (authentication, leaderboard entry,
+   achievement stored, purchase authorised, overlay opened). */
+EXPORT void SetPlayerAuthenticatedCallback(void *callback) { (void)callback; }
+EXPORT void SetLeaderboardEntryRetrievedCallback(void *callback) { (void)callback; }
+EXPORT void SetAchievementUpdateSuccessCallback(void *callback) { (void)callback; }
+EXPORT void SetMicroTxnAuthorisedCallback(void *callback) { (void)callback; }
+EXPORT void SetGameOverlayActivatedCallback(void *callback) { (void)callback; }
 
 /* Whether a callback has been delivered: with nobody signed in, none ever is. */
 EXPORT int HasCalled(void)

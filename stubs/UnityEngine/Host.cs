@@ -1,5 +1,5 @@
-// Stand-in for Unity, host side (not Unity API): used by stubs/Player and the tests to set the machine up (screen,
-// folders, scenes, prefabs), run frames, queue input and read what the game showed.
+// Stand-in for Unity, host side (not Unity API): used by stubs/Player and the tests to set the machine up (folders,
+// scenes, prefabs), run frames, queue input and read what the game showed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,28 +64,13 @@ namespace UnityEngine
         // Application.persistentDataPath (PlayerPrefs are saved there).
         public static string PersistentDataPath
         {
-            get { return Application.persistentDataPath; }
             set { Application.SetPersistentDataPath(value); PlayerPrefs.Reset(); }
         }
 
-        // Seconds of game time one frame lasts (before Time.timeScale); 1/60 by default.
-        public static float FrameStep
-        {
-            get { return Time.step; }
-            set { Time.step = value; }
-        }
-
-        // Where Console output of Debug.Log goes; null keeps the log in memory only (see Log).
+        // Where Debug.Log output goes (the console by default); null keeps it in memory only (see LogLines).
         public static TextWriter LogWriter
         {
-            get { return ms_logWriter; }
             set { ms_logWriter = value; }
-        }
-
-        // The window size in pixels (default 1024x768).
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.SetSize(width, height);
         }
 
         // Called with a level's name to build that scene's root objects (by Application.LoadLevel and LoadScene).
@@ -179,7 +164,7 @@ namespace UnityEngine
                 Input.SetMousePosition(new Vector3(x, y, 0f));
                 if (Input.GetMouseButton(0))
                 {
-                    AddGUIEvent(EventType.MouseDrag, KeyCode.None, '\0', 0);
+                    AddGUIEvent(EventType.MouseDrag, KeyCode.None, '\0');
                 }
             });
         }
@@ -189,7 +174,7 @@ namespace UnityEngine
             ms_inputQueue.Add(delegate
             {
                 Input.SetMouseButton(button, true);
-                AddGUIEvent(EventType.MouseDown, KeyCode.None, '\0', button);
+                AddGUIEvent(EventType.MouseDown, KeyCode.None, '\0');
             });
         }
 
@@ -198,7 +183,7 @@ namespace UnityEngine
             ms_inputQueue.Add(delegate
             {
                 Input.SetMouseButton(button, false);
-                AddGUIEvent(EventType.MouseUp, KeyCode.None, '\0', button);
+                AddGUIEvent(EventType.MouseUp, KeyCode.None, '\0');
             });
         }
 
@@ -207,7 +192,7 @@ namespace UnityEngine
             ms_inputQueue.Add(delegate
             {
                 Input.SetKey(key, true);
-                AddGUIEvent(EventType.KeyDown, key, key == KeyCode.Return ? '\n' : '\0', 0);
+                AddGUIEvent(EventType.KeyDown, key, key == KeyCode.Return ? '\n' : '\0');
             });
         }
 
@@ -216,7 +201,7 @@ namespace UnityEngine
             ms_inputQueue.Add(delegate
             {
                 Input.SetKey(key, false);
-                AddGUIEvent(EventType.KeyUp, key, '\0', 0);
+                AddGUIEvent(EventType.KeyUp, key, '\0');
             });
         }
 
@@ -227,7 +212,7 @@ namespace UnityEngine
             {
                 foreach (char c in text)
                 {
-                    AddGUIEvent(EventType.KeyDown, KeyCode.None, c, 0);
+                    AddGUIEvent(EventType.KeyDown, KeyCode.None, c);
                 }
             });
         }
@@ -246,18 +231,17 @@ namespace UnityEngine
                 Input.SetAxis(name, value);
                 if (name == "Mouse ScrollWheel")
                 {
-                    AddGUIEvent(EventType.ScrollWheel, KeyCode.None, '\0', 0);
+                    AddGUIEvent(EventType.ScrollWheel, KeyCode.None, '\0');
                 }
             });
         }
 
-        private static void AddGUIEvent(EventType type, KeyCode key, char character, int button)
+        private static void AddGUIEvent(EventType type, KeyCode key, char character)
         {
             Event e = new Event();
             e.type = type;
             e.keyCode = key;
             e.character = character;
-            e.button = button;
             e.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
             ms_guiEvents.Add(e);
         }
@@ -295,7 +279,7 @@ namespace UnityEngine
             WWW.Reset();
             AudioListener.Reset();
             Event.current = null;
-            Random.seed = 0;
+            Random.Reset();
             ms_sceneBuilder = null;
             ms_prefabBuilders.Clear();
             ms_prefabs.Clear();

@@ -35,11 +35,14 @@ public class AchievementTests
     {
         string data = Play.NewPlayer("Hanzo");
         SteamInterface.ClearAchievements();
+        Play.OnLevel(level =>
+        {
+            level.ConditionType = VictoryConditionType.TimedSurvival;     // hold out for two seconds
+            level.ConditionTarget = "2";
+        });
         for (int battle = 0; battle < 2; ++battle)
         {
             Host.LoadScene("Chap1_40_GP");
-            Level.TheLevel.ConditionType = VictoryConditionType.TimedSurvival;     // hold out for two seconds
-            Level.TheLevel.ConditionTarget = "2";
             Host.RunFrames(1200);
             Assert.True(Level.TheLevel.Victory);
         }

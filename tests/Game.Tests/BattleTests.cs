@@ -23,16 +23,11 @@ public class BattleTests
     // Scene `scene` loaded for the player who has the active profile, its level won by commanding `troops` ronin.
     private static Level LoadBattle(string scene, string troops)
     {
-        Host.SetSceneBuilder(name =>
+        Play.OnLevel(level =>
         {
-            Player.Scenes.Build(name);
-            Level level = (Level)Object.FindObjectOfType(typeof(Level));
-            if (level != null)
-            {
-                level.ConditionType = VictoryConditionType.CommandNumberOfTroops;
-                level.ConditionUnitType = UnitType.Ronin;
-                level.ConditionTarget = troops;
-            }
+            level.ConditionType = VictoryConditionType.CommandNumberOfTroops;
+            level.ConditionUnitType = UnitType.Ronin;
+            level.ConditionTarget = troops;
         });
         Host.LoadScene(scene);
         Host.RunFrames(30);

@@ -29,8 +29,7 @@ public class CampaignTests
     {
         Transform target = parent != null ? parent.Find(name) : Array.Find(Host.SceneObjects, go => go.name == name).transform;
         Camera camera = Array.Find(Camera.allCameras, c => (c.cullingMask & (1 << target.gameObject.layer)) != 0);
-        Vector3 p = camera.WorldToScreenPoint(target.position);
-        Play.Click(p.x, Screen.height - p.y, frames);
+        Play.ClickOn(camera, target.position, frames);
     }
 
     private static Transform Node(string level)
@@ -91,8 +90,8 @@ public class CampaignTests
         string data = OpenMap(false);
         PlayerProfile profile = ProfileManager.ActivePlayerProfile;
         float points = profile.Experience;
-        for (int frame = 0; frame < 1200 && !UpgradesHUDAbstractInterface.GameFlowAllowsUpgradesButton; ++frame)
-            Host.RunFrame();        // the tutorial's texts, then it points at the upgrades button
+        // the tutorial's texts, then it points at the upgrades button
+        Assert.True(Play.RunUntil(() => UpgradesHUDAbstractInterface.GameFlowAllowsUpgradesButton, 1200));
         Play.Click(892, 20, 200);
         Play.Click(512, 490, 100);  // continue
         Play.Click(600, 544, 100);  // the Dojo
@@ -127,7 +126,7 @@ public class CampaignTests
         float points = ProfileManager.ActivePlayerProfile.Experience;
         Assert.False(InGamePurchasingInterface.CanBuyProductsNow());
         Play.Click(972, 20, 10);    // the store
-        Assert.Contains(Host.Draws, draw => draw.Text != null && draw.Text.StartsWith(Play.Text(LocalizedStringID.StoreAccessFailed)));
+        Assert.True(Play.ShowsTextStartingWith(Play.Text(LocalizedStringID.StoreAccessFailed)));
         Play.Click(512, 506, 10);   // ok
 
         var results = new System.Collections.Generic.List<TransactionResult>();

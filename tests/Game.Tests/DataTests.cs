@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +10,8 @@ using Xunit;
 [Collection("Engine")]
 public class DataTests
 {
-    private static TextAsset Load(string name, [CallerFilePath] string testFile = "")
+    private static TextAsset Load(string name)
     {
-        Host.ResourcesRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
         TextAsset asset = (TextAsset)Resources.Load(name, typeof(TextAsset));
         Assert.NotNull(asset);
         return asset;
@@ -30,6 +28,7 @@ public class DataTests
     [Fact]
     public void EveryStringAndLetterResolvesInEveryLanguageAndFormats()
     {
+        Play.Start(null);
         foreach (string gameTextFile in new[] { "LocalizedStringsPCMac", "LocalizedStringsMobile" })
         {
             // International is what LevelBase starts with when the profile has no language yet
@@ -65,6 +64,7 @@ public class DataTests
     [Fact]
     public void ChoosingAnotherLanguageSwitchesTheTextButNotTheCredits()
     {
+        Play.Start(null);
         int changes = 0;
         LanguageManager languageManager = LoadLanguages(Language.English, "LocalizedStringsPCMac", () => changes++);
         string english = languageManager.GetLocalizedString(LocalizedStringID.Victory);
@@ -78,9 +78,17 @@ public class DataTests
         Assert.Contains("Tap", LoadLanguages(Language.English, "LocalizedStringsMobile", null).GetLocalizedString(LocalizedStringID.Taptoskip));
     }
 
+    // The tuning as the shipped file gives it, with a pattern line of a name the game does not know in each
+    // pattern table: the loader drops those lines.
     [Fact]
     public void TuningGivesEveryUnitBuildingPowerAndPatternTheBattleAsksFor()
     {
+        Host.ResourcesRoot = Directory.CreateDirectory(Play.Start(null)).FullName;
+        string tuning = File.ReadAllText(Path.Combine(Play.ResourcesFolder, "TuningParameters.txt"))
+            .Replace("Attacking patterns\n", "Attacking patterns\nPhalanx Of Doom,Samurai\n")
+            .Replace("Defensive patterns\n", "Defensive patterns\nTurtle Shell,Yari\n");
+        Assert.Contains("Turtle Shell", tuning);
+        File.WriteAllText(Path.Combine(Host.ResourcesRoot, "TuningParameters.txt"), tuning);
         Dictionary<UnitType, BuildingUnit.TuningParameters> buildings;
         Dictionary<UnitType, BattleUnitDefinition.TuningParameters> units;
         SkillTuningParameters skills;
@@ -134,19 +142,14 @@ public class DataTests
         Assert.Equal(-1f, powers[PowerType.Reinforce].Duration);
         Assert.True(units[UnitType.Yari].Skills[(int)SkillType.Spear] && units[UnitType.Cavalry].Skills[(int)SkillType.Mounted] && units[UnitType.Samurai].Skills[(int)SkillType.Sword]);
         Assert.True(units[UnitType.General].IsUniqueUnit && !units[UnitType.Samurai].IsUniqueUnit);
-    }
 
-    [Fact]
-    public void EliteUnitsAddToTheUnitTheyArePromotedFrom()
-    {
-        Dictionary<UnitType, BuildingUnit.TuningParameters> buildings;
-        Dictionary<UnitType, BattleUnitDefinition.TuningParameters> units;
-        SkillTuningParameters skills;
-        Dictionary<PowerType, PowerTuningParameters> powers;
-        Dictionary<AttackingPatternType, Pattern> attacking;
-        Dictionary<DefensivePatternType, Pattern> defensive;
-        UnitTuningParametersLoader.LoadUnitTuningParameters(Load("TuningParameters"), out buildings, out units, out skills, out powers, out attacking, out defensive);
+        // every pattern the game knows is defined (the AI duel level uses them all), the unknown ones are not
+        Assert.Equal(Enum.GetValues(typeof(AttackingPatternType)).Length - 1, attacking.Count);
+        Assert.Equal(Enum.GetValues(typeof(DefensivePatternType)).Length - 1, defensive.Count);
+        Assert.False(attacking.ContainsKey(AttackingPatternType.None));
+        Assert.Equal(new[] { UnitType.Yari, UnitType.Samurai, UnitType.Archer }, attacking[AttackingPatternType.MixedLine].Units);
 
+        // Elite units add to the unit they are promoted from
         foreach (UnitType type in Enum.GetValues(typeof(UnitType)))
         {
             if (!Unit.IsEliteBattleUnit(type))
@@ -169,6 +172,7 @@ public class DataTests
     [Fact]
     public void UpgradesExportFillsEveryUpgradeLineOfEveryCategory()
     {
+        Play.Start(null);
         UpgradesCatalog catalog = new UpgradesCatalog(Load("UpgradesExport"));
 
         foreach (UpgradesCatalog.Category category in Enum.GetValues(typeof(UpgradesCatalog.Category)))
@@ -206,15 +210,8 @@ public class DataTests
     [Fact]
     public void AudioVariationsNameClipsForEverySoundTheAudioSystemLoads()
     {
-        // LevelBase.Awake seeds the visual random numbers the audio system picks variations with
-        FieldInfo visualRandom = typeof(LevelBase).GetField("ms_visualRandom", BindingFlags.Static | BindingFlags.NonPublic);
-        if (visualRandom.GetValue(null) == null)
-        {
-            visualRandom.SetValue(null, new RandomGenerator(1));
-        }
-        GameObject tuning = new GameObject("SoundTuning");
-
-        DynamicAudioSystem audioSystem = new DynamicAudioSystem(int.MaxValue, Load("AudioVariations"), tuning.AddComponent<SoundTuningValues3D>(), tuning.AddComponent<SoundTuningValuesProjectiles>());
+        Play.Start("99_GP_Okinawa_Jungle");
+        DynamicAudioSystem audioSystem = Level.TheLevel.DynamicAudioSystem;
 
         Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.Footstep, SurfaceType.Earth, ProjectileType.None, ProjectileRange.None));
         Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.FireProjectile, SurfaceType.None, ProjectileType.Bullet, ProjectileRange.Far));
@@ -224,20 +221,11 @@ public class DataTests
     [Fact]
     public void LevelsListSortsTheMenusLevelsAndEachIsALevelOfTheGame()
     {
-        // Main reads GameTuningValues.LevelsList when its scene starts; only that reading is run here
-        Main main = (Main)RuntimeHelpers.GetUninitializedObject(typeof(Main));
-        GameTuningValues gameTuningValues = new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
-        gameTuningValues.LevelsList = Load("LevelsList");
-        typeof(LevelBase).GetProperty("GameTuningValues").SetValue(main, gameTuningValues);
-        List<string>[] lists = new List<string>[3];
-        string[] listFields = { "m_mainLevelList", "m_sideLevelList", "m_multiplayerLevelList" };
-        for (int i = 0; i < lists.Length; ++i)
-        {
-            lists[i] = new List<string>();
-            typeof(Main).GetField(listFields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, lists[i]);
-        }
-
-        typeof(Main).GetMethod("ReadLevelsFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+        // Main reads GameTuningValues.LevelsList into its three lists when its scene starts
+        Play.Start(Main.MainMenuLevelName);
+        Host.RunFrame();
+        List<string>[] lists = Array.ConvertAll(new[] { "m_mainLevelList", "m_sideLevelList", "m_multiplayerLevelList" },
+            field => (List<string>)typeof(Main).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LevelBase.TheLevelBase));
 
         // The campaign starts with the tutorial levels, in their order
         Assert.Equal(Main.TutorialLevelNames, lists[0].GetRange(0, Main.TutorialLevelNames.Length));

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+// Game flows: the commands of a flow run by its controller, and flows run by a battle level.
+[Collection("Engine")]
 public class GameFlowTests
 {
     // A game flow whose commands the test gives.
@@ -33,31 +35,17 @@ public class GameFlowTests
 
     private static GameFlowController StartFlow(params Command[] commands)
     {
+        Play.Start(null);
         TestFlow flow = new GameObject("GameFlow").AddComponent<TestFlow>();
         flow.TestCommands = commands;
         return GameFlowController.CreateGameFlowController(null, flow, null, null, 0, null, 0);
     }
 
     // The player's battle scene of a level without a game flow, whose level runs `commands` as its flow.
-    internal static void StartLevelFlow(params Command[] commands)
+    private static void StartLevelFlow(params Command[] commands)
     {
-        Play.Start("99_GP_Okinawa_Jungle");
-        Level.TheLevel.gameObject.AddComponent<TestFlow>().TestCommands = commands;
+        Play.Start("99_GP_Okinawa_Jungle", level => level.gameObject.AddComponent<TestFlow>().TestCommands = commands);
         Host.RunFrame();
-    }
-
-    // Clicks the middle of the label that shows `text`, then runs the two frames in which the level takes the click.
-    internal static void ClickText(string text)
-    {
-        foreach (GUIDraw draw in Host.Draws)
-        {
-            if (draw.Text == text)
-            {
-                Play.Click(draw.Rect.x + 0.5f * draw.Rect.width, draw.Rect.y + 0.5f * draw.Rect.height, 1);
-                return;
-            }
-        }
-        Assert.Fail("'" + text + "' is not shown");
     }
 
     [Fact]
@@ -111,7 +99,7 @@ public class GameFlowTests
         string toRead = Play.Text(LocalizedStringID.GP_05_Tuto_09);
         Host.RunFrames(60);
         Assert.True(Play.Shows(toRead));
-        ClickText(toRead);
+        Play.ClickText(toRead);
         Assert.False(Play.Shows(toRead));
         Play.AssertNoException();
     }
@@ -132,10 +120,21 @@ public class GameFlowTests
         Assert.False(Play.Shows(skip));     // the skip bar shows after 3 seconds
         Host.RunFrames(30);
 
-        ClickText(skip);
+        Play.ClickText(skip);
         Assert.Equal(new[] { "after" }, log);
         Assert.False(Play.Shows(skip));
         Assert.False(Play.Shows(text));
         Play.AssertNoException();
+    }
+
+    [Fact]
+    public void CameraLimitsSetByTheGameFlowLetTheCameraScrollPastTheLevelsOwn()
+    {
+        StartLevelFlow(new ScrollScreenCommand(39, 1), new WaitCommand(2), new CameraLimitsCommand(-11.3f, 39),
+                       new ScrollScreenCommand(39, 1), new WaitCommand(100));
+        Host.RunFrames(100);
+        Assert.Equal(Level.TheLevel.CameraMaximumX, Level.TheLevel.Camera.transform.position.x, 1);
+        Host.RunFrames(120);
+        Assert.Equal(39f, Level.TheLevel.Camera.transform.position.x, 1);
     }
 }

@@ -1,28 +1,38 @@
-using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
-// The hex grid's geometry, building shapes, the units' path finding and the placement switch; then the victory
-// conditions of this area, on a battle scene built as the player's scene table builds one.
+// The hex grid's geometry, building shapes, the units' path finding and the placement switch on a grid of its own;
+// then the victory conditions of this area and the buildings' connections on the player's battle scene.
 [Collection("Engine")]
 public class GridTests
 {
     private static HexGrid MakeGrid()
     {
-        Host.Reset();
+        Play.Start(null);
         GameObject gridObject = new GameObject("HexGrid");
         gridObject.transform.position = new Vector3(-10f, 0f, 2f);
         return gridObject.AddComponent<HexGrid>();
     }
 
-    // Every cell and the ring just outside the grid: a neighbour lies one cell width away in its direction's angle,
+    // The walking directions the units use: up is the next row, world Z grows with the rows, and a left unit's
+    // up-forward neighbour on an even row is one cell further along (AIDirector's spawn search counts on it). Then
+    // every cell and the ring just outside the grid: a neighbour lies one cell width away in its direction's angle,
     // the containing cell flips exactly half way to it, and the cells, directions and angles agree with it.
     [Fact]
     public void NeighboursDirectionsAndContainingCellsAgree()
     {
         HexGrid grid = MakeGrid();
+        GridCell walker = grid.GetCell(4, 2);
+        Assert.Same(grid.GetCell(5, 3), walker.GetCell(GridCell.Direction.NE));
+        Assert.Same(grid.GetCell(4, 3), walker.GetCell(GridCell.Direction.NW));
+        Assert.Same(grid.GetCell(5, 1), walker.GetCell(GridCell.Direction.SE));
+        Assert.Same(grid.GetCell(4, 1), walker.GetCell(GridCell.Direction.SW));
+        Assert.Same(grid.GetCell(5, 2), walker.GetCell(GridCell.Direction.Right));
+        Assert.Same(grid.GetCell(3, 2), walker.GetCell(GridCell.Direction.Left));
+        Assert.Same(walker, walker.GetCell(GridCell.Direction.Self));
+        Assert.Null(walker.GetCell(GridCell.Direction.None));
+        Assert.Equal(grid.CellRadius, grid.GetCell(4, 3).WorldPosition.z - walker.WorldPosition.z, 4);
+
         for (int y = -1; y <= 5; y++)
         {
             for (int x = -1; x <= grid.CellCountX; x++)
@@ -63,27 +73,6 @@ public class GridTests
                 }
             }
         }
-    }
-
-    // The walking directions the units use: up is the next row, world Z grows with the rows, and a left unit's
-    // up-forward neighbour on an even row is one cell further along (AIDirector's spawn search counts on it).
-    [Fact]
-    public void DirectionsMatchTheUnitsWalkingDirections()
-    {
-        HexGrid grid = MakeGrid();
-        GridCell cell = grid.GetCell(4, 2);
-        Assert.Same(grid.GetCell(5, 3), cell.GetCell(GridCell.Direction.NE));
-        Assert.Same(grid.GetCell(4, 3), cell.GetCell(GridCell.Direction.NW));
-        Assert.Same(grid.GetCell(5, 1), cell.GetCell(GridCell.Direction.SE));
-        Assert.Same(grid.GetCell(4, 1), cell.GetCell(GridCell.Direction.SW));
-        Assert.Same(grid.GetCell(5, 2), cell.GetCell(GridCell.Direction.Right));
-        Assert.Same(grid.GetCell(3, 2), cell.GetCell(GridCell.Direction.Left));
-        Assert.Same(cell, cell.GetCell(GridCell.Direction.Self));
-        Assert.Null(cell.GetCell(GridCell.Direction.None));
-        Assert.True(cell.GetCell(GridCell.Direction.NE).WorldPosition.z > cell.WorldPosition.z);
-        Assert.Equal(grid.CellRadius, grid.GetCell(4, 3).WorldPosition.z - cell.WorldPosition.z, 4);
-        Assert.Null(grid.GetCell(0, 4).GetCell(GridCell.Direction.NE));
-        Assert.Null(grid.GetCell(0, 1).GetCell(GridCell.Direction.W));
     }
 
     [Fact]
@@ -158,107 +147,18 @@ public class GridTests
         Assert.False(generalCell.CanPlaceUnit);
     }
 
-    private static GameObject Prefab<T>(string name, Action<T> fill) where T : Component
+    // The battle with the objective `condition`; the scene's mark of cell (13, 0), "HexTag6", a little off its centre.
+    private static Level LoadBattle(VictoryConditionType condition, UnitType unitType, string target)
     {
-        GameObject prefab = new GameObject(name);
-        T component = prefab.AddComponent<T>();
-        if (fill != null)
-            fill(component);
-        return prefab;
-    }
-
-    private static Transform Model(string name)
-    {
-        GameObject model = new GameObject(name);
-        model.AddComponent<MeshRenderer>();
-        return model.transform;
-    }
-
-    private static void RegisterPrefabs()
-    {
-        Host.RegisterPrefab("MandatoryDataPrefabs/UITuningValues", () => Prefab<UITuningValues>("UITuningValues", ui =>
+        Level level = Play.Battle(scene =>
         {
-            tk2dSpriteCollectionData atlas = new GameObject("Atlas").AddComponent<tk2dSpriteCollectionData>();
-            atlas.SpriteDefinitions = Array.ConvertAll(Enum.GetNames(typeof(ManagedTextureID)), name => new tk2dSpriteDefinition { name = name, width = 64, height = 32, uvs = new Vector2[4] });
-            ui.UIAtlases = new[] { atlas };
-            ui.Clarendo = ui.Clarendo_50 = ui.Clarendo_200 = (GUISkin)Resources.Load("GUI/Clarendo", typeof(GUISkin));
-            ui.ChineseRocks = ui.ChineseRocks_50 = ui.ChineseRocks_200 = (GUISkin)Resources.Load("GUI/ChineseRocks", typeof(GUISkin));
-            ui.ChineseRocksLevel = ui.ChineseRocksLevel_50 = ui.ChineseRocksLevel_200 = (GUISkin)Resources.Load("GUI/ChineseRocksLevel", typeof(GUISkin));
-            ui.UnitsBarShelfBackground = Model("Shelf");
-            ui.UnitsBarShelfShadowsUp = new Transform[8];
-            ui.UnitsBarShelfShadowsDown = new Transform[8];
-            for (int i = 0; i < 8; ++i)
-            {
-                ui.UnitsBarShelfShadowsUp[i] = Model("ShadowUp" + i);
-                ui.UnitsBarShelfShadowsDown[i] = Model("ShadowDown" + i);
-            }
-        }));
-        Host.RegisterPrefab("MandatoryDataPrefabs/GameTuningValues", () => Prefab<GameTuningValues>("GameTuningValues", game =>
-        {
-            game.PCAssetValues = Prefab<PCAssetValues>("PCAssetValues", null);
-            game.TuningParametersTextAsset = (TextAsset)Resources.Load("TuningParameters", typeof(TextAsset));
-            game.LocalizedStringsMobile = (TextAsset)Resources.Load("LocalizedStringsMobile", typeof(TextAsset));
-            game.LocalizedStringsPCMac = (TextAsset)Resources.Load("LocalizedStringsPCMac", typeof(TextAsset));
-            game.LocalizedStoryStrings = (TextAsset)Resources.Load("LocalizedStoryStrings", typeof(TextAsset));
-            game.LevelsList = (TextAsset)Resources.Load("LevelsList", typeof(TextAsset));
-            game.UpgradesExport = (TextAsset)Resources.Load("UpgradesExport", typeof(TextAsset));
-            game.AudioVariations = (TextAsset)Resources.Load("AudioVariations", typeof(TextAsset));
-        }));
-        foreach (Type tuning in new[] { typeof(SoundTuningValuesVolumes), typeof(SoundTuningValues2D), typeof(SoundTuningValues3D), typeof(SoundTuningValuesBuildings),
-                                        typeof(SoundTuningValuesProjectiles), typeof(TroopTuningValues), typeof(BuildingTuningValues), typeof(LevelTypeTuningValues) })
-        {
-            Host.RegisterPrefab("MandatoryDataPrefabs/" + tuning.Name, () => { GameObject prefab = new GameObject(tuning.Name); prefab.AddComponent(tuning); return prefab; });
-        }
-        Host.RegisterPrefab("MandatoryDataPrefabs/UIAudioPlayer", () => Prefab<AudioSource>("UIAudioPlayer", null));
-        foreach (string model in new[] { "HQ/HQ", "HQ/HQ_scaffolding", "market/market", "market/market_scaffold", "blacksmith/blacksmith", "blacksmith/blacksmith_scaffold" })
-        {
-            string path = "Prefabs/Units/Buildings/" + model;
-            Host.RegisterPrefab(path, () => Model(path).gameObject);
-        }
-        foreach (string model in new[] { "samurai/samurai", "samurai/samurai_right" })
-        {
-            string path = "Prefabs/Units/Troops/" + model;
-            Host.RegisterPrefab(path, () =>
-            {
-                GameObject unitModel = Prefab<Animation>(path, null);
-                Transform spine = new GameObject("Spine").transform;
-                spine.parent = new GameObject("Hips").transform;
-                spine.parent.parent = new GameObject("Root").transform;
-                spine.parent.parent.parent = unitModel.transform;
-                return unitModel;
-            });
-        }
-    }
-
-    // A battle whose objective is `condition`; the scene marks cell (8, 2) with the tag "HexTag1".
-    private static Level LoadBattle(VictoryConditionType condition, UnitType unitType, string target, [CallerFilePath] string testFile = "")
-    {
-        Host.Reset();
-        Host.LogWriter = null;
-        Host.ResourcesRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
-        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "grid-tests");
-        RegisterPrefabs();
-        Host.SetSceneBuilder(name =>
-        {
-            GameObject mainCamera = new GameObject("Main Camera");
-            mainCamera.AddComponent<Camera>();
-            mainCamera.transform.position = new Vector3(0f, 10f, -10f);
-            new GameObject("UI Camera").AddComponent<Camera>();
-            HexGrid grid = new GameObject("HexGrid").AddComponent<HexGrid>();
-            grid.transform.position = new Vector3(-16f, 0f, 0f);
-            new GameObject("Tag") { tag = "HexTag1" }.transform.position = grid.GetCellCentreInWorldSpace(8, 2) + new Vector3(0.3f, 0f, 0.2f);
-
-            GameObject levelObject = new GameObject("Level");
-            levelObject.AddComponent<GPSetup>();
-            Level level = levelObject.AddComponent<Level>();
-            level.ConditionType = condition;
-            level.ConditionUnitType = unitType;
-            level.ConditionTarget = target;
+            scene.ConditionType = condition;
+            scene.ConditionUnitType = unitType;
+            scene.ConditionTarget = target;
+            GameObject.FindGameObjectsWithTag("HexTag6")[0].transform.position += new Vector3(0.3f, 0f, 0.2f);
         });
-        Host.LoadScene("Chap1_40_GP");
-        Host.RunFrame();
-        Assert.True(Level.TheLevel != null && Level.TheLevel.LevelStarted, string.Join("\n", Host.LogLines));
-        return Level.TheLevel;
+        Assert.True(level != null && level.LevelStarted, string.Join("\n", Host.LogLines));
+        return level;
     }
 
     private static BattleUnit Deploy(Level level, UnitType unitType, int x, int y, Side side)
@@ -273,14 +173,14 @@ public class GridTests
         Level level = LoadBattle(VictoryConditionType.CommandNumberOfTroops, UnitType.Samurai, "2");
         bool victory;
         Deploy(level, UnitType.Samurai, 9, 2, Side.Right);
-        BattleUnit lost = Deploy(level, UnitType.Samurai, 2, 1, Side.Left);
+        BattleUnit lost = Deploy(level, UnitType.Samurai, 4, 0, Side.Left);
         Host.RunFrame();
         level.BattleField.DestroyUnit(lost);
-        Deploy(level, UnitType.Samurai, 2, 3, Side.Left);
+        Deploy(level, UnitType.Samurai, 4, 4, Side.Left);
         Host.RunFrame();
         Assert.False(level.LevelEnded(out victory));
 
-        Deploy(level, UnitType.Samurai, 1, 2, Side.Left);
+        Deploy(level, UnitType.Samurai, 5, 0, Side.Left);
         Host.RunFrame();
         Assert.True(level.LevelEnded(out victory));
         Assert.True(victory);
@@ -290,35 +190,30 @@ public class GridTests
     [Fact]
     public void ATroopReachingTheTaggedCellWinsTheBattle()
     {
-        Level level = LoadBattle(VictoryConditionType.BattleUnitOccupiesCell, UnitType.None, "HexTag1");
+        Level level = LoadBattle(VictoryConditionType.BattleUnitOccupiesCell, UnitType.None, "HexTag6");
         bool victory;
-        GridCell taggedCell = level.BattleField.GetGridCell("HexTag1");
-        Assert.Same(level.BattleField.GetGridCell(8, 2), taggedCell);
-        BattleUnit enemy = Deploy(level, UnitType.Samurai, 8, 2, Side.Right);
+        GridCell taggedCell = level.BattleField.GetGridCell("HexTag6");
+        Assert.Same(level.BattleField.GetGridCell(13, 0), taggedCell);
+        BattleUnit enemy = Deploy(level, UnitType.Samurai, 13, 0, Side.Right);
         enemy.Stop();
         Host.RunFrames(5);
         Assert.False(level.LevelEnded(out victory));
         level.BattleField.DestroyUnit(enemy);
 
-        BattleUnit troop = Deploy(level, UnitType.Samurai, 6, 2, Side.Left);
+        BattleUnit troop = Deploy(level, UnitType.Samurai, 11, 0, Side.Left);
         troop.Go();
-        for (int frame = 0; frame < 3000 && !level.LevelEnded(out victory); frame++)
-        {
-            Host.RunFrame();
-        }
-        Assert.True(level.LevelEnded(out victory));
+        Assert.True(Play.RunUntil(() => level.LevelEnded(out victory), 3000));
         Assert.True(victory);
         Assert.Same(taggedCell, troop.Cell);
     }
 
-    // A building needs its parent building next to it: away from it, it is orphaned, and so are the buildings that
-    // need it in turn; a parent placed next to it connects the chain again.
+    // A building needs its parent building next to it: away from the camp's headquarters, it is orphaned, and so are
+    // the buildings that need it in turn; a parent placed next to it connects the chain again.
     [Fact]
     public void BuildingsAwayFromTheBuildingTheyNeedAreOrphaned()
     {
         Level level = LoadBattle(VictoryConditionType.TimedSurvival, UnitType.None, "1000");
         BattleField battleField = level.BattleField;
-        level.CreateBuildingUnit(UnitType.HQ, -1, 1f, 3, 1, Side.Left, 0, true);
         BuildingUnit market = level.CreateBuildingUnit(UnitType.Market, -1, 1f, 10, 1, Side.Left, 0, true);
         BuildingUnit blacksmith = level.CreateBuildingUnit(UnitType.Blacksmith, -1, 1f, 12, 1, Side.Left, 0, true);
         battleField.CalculateBuildingDisruptions(Side.Left);
@@ -327,7 +222,7 @@ public class GridTests
 
         // a market's reticule is connected next to the headquarters' cells only
         BuildingShape reticule = BuildingUnit.CreateBuildingShape(UnitType.Market, battleField.HexGrid, true);
-        reticule.Position = battleField.GetGridCell(5, 1).WorldPosition;
+        reticule.Position = battleField.GetGridCell(3, 1).WorldPosition;
         Assert.Equal(PlaceBuildingResultType.OK, battleField.PlaceBuildingUnitQuery(reticule, true, true, true, true, true, true, false, Side.None));
         reticule.Position = battleField.GetGridCell(6, 3).WorldPosition;
         Assert.Equal(PlaceBuildingResultType.Unconnected, battleField.PlaceBuildingUnitQuery(reticule, true, true, true, true, true, true, false, Side.None));

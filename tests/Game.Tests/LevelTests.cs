@@ -11,15 +11,10 @@ public class LevelTests
     // Loads the skirmish's battle scene with `condition` and `target` as its objective, and runs its first frame.
     private static Level LoadBattle(VictoryConditionType condition, string target)
     {
-        Host.SetSceneBuilder(name =>
+        Play.OnLevel(level =>
         {
-            Player.Scenes.Build(name);
-            Level level = (Level)Object.FindObjectOfType(typeof(Level));
-            if (level != null)
-            {
-                level.ConditionType = condition;
-                level.ConditionTarget = target;
-            }
+            level.ConditionType = condition;
+            level.ConditionTarget = target;
         });
         Host.LoadScene(Skirmish);
         Host.RunFrame();
@@ -84,11 +79,7 @@ public class LevelTests
     {
         Play.Start(Main.MainMenuLevelName);
         Level level = LoadBattle(VictoryConditionType.TimedSurvival, "2");
-        foreach (Unit unit in level.BattleField.Units)
-        {
-            if (unit.Type == UnitType.General && unit.Side == Side.Left)
-                ((BattleUnit)unit).Atoms[0].Die();
-        }
+        Play.KillGeneral(Side.Left);
         Host.RunFrames(300);
 
         bool victory;

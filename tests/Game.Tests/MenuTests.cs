@@ -7,11 +7,6 @@ using Xunit;
 [Collection("Engine")]
 public class MenuTests
 {
-    private static bool Showing(string objectName)
-    {
-        return Array.Exists(Host.SceneObjects, go => go.name == objectName && go.renderer != null && go.renderer.enabled);
-    }
-
     [Fact]
     public void AChildMenuClosedByItsBackButtonLeavesTheMainMenuAndExitQuitsOnlyOnceConfirmed()
     {
@@ -28,6 +23,8 @@ public class MenuTests
         Assert.False(Play.Shows(Play.Text(LocalizedStringID.Options)));
 
         Play.Click(52, 720, 10);    // exit
+        Assert.True(Play.Shows(quit));
+        Play.Click(512, 300, 10);   // the dialog's background stops the clicks around it
         Assert.True(Play.Shows(quit));
         Play.Click(32, 752, 10);    // cancel
         Assert.False(Play.Shows(quit));
@@ -51,21 +48,21 @@ public class MenuTests
 
         Play.Click(776, 744, 10);   // gallery
         Assert.True(Play.Shows(Play.Text(LocalizedStringID.Gallery_Text)));
-        Assert.True(Showing(first));
+        Assert.True(Play.Showing(first));
         Play.Click(20, 384, 10);    // the left arrow goes round to the last
-        Assert.True(Showing(last));
-        Assert.False(Showing(first));
+        Assert.True(Play.Showing(last));
+        Assert.False(Play.Showing(first));
         Assert.Contains("_vertical", last);
         GameObject tall = Array.Find(Host.SceneObjects, go => go.name == last);
         float y = tall.transform.position.y;
         Host.RunFrames(240);
         Assert.NotEqual(y, tall.transform.position.y);
         Play.Click(1000, 384, 10);  // the right arrow goes round to the first
-        Assert.True(Showing(first));
+        Assert.True(Play.Showing(first));
 
         Play.Key(KeyCode.Escape, 60);
         Assert.True(Play.Shows(Play.Text(LocalizedStringID.Campaign)));
-        Assert.False(Showing(first));
+        Assert.False(Play.Showing(first));
         Play.AssertNoException();
     }
 

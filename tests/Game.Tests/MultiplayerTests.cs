@@ -11,23 +11,8 @@ public class MultiplayerTests
     // The general of `side` falls; the round ends and its summary is shown.
     private static void GeneralFalls(Side side)
     {
-        foreach (Unit unit in Level.TheLevel.BattleField.Units)
-        {
-            if (unit.Type == UnitType.General && unit.Side == side)
-            {
-                foreach (Atom atom in ((BattleUnit)unit).Atoms)
-                {
-                    if (atom != null)
-                        atom.Die();
-                }
-            }
-        }
+        Play.KillGeneral(side);
         Host.RunFrames(400);
-    }
-
-    private static bool Showing(string name)
-    {
-        return Array.Exists(Host.SceneObjects, go => go.name == name && go.renderer != null && go.renderer.enabled);
     }
 
     [Fact]
@@ -66,8 +51,8 @@ public class MultiplayerTests
             {
                 Assert.Equal("Local_multi_map3", Application.loadedLevelName);
                 Assert.Same(match, Level.MultiplayerGameInfo);
-                Assert.True(Showing("mp_filledCounterBlue"));
-                Assert.Equal(match.RoundsWonPlayer1 > 0, Showing("mp_filledCounterRed"));
+                Assert.True(Play.Showing("mp_filledCounterBlue"));
+                Assert.Equal(match.RoundsWonPlayer1 > 0, Play.Showing("mp_filledCounterRed"));
             }
         }
         Assert.Equal(3, match.RoundsWonPlayer1);

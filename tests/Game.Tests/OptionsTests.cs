@@ -17,11 +17,6 @@ public class OptionsTests
         return ProfileManager.ActivePlayerProfile;
     }
 
-    private static bool ShowsTextStartingWith(string text)
-    {
-        return Host.Draws.Any(draw => draw.Text != null && draw.Text.StartsWith(text));
-    }
-
     [Fact]
     public void TheUnlockCodeCarriesTheActiveProfilesIdentityInItsFirstElevenCharacters()
     {
@@ -70,7 +65,7 @@ public class OptionsTests
         Play.Click(688, 692, 5);    // windowed -> full screen
         Play.Click(336, 692, 60);   // apply: the title menu comes back in that mode and asks
         Assert.True(Screen.fullScreen);
-        Assert.True(ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
+        Assert.True(Play.ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
         Play.Click(1330, 788, 10);  // accept
         ApplicationProfile.ResolutionSetting kept = ProfileManager.ApplicationProfile.ResolutionSettings;
         Assert.True(kept.Valid && kept.Fullscreen);
@@ -79,13 +74,13 @@ public class OptionsTests
         Play.Drag(978, 858, 930, 858); // the resolution slider to its smallest mode
         Play.Click(784, 926, 60);   // apply
         Assert.Equal(Screen.resolutions[0].width, Screen.width);
-        Assert.True(ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
+        Assert.True(Play.ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
         Host.RunFrames(700);        // no answer within ten seconds
         Assert.Equal(kept.Width, Screen.width);
         Assert.Equal(kept.Height, Screen.height);
         Assert.Null(ProfileManager.ApplicationProfile.ProposedResolutionSettings);
         Assert.True(Play.Shows(Play.Text(LocalizedStringID.Options)));
-        Assert.False(ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
+        Assert.False(Play.ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
         Play.AssertNoException();
     }
 

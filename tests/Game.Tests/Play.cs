@@ -9,30 +9,36 @@ using Xunit;
 // pixels (origin top-left) and what the last frame drew.
 public static class Play
 {
-    private static string ResourcesFolder([CallerFilePath] string testFile = "")
+    // src/Assets/Resources, the data files the player reads.
+    public static readonly string ResourcesFolder = FindResources();
+
+    private static string FindResources([CallerFilePath] string testFile = "")
     {
         return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
     }
 
-    // A new machine (an empty data folder) with the player's tables, in scene `scene`; returns the data folder.
-    public static string Start(string scene)
+    // A new machine (an empty data folder) with the player's tables, in scene `scene` (none if null: then no profile
+    // is read either), each battle scene's Level given to `setup` before it wakes; returns the data folder.
+    public static string Start(string scene, Action<Level> setup = null)
     {
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Restart(scene, data);
+        Restart(scene, data, setup);
         return data;
     }
 
     // The player started anew on data folder `data`, in scene `scene`. ProfileManager loads the saved profiles in
     // its static constructor, once a process: it is run again (once the level's Awake has made it TheLevelBase,
     // as in a run, where the first level's Start is the first to use it), so no profile of an earlier run stays.
-    public static void Restart(string scene, string data)
+    public static void Restart(string scene, string data, Action<Level> setup = null)
     {
         Host.Reset();
         Host.LogWriter = null;
-        Host.ResourcesRoot = ResourcesFolder();
+        Host.ResourcesRoot = ResourcesFolder;
         Host.PersistentDataPath = data;
         Player.Prefabs.RegisterAll();
-        Host.SetSceneBuilder(name => Player.Scenes.Build(name));
+        OnLevel(setup);
+        if (scene == null)
+            return;
         Host.LoadScene(scene);
         ProfileManager.DestroyAllProfiles();    // the constructor keeps an active profile when it finds none
         DynamicMethod rerun = new DynamicMethod("RerunProfileManager", null, Type.EmptyTypes, typeof(ProfileManager).Module, true);
@@ -40,6 +46,36 @@ public static class Play
         il.Emit(OpCodes.Call, typeof(ProfileManager).TypeInitializer);
         il.Emit(OpCodes.Ret);
         ((Action)rerun.CreateDelegate(typeof(Action)))();
+    }
+
+    // From now on the player builds the scenes, and gives each battle scene's Level to `setup` (if any) before it
+    // wakes, as a level's scene would set its fields.
+    public static void OnLevel(Action<Level> setup)
+    {
+        Host.SetSceneBuilder(name =>
+        {
+            Player.Scenes.Build(name);
+            Level level = (Level)UnityEngine.Object.FindObjectOfType(typeof(Level));
+            if (level != null && setup != null)
+                setup(level);
+        });
+    }
+
+    // The battle scene of a level without a game flow on a new machine, its objective to hold out and the AI's
+    // director idle, unless `setup` (given the Level, which holds the director) changes them before the level wakes.
+    // Returns the level after its first frame.
+    public static Level Battle(Action<Level> setup)
+    {
+        Start("99_GP_Okinawa_Jungle", level =>
+        {
+            level.ConditionType = VictoryConditionType.TimedSurvival;
+            level.ConditionTarget = "1000";
+            level.GetComponent<AIDirector>().IsActive = false;
+            if (setup != null)
+                setup(level);
+        });
+        Host.RunFrame();
+        return Level.TheLevel;
     }
 
     // A new player at the title menu: the first flag, then `name` typed and confirmed, then the main menu shown.
@@ -56,6 +92,30 @@ public static class Play
         return data;
     }
 
+    // The general of `side` falls (the battle's rules end it in the frames after).
+    public static void KillGeneral(Side side)
+    {
+        foreach (Unit unit in Level.TheLevel.BattleField.Units)
+        {
+            if (unit.Type == UnitType.General && unit.Side == side)
+            {
+                foreach (Atom atom in ((BattleUnit)unit).Atoms)
+                {
+                    if (atom != null)
+                        atom.Die();
+                }
+            }
+        }
+    }
+
+    // Runs frames until `condition` holds, at most `maxFrames`; false if it never did.
+    public static bool RunUntil(Func<bool> condition, int maxFrames)
+    {
+        for (int frame = 0; frame < maxFrames && !condition(); ++frame)
+            Host.RunFrame();
+        return condition();
+    }
+
     // A left click at (x, y), then `frames` frames.
     public static void Click(float x, float y, int frames)
     {
@@ -64,6 +124,20 @@ public static class Play
         Host.RunFrame();
         Host.MouseUp(0);
         Host.RunFrames(1 + frames);
+    }
+
+    // Where `camera` shows a world position, in GUI pixels.
+    public static Vector2 OnScreen(Camera camera, Vector3 position)
+    {
+        Vector3 pixel = camera.WorldToScreenPoint(position);
+        return new Vector2(pixel.x, Screen.height - pixel.y);
+    }
+
+    // A left click on what `camera` shows at a world position, then `frames` frames.
+    public static void ClickOn(Camera camera, Vector3 position, int frames)
+    {
+        Vector2 pixel = OnScreen(camera, position);
+        Click(pixel.x, pixel.y, frames);
     }
 
     // Pressed at the first point, moved to the second over 10 frames, released.
@@ -95,12 +169,43 @@ public static class Play
         return LevelBase.TheLevelBase.LanguageManager.GetLocalizedString(id);
     }
 
+    // True if the scene has the object `name` shown (active, with its renderer on).
+    public static bool Showing(string name)
+    {
+        return Array.Exists(Host.SceneObjects, go => go.name == name && go.renderer != null && go.renderer.enabled);
+    }
+
     // True if the last frame drew `text`.
     public static bool Shows(string text)
     {
         foreach (GUIDraw draw in Host.Draws)
         {
             if (draw.Text == text)
+                return true;
+        }
+        return false;
+    }
+
+    // Clicks the middle of the label that shows `text`, then runs the two frames in which the level takes the click.
+    public static void ClickText(string text)
+    {
+        foreach (GUIDraw draw in Host.Draws)
+        {
+            if (draw.Text == text)
+            {
+                Click(draw.Rect.x + 0.5f * draw.Rect.width, draw.Rect.y + 0.5f * draw.Rect.height, 1);
+                return;
+            }
+        }
+        Assert.Fail("'" + text + "' is not shown");
+    }
+
+    // True if the last frame drew a text that starts with `text`.
+    public static bool ShowsTextStartingWith(string text)
+    {
+        foreach (GUIDraw draw in Host.Draws)
+        {
+            if (draw.Text != null && draw.Text.StartsWith(text))
                 return true;
         }
         return false;

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -17,15 +16,10 @@ public class SkirmishTests
     {
         Play.NewPlayer("Hanzo");
         // The battle scene sets a timed objective with one target per difficulty: only Shogun's is short
-        Host.SetSceneBuilder(name =>
+        Play.OnLevel(scene =>
         {
-            Player.Scenes.Build(name);
-            Level scene = (Level)UnityEngine.Object.FindObjectOfType(typeof(Level));
-            if (scene != null)
-            {
-                scene.ConditionType = VictoryConditionType.TimedSurvival;
-                scene.ConditionTarget = "900,900,2";
-            }
+            scene.ConditionType = VictoryConditionType.TimedSurvival;
+            scene.ConditionTarget = "900,900,2";
         });
 
         Play.Click(512, 744, 100);  // skirmish
@@ -44,8 +38,7 @@ public class SkirmishTests
         Assert.NotNull(level.GetComponent<Gameflow_Sk_01>());
         Assert.Equal(Difficulty.Shogun, Level.Difficulty);
         bool victory = false;
-        for (int frame = 0; frame < 400 && !level.LevelEnded(out victory); ++frame)
-            Host.RunFrame();
+        Assert.True(Play.RunUntil(() => level.LevelEnded(out victory), 400));
         Assert.True(victory);
         Host.RunFrames(30);
         Assert.True(Play.Shows(LevelBase.GetDifficultyString(Difficulty.Shogun, level.LanguageManager)));

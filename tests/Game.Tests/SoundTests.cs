@@ -10,18 +10,14 @@ public class SoundTests
     // The battle scene Chap1_40_GP whose objective is to hold out `seconds` seconds, after its first frame.
     private static Level Battle(string seconds)
     {
+        Play.OnLevel(level =>
+        {
+            level.ConditionType = VictoryConditionType.TimedSurvival;
+            level.ConditionTarget = seconds;
+        });
         Host.LoadScene("Chap1_40_GP");
-        Level.TheLevel.ConditionType = VictoryConditionType.TimedSurvival;
-        Level.TheLevel.ConditionTarget = seconds;
         Host.RunFrame();
         return Level.TheLevel;
-    }
-
-    // A click on what `camera` shows at `position`.
-    private static void ClickOn(Camera camera, Vector3 position)
-    {
-        Vector3 pixel = camera.WorldToScreenPoint(position);
-        Play.Click(pixel.x, Screen.height - pixel.y, 5);
     }
 
     [Fact]
@@ -35,8 +31,8 @@ public class SoundTests
         level.CreateInitialBattleUnit(UnitType.Samurai, 14, 2, Side.Right, 1002, true);
         Host.RunFrames(90);     // the tension track has played
 
-        ClickOn(level.Camera, samurai.Position);                                                // select it
-        ClickOn(level.UICamera, GameObject.Find("battleunitmenu_alt_go").transform.position);   // and send it on
+        Play.ClickOn(level.Camera, samurai.Position, 5);                                                // select it
+        Play.ClickOn(level.UICamera, GameObject.Find("battleunitmenu_alt_go").transform.position, 5);   // and send it on
         List<string> tracks = new List<string>();
         AudioSource source = music.audio;
         for (int frame = 0; frame < 60 * 40; ++frame)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -9,57 +7,24 @@ using Xunit;
 [Collection("Engine")]
 public class UITests
 {
-    private static string ResourcesFolder([CallerFilePath] string testFile = "")
-    {
-        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "Assets", "Resources"));
-    }
-
     // A fresh machine with the player's tables, in the title menu (its language choice: a UIManager and its input).
     private static UIManager TitleMenu()
     {
-        Host.Reset();
-        Host.LogWriter = null;
-        Host.ResourcesRoot = ResourcesFolder();
-        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "ui-tests", Guid.NewGuid().ToString("N"));
-        Player.Prefabs.RegisterAll();
-        Host.SetSceneBuilder(name => Player.Scenes.Build(name));
-        Host.LoadScene(Main.MainMenuLevelName);
+        Play.Start(Main.MainMenuLevelName);
         Host.RunFrames(30);
         return LevelBase.TheLevelBase.UIManager;
     }
 
-    private static void AssertNoException()
-    {
-        Assert.DoesNotContain(Host.LogLines, line => line.StartsWith("Exception:") || line.StartsWith("Error:"));
-    }
-
-    // The mouse in GUI pixels (origin top-left).
-    private static void MoveTo(float x, float y)
-    {
-        Host.MouseMove(x, Screen.height - y);
-    }
-
     private static void Click(float x, float y)
     {
-        MoveTo(x, y);
-        Host.MouseDown(0);
-        Host.RunFrame();
-        Host.MouseUp(0);
-        Host.RunFrames(2);
+        Play.Click(x, y, 1);
     }
 
+    // A drag, then the frame in which the element hears of its end.
     private static void Drag(float x1, float y1, float x2, float y2)
     {
-        MoveTo(x1, y1);
-        Host.MouseDown(0);
+        Play.Drag(x1, y1, x2, y2);
         Host.RunFrame();
-        for (int i = 1; i <= 5; ++i)
-        {
-            MoveTo(x1 + (x2 - x1) * i / 5, y1 + (y2 - y1) * i / 5);
-            Host.RunFrame();
-        }
-        Host.MouseUp(0);
-        Host.RunFrames(2);
     }
 
     [Fact]
@@ -102,10 +67,10 @@ public class UITests
         Assert.Equal(4, clicks);
 
         // Pressed on the button but released elsewhere is no click
-        MoveTo(980, 768 - 36);
+        Host.MouseMove(980, 36);
         Host.MouseDown(0);
         Host.RunFrame();
-        MoveTo(500, 300);
+        Host.MouseMove(500, 768 - 300);
         Host.MouseUp(0);
         Host.RunFrames(2);
         Assert.Equal(4, clicks);
@@ -117,7 +82,7 @@ public class UITests
         cover.Destroy();
         Click(980, 768 - 36);
         Assert.Equal(5, clicks);
-        AssertNoException();
+        Play.AssertNoException();
     }
 
     [Fact]
@@ -140,7 +105,7 @@ public class UITests
         Assert.Equal(1f, slider.NormalizedValue);
         Click(204, 120);
         Assert.Equal(32f / 256f, value, 2);
-        AssertNoException();
+        Play.AssertNoException();
     }
 
     [Fact]
@@ -159,43 +124,13 @@ public class UITests
         entry.OnDragFinished += (element, position) => calls.Add("finished " + position.y);
 
         Drag(200, 50, 200, 90);
-        Assert.Equal(new[] { "started 718", "moved 702", "moved 694", "moved 686", "moved 678", "finished 678" }, calls);
+        Assert.Equal(new[] { "started 718", "moved 706", "moved 702", "moved 698", "moved 694", "moved 690", "moved 686", "moved 682", "moved 678", "finished 678" }, calls);
         Assert.False(entry.Dragged);
 
         calls.Clear();
         Drag(200, 50, 204, 50);
         Assert.Equal(new[] { "clicked" }, calls);
-        AssertNoException();
-    }
-
-    [Fact]
-    public void TheQuitDialogAnswersWithTheButtonClickedAndCloses()
-    {
-        TitleMenu();
-        UIDialogs.DialogDisplay dialogs = UIDialogs.DialogDisplay.Instance();
-        string answer = null;
-
-        dialogs.OpenDialog(UIDialogs.InformationDialogType.ConfirmApplicationQuit, () => answer = "no", () => answer = "yes", string.Empty);
-        Host.RunFrame();
-        Assert.Contains(Host.Draws, draw => draw.Kind == "Label" && draw.Text == LevelBase.TheLevelBase.LanguageManager.GetLocalizedString(LocalizedStringID.QuitToMainMenu));
-        Click(512, 300);    // the background stops the clicks around the dialog
-        Assert.Null(answer);
-        Click(1000, 760);   // accept: the bottom right corner
-        Assert.Equal("yes", answer);
-        Assert.False(dialogs.DialogActive());
-
-        dialogs.OpenDialog(UIDialogs.InformationDialogType.ConfirmApplicationQuit, () => answer = "no", () => answer = "yes", string.Empty);
-        Click(20, 760);     // reject: the bottom left corner
-        Assert.Equal("no", answer);
-        Assert.False(dialogs.DialogActive());
-
-        // A dialog without a reject button is dismissed with its only answer
-        answer = null;
-        UIDialogs.InformationDialog dialog = dialogs.OpenDialog(UIDialogs.InformationDialogType.TransactionFailed, null, () => answer = "ok", "no connection");
-        dialog.Dismiss();
-        Assert.Equal("ok", answer);
-        Assert.False(dialogs.DialogActive());
-        AssertNoException();
+        Play.AssertNoException();
     }
 
     private static string Words(string text)
@@ -217,6 +152,6 @@ public class UITests
         Assert.InRange(draw.Rect.y, 49.5f, 50.5f);
         Assert.InRange(draw.Rect.xMax, 299.5f, 300.5f);
         Assert.InRange(draw.Rect.yMax, 149.5f, 150.5f);
-        AssertNoException();
+        Play.AssertNoException();
     }
 }

@@ -149,7 +149,7 @@ public class HexGrid : MonoBehaviour
 	/// </summary>
 	public void GetContainingCellPosition(Vector2 screenPosition, out int x, out int y)
 	{
-		GetContainingCellPosition(ScreenToGround(screenPosition), out x, out y);
+		GetContainingCellPosition(Level.TheLevel.WorldPositionOnGround(screenPosition), out x, out y);
 	}
 
 	public GridCell GetContainingCell(Vector3 worldPosition)
@@ -162,7 +162,7 @@ public class HexGrid : MonoBehaviour
 
 	public GridCell GetContainingCell(Vector2 screenPosition)
 	{
-		return GetContainingCell(ScreenToGround(screenPosition));
+		return GetContainingCell(Level.TheLevel.WorldPositionOnGround(screenPosition));
 	}
 
 	/// <summary>
@@ -174,26 +174,7 @@ public class HexGrid : MonoBehaviour
 		int originX;
 		int originY;
 		GetContainingCellPosition(shape.Position, out originX, out originY);
-		List<GridCell> cells = new List<GridCell>();
-		foreach (GridCell.Direction[] path in shape.ComponentsDirections)
-		{
-			int x = originX;
-			int y = originY;
-			foreach (GridCell.Direction direction in path)
-			{
-				MoveInDirection(direction, ref x, ref y);
-			}
-			GridCell cell = GetCell(x, y);
-			if (cell == null && includeOutsideGrid)
-			{
-				cell = new GridCell(this, x, y);
-			}
-			if (cell != null)
-			{
-				cells.Add(cell);
-			}
-		}
-		return cells;
+		return GetCells(shape, originX, originY, includeOutsideGrid);
 	}
 
 	public List<GridCell> GetCells(BuildingShape shape)
@@ -215,18 +196,7 @@ public class HexGrid : MonoBehaviour
 	/// </summary>
 	public bool IsShapeAdjacentToEvenIfOutsideGrid(GridCell originCell, BuildingShape shape, UnitType buildingType, bool allowOrphaned, bool allowBeingPackedUp, int ignoredUnitID)
 	{
-		List<GridCell> cells = new List<GridCell>();
-		foreach (GridCell.Direction[] path in shape.ComponentsDirections)
-		{
-			int x = originCell.X;
-			int y = originCell.Y;
-			foreach (GridCell.Direction direction in path)
-			{
-				MoveInDirection(direction, ref x, ref y);
-			}
-			cells.Add(GetCell(x, y) ?? new GridCell(this, x, y));
-		}
-		return IsAdjacentTo(cells, buildingType, allowOrphaned, allowBeingPackedUp, ignoredUnitID);
+		return IsAdjacentTo(GetCells(shape, originCell.X, originCell.Y, true), buildingType, allowOrphaned, allowBeingPackedUp, ignoredUnitID);
 	}
 
 	/// <summary>
@@ -339,16 +309,37 @@ public class HexGrid : MonoBehaviour
 		}
 	}
 
+	// The cells of a shape whose origin cell is at (originX, originY); see GetCells(BuildingShape, bool)
+	private List<GridCell> GetCells(BuildingShape shape, int originX, int originY, bool includeOutsideGrid)
+	{
+		List<GridCell> cells = new List<GridCell>();
+		foreach (GridCell.Direction[] path in shape.ComponentsDirections)
+		{
+			int x = originX;
+			int y = originY;
+			foreach (GridCell.Direction direction in path)
+			{
+				MoveInDirection(direction, ref x, ref y);
+			}
+			GridCell cell = GetCell(x, y);
+			if (cell == null && includeOutsideGrid)
+			{
+				cell = new GridCell(this, x, y);
+			}
+			if (cell != null)
+			{
+				cells.Add(cell);
+			}
+		}
+		return cells;
+	}
+
 	private bool IsAdjacentTo(List<GridCell> cells, UnitType buildingType, bool allowOrphaned, bool allowBeingPackedUp, int ignoredUnitID)
 	{
 		foreach (GridCell cell in cells)
 		{
-			for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
+			foreach (GridCell neighbour in cell.GetAdjacentCells())
 			{
-				int x = cell.X;
-				int y = cell.Y;
-				MoveInDirection(direction, ref x, ref y);
-				GridCell neighbour = GetCell(x, y);
 				if (neighbour == null || cells.Contains(neighbour))
 				{
 					continue;
@@ -362,12 +353,5 @@ public class HexGrid : MonoBehaviour
 			}
 		}
 		return false;
-	}
-
-	private Vector3 ScreenToGround(Vector2 screenPosition)
-	{
-		Ray ray = Level.TheLevel.Camera.ScreenPointToRay(screenPosition);
-		float distance = (transform.position.y - ray.origin.y) / ray.direction.y;
-		return ray.origin + distance * ray.direction;
 	}
 }

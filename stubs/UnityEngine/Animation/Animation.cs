@@ -5,11 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Motion : Object
-    {
-    }
-
-    public sealed class AnimationClip : Motion
+    public sealed class AnimationClip : Object
     {
         private float m_length;
         private WrapMode m_wrapMode = WrapMode.Default;
@@ -24,16 +20,12 @@ namespace UnityEngine
         public WrapMode wrapMode { get { return m_wrapMode; } set { m_wrapMode = value; } }
     }
 
-    public class TrackedReference
-    {
-    }
-
-    public sealed class AnimationState : TrackedReference
+    public sealed class AnimationState
     {
         internal readonly AnimationClip m_clip;
-        private readonly string m_name;
+        internal readonly string m_name;
         private bool m_enabled;
-        private float m_time;
+        internal float m_time;
         private float m_speed = 1f;
         private float m_weight;
         private int m_layer;
@@ -47,11 +39,7 @@ namespace UnityEngine
             m_wrapMode = clip.wrapMode;
         }
 
-        public string name { get { return m_name; } }
-        public AnimationClip clip { get { return m_clip; } }
-        public float length { get { return m_clip.length; } }
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public float time { get { return m_time; } set { m_time = value; } }
         public float speed { get { return m_speed; } set { m_speed = value; } }
         public float weight { get { return m_weight; } set { m_weight = value; } }
         public int layer { get { return m_layer; } set { m_layer = value; } }
@@ -59,8 +47,8 @@ namespace UnityEngine
 
         public float normalizedTime
         {
-            get { return length > 0f ? m_time / length : 0f; }
-            set { m_time = value * length; }
+            get { return m_clip.length > 0f ? m_time / m_clip.length : 0f; }
+            set { m_time = value * m_clip.length; }
         }
 
         public void AddMixingTransform(Transform mix)
@@ -79,8 +67,7 @@ namespace UnityEngine
                 return;
             }
             m_time += deltaTime * m_speed;
-            if (m_wrapMode != WrapMode.Loop && m_wrapMode != WrapMode.PingPong && m_wrapMode != WrapMode.ClampForever
-                && (m_time >= length || m_time < 0f))
+            if (m_wrapMode != WrapMode.Loop && (m_time >= m_clip.length || m_time < 0f))
             {
                 m_enabled = false;
                 m_time = 0f;
@@ -92,13 +79,11 @@ namespace UnityEngine
     {
         private readonly List<AnimationState> m_states = new List<AnimationState>();
         private AnimationClip m_clip;
-        private WrapMode m_wrapMode = WrapMode.Default;
         private AnimationCullingType m_cullingType = AnimationCullingType.AlwaysAnimate;
         private Bounds m_localBounds;
 
         // The default clip.
         public AnimationClip clip { get { return m_clip; } set { m_clip = value; } }
-        public WrapMode wrapMode { get { return m_wrapMode; } set { m_wrapMode = value; } }
         public AnimationCullingType cullingType { get { return m_cullingType; } set { m_cullingType = value; } }
         public Bounds localBounds { get { return m_localBounds; } set { m_localBounds = value; } }
 
@@ -108,7 +93,7 @@ namespace UnityEngine
             {
                 foreach (AnimationState state in m_states)
                 {
-                    if (state.name == name)
+                    if (state.m_name == name)
                     {
                         return state;
                     }
@@ -129,13 +114,8 @@ namespace UnityEngine
                 Debug.LogError("AddClip: clip is null");
                 return;
             }
-            m_states.RemoveAll(s => s.name == newName);
-            AnimationState state = new AnimationState(clip, newName);
-            if (state.wrapMode == WrapMode.Default)
-            {
-                state.wrapMode = m_wrapMode;
-            }
-            m_states.Add(state);
+            m_states.RemoveAll(s => s.m_name == newName);
+            m_states.Add(new AnimationState(clip, newName));
         }
 
         public bool isPlaying
@@ -171,17 +151,8 @@ namespace UnityEngine
             {
                 return false;
             }
-            foreach (AnimationState other in m_states)
-            {
-                if (other != state && other.layer == state.layer)
-                {
-                    other.enabled = false;
-                    other.weight = 0f;
-                }
-            }
-            state.enabled = true;
-            state.weight = 1f;
-            state.time = 0f;
+            Switch(state);
+            state.m_time = 0f;
             return true;
         }
 
@@ -189,10 +160,15 @@ namespace UnityEngine
         public void CrossFade(string animation)
         {
             AnimationState state = this[animation];
-            if (state == null)
+            if (state != null)
             {
-                return;
+                Switch(state);
             }
+        }
+
+        // Stops the other states of the state's layer and gives it the full weight.
+        private void Switch(AnimationState state)
+        {
             foreach (AnimationState other in m_states)
             {
                 if (other != state && other.layer == state.layer)
@@ -223,17 +199,12 @@ namespace UnityEngine
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Loop = 2
     }
 
     public enum AnimationCullingType
     {
         AlwaysAnimate = 0,
-        BasedOnRenderers = 1,
-        BasedOnClipBounds = 2,
         BasedOnUserBounds = 3
     }
 }

@@ -17,22 +17,16 @@ namespace UnityEngine
 
         public float length { get { return m_length; } }
         public int channels { get { return m_channels; } }
-        public int frequency { get { return m_frequency; } }
         public int samples { get { return (int)(m_length * m_frequency); } }
-    }
-
-    public class AudioBehaviour : Behaviour
-    {
     }
 
     public enum AudioRolloffMode
     {
         Logarithmic = 0,
-        Linear = 1,
-        Custom = 2
+        Linear = 1
     }
 
-    public sealed class AudioSource : AudioBehaviour
+    public sealed class AudioSource : Behaviour
     {
         private AudioClip m_clip;
         private float m_volume = 1f;

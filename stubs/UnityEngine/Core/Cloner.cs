@@ -1,7 +1,7 @@
 // Stand-in for Unity: what Instantiate does. A game object (or a component's game object) is copied with its
 // whole child tree; each script's fields are copied by Unity's serialisation rule (public, not readonly, of a
 // serialisable type), references into the copied tree point to the copies, other references are shared.
-// An asset (material, texture, ...) is copied field by field.
+// A plain serialisable object in a field is copied field by field.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,20 +26,8 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject sourceRoot = original as GameObject;
-            Component sourceComponent = original as Component;
-            if (sourceComponent != null)
-            {
-                sourceRoot = sourceComponent.gameObject;
-            }
-            if (sourceRoot == null)
-            {
-                Object copy = (Object)CloneObject(original, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), true);
-                copy.NewInstanceID();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
-
+            // The game instantiates game objects and components only (never an asset).
+            GameObject sourceRoot = original is Component ? ((Component)original).gameObject : (GameObject)original;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             Engine.BeginDeferAwake();
             try
@@ -250,26 +238,16 @@ namespace UnityEngine
             return null;
         }
 
-        // A field-by-field copy of a plain object (or an asset).
+        // A field-by-field copy of a plain object.
         private static object CloneObject(object value, Dictionary<object, object> map, bool engine)
         {
             Type type = value.GetType();
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-            {
-                object dictionary = Activator.CreateInstance(type, value);
-                map[value] = dictionary;
-                return dictionary;
-            }
             object copy = RuntimeHelpers.GetUninitializedObject(type);
             map[value] = copy;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.Name == "m_instanceID" || f.Name == "m_destroyed")
-                    {
-                        continue;
-                    }
                     object fieldValue = f.GetValue(value);
                     bool copied;
                     object v = CopyValue(fieldValue, f.FieldType, map, engine || IsEngineType(t), out copied);

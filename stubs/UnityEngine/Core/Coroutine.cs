@@ -1,14 +1,9 @@
 // Stand-in for Unity: the yield instructions a coroutine can wait on.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_seconds;
 
@@ -18,10 +13,10 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+        internal readonly IEnumerator m_routine;
         internal object m_waitingOn;
         internal float m_resumeTime;
         // The frame of the last yield: a routine resumes in a later frame at the earliest.
@@ -31,7 +26,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
-            m_stack.Push(routine);
+            m_routine = routine;
         }
     }
 }

@@ -107,19 +107,17 @@ namespace UnityEngine
         }
 
         // Calls a Unity message (a parameterless method found by name, any access level) if the script has it.
-        internal static bool SendMessage(object target, string message)
+        private static void SendMessage(MonoBehaviour mb, string message)
         {
-            MethodInfo method = FindMessage(target.GetType(), message);
+            MethodInfo method = FindMessage(mb.GetType(), message);
             if (method == null)
             {
-                return false;
+                return;
             }
             try
             {
-                object result = method.Invoke(target, null);
-                IEnumerator routine = result as IEnumerator;
-                MonoBehaviour mb = target as MonoBehaviour;
-                if (routine != null && mb != null)
+                IEnumerator routine = method.Invoke(mb, null) as IEnumerator;
+                if (routine != null)
                 {
                     // Start and the like may be coroutines, as in Unity.
                     StartCoroutine(mb, routine);
@@ -129,10 +127,9 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
             }
-            return true;
         }
 
-        internal static MethodInfo FindMessage(Type type, string message)
+        private static MethodInfo FindMessage(Type type, string message)
         {
             string key = type.AssemblyQualifiedName + ":" + message;
             MethodInfo method;
@@ -183,7 +180,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void ProcessDestroyQueue()
+        private static void ProcessDestroyQueue()
         {
             while (ms_toDestroy.Count > 0)
             {
@@ -295,27 +292,9 @@ namespace UnityEngine
             return result;
         }
 
-        // An active object by name, or by a path of names from a root ("/Root/Child" or "Root/Child").
+        // An active object by name (the game looks up no paths).
         internal static GameObject Find(string name)
         {
-            if (name.IndexOf('/') >= 0)
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject go in ms_objects)
-                {
-                    if (go.active && go.transform.parent == null && go.name == rootName)
-                    {
-                        Transform t = slash < 0 ? go.transform : go.transform.Find(path.Substring(slash + 1));
-                        if (t != null && t.gameObject.active)
-                        {
-                            return t.gameObject;
-                        }
-                    }
-                }
-                return null;
-            }
             foreach (GameObject go in ms_objects)
             {
                 if (go.active && go.name == name)
@@ -353,7 +332,7 @@ namespace UnityEngine
         }
 
         // Resumes the coroutines whose wait is over (after Update, as Unity does).
-        internal static void ResumeCoroutines()
+        private static void ResumeCoroutines()
         {
             foreach (Coroutine co in ms_coroutines.ToArray())
             {
@@ -380,50 +359,32 @@ namespace UnityEngine
             {
                 return ((WWW)wait).isDone;
             }
-            if (wait is Coroutine)
-            {
-                return ((Coroutine)wait).m_done;
-            }
             return true;
         }
 
+        // Runs the routine up to its next yield, and notes what it waits on.
         private static void Step(Coroutine co)
         {
-            while (co.m_stack.Count > 0)
+            try
             {
-                IEnumerator top = co.m_stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    co.m_stack.Clear();
-                    break;
-                }
-                if (!more)
-                {
-                    co.m_stack.Pop();
-                    continue;
-                }
-                object current = top.Current;
-                if (current is IEnumerator)
-                {
-                    // A nested routine runs to its end before the outer one goes on.
-                    co.m_stack.Push((IEnumerator)current);
-                    continue;
-                }
-                co.m_waitingOn = current;
-                co.m_frame = Time.frameCount;
-                if (current is WaitForSeconds)
-                {
-                    co.m_resumeTime = Time.time + ((WaitForSeconds)current).m_seconds;
-                }
+                co.m_done = !co.m_routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                co.m_done = true;
+            }
+            if (co.m_done)
+            {
                 return;
             }
-            co.m_done = true;
+            object current = co.m_routine.Current;
+            co.m_waitingOn = current;
+            co.m_frame = Time.frameCount;
+            if (current is WaitForSeconds)
+            {
+                co.m_resumeTime = Time.time + ((WaitForSeconds)current).m_seconds;
+            }
         }
 
         // ---- the frame ----

@@ -20,11 +20,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        internal void NewInstanceID()
-        {
-            m_instanceID = ms_nextInstanceID++;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -94,11 +89,6 @@ namespace UnityEngine
         }
 
         public static Object[] FindSceneObjectsOfType(Type type)
-        {
-            return Engine.FindObjectsOfType(type).ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
         {
             return Engine.FindObjectsOfType(type).ToArray();
         }

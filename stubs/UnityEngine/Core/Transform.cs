@@ -32,7 +32,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
@@ -47,7 +46,7 @@ namespace UnityEngine
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
         }
@@ -59,7 +58,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -148,13 +147,13 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public Vector3 TransformPoint(Vector3 position)
+        internal Vector3 TransformPoint(Vector3 position)
         {
             Vector3 p = rotation * Vector3.Scale(lossyScale, position);
             return this.position + p;
         }
 
-        public Vector3 InverseTransformPoint(Vector3 position)
+        internal Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(rotation) * (position - this.position);
             Vector3 s = lossyScale;

@@ -1,11 +1,11 @@
 // Stand-in for Unity: GUI skins and styles. Text is measured with a fixed-pitch metric (see CalcSize).
 namespace UnityEngine
 {
-    public sealed class GUISkin : ScriptableObject
+    public sealed class GUISkin : Object
     {
         private GUIStyle m_label = new GUIStyle();
 
-        public GUIStyle label { get { return m_label; } set { m_label = value; } }
+        public GUIStyle label { get { return m_label; } }
     }
 
     public sealed class GUIStyleState
@@ -19,18 +19,14 @@ namespace UnityEngine
     {
         private TextAnchor m_alignment = TextAnchor.UpperLeft;
         private GUIStyleState m_normal = new GUIStyleState();
-        private int m_fontSize;
 
         public TextAnchor alignment { get { return m_alignment; } set { m_alignment = value; } }
-        public GUIStyleState normal { get { return m_normal; } set { m_normal = value; } }
+        public GUIStyleState normal { get { return m_normal; } }
 
-        // 0 means the font's own size (16 pixels here).
-        internal int fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
-
-        // Each character is half the font size wide and each line 1.25 times the font size high.
+        // The font is 16 pixels: each character is half that wide and each line 1.25 times that high.
         public Vector2 CalcSize(GUIContent content)
         {
-            float size = m_fontSize > 0 ? m_fontSize : 16f;
+            const float size = 16f;
             string[] lines = (content.text ?? string.Empty).Split('\n');
             int longest = 0;
             foreach (string line in lines)
@@ -50,7 +46,7 @@ namespace UnityEngine
             m_text = text;
         }
 
-        public string text { get { return m_text; } set { m_text = value; } }
+        internal string text { get { return m_text; } }
     }
 
     public enum TextAnchor
@@ -60,24 +56,18 @@ namespace UnityEngine
         UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleRight = 5
     }
 
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 
     public enum TextureFormat
     {
         Alpha8 = 1,
         ARGB4444 = 2,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
         DXT5 = 12,

@@ -10,13 +10,10 @@ namespace UnityEngine
         private static readonly bool[] ms_mouseHeld = new bool[3];
         private static readonly HashSet<KeyCode> ms_keysHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> ms_keysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> ms_keysUp = new HashSet<KeyCode>();
         private static readonly HashSet<string> ms_buttonsDown = new HashSet<string>();
         private static readonly HashSet<string> ms_buttonsUp = new HashSet<string>();
         private static readonly HashSet<string> ms_buttonsHeld = new HashSet<string>();
         private static readonly Dictionary<string, float> ms_axes = new Dictionary<string, float>();
-        private static readonly List<Touch> ms_touches = new List<Touch>();
-        private static DeviceOrientation ms_deviceOrientation = DeviceOrientation.LandscapeLeft;
 
         public static Vector3 mousePosition { get { return ms_mousePosition; } }
 
@@ -25,10 +22,9 @@ namespace UnityEngine
             get { return ms_keysHeld.Count > 0 || ms_buttonsHeld.Count > 0 || ms_mouseHeld[0] || ms_mouseHeld[1] || ms_mouseHeld[2]; }
         }
 
-        public static DeviceOrientation deviceOrientation { get { return ms_deviceOrientation; } }
-
-        // A desktop player has no touch screen.
-        public static Touch[] touches { get { return ms_touches.ToArray(); } }
+        // A desktop player lies on its side and has no touch screen.
+        public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
 
         public static bool GetKeyDown(KeyCode key) { return ms_keysDown.Contains(key); }
 
@@ -50,10 +46,14 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             ms_keysDown.Clear();
-            ms_keysUp.Clear();
             ms_buttonsDown.Clear();
             ms_buttonsUp.Clear();
             ms_axes.Remove("Mouse ScrollWheel");
+        }
+
+        internal static void SetAxis(string name, float value)
+        {
+            ms_axes[name] = value;
         }
 
         internal static void SetMousePosition(Vector3 position)
@@ -76,9 +76,9 @@ namespace UnityEngine
                     ms_keysDown.Add(key);
                 }
             }
-            else if (ms_keysHeld.Remove(key))
+            else
             {
-                ms_keysUp.Add(key);
+                ms_keysHeld.Remove(key);
             }
         }
 
@@ -97,16 +97,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void SetAxis(string name, float value)
-        {
-            ms_axes[name] = value;
-        }
-
-        internal static void SetDeviceOrientation(DeviceOrientation orientation)
-        {
-            ms_deviceOrientation = orientation;
-        }
-
         internal static void Reset()
         {
             ms_mousePosition = Vector3.zero;
@@ -114,48 +104,39 @@ namespace UnityEngine
             ms_keysHeld.Clear();
             ms_buttonsHeld.Clear();
             ms_axes.Clear();
-            ms_touches.Clear();
-            ms_deviceOrientation = DeviceOrientation.LandscapeLeft;
             BeginFrame();
         }
     }
 
     public struct Touch
     {
-        public int fingerId { get; internal set; }
-        public Vector2 position { get; internal set; }
-        public TouchPhase phase { get; internal set; }
-        public int tapCount { get; internal set; }
+        public int fingerId { get; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
+        public int tapCount { get; }
     }
 
     public enum TouchPhase
     {
         Began = 0,
         Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
+        Ended = 3
     }
 
     public enum DeviceOrientation
     {
-        Unknown = 0,
         Portrait = 1,
         PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        LandscapeRight = 4,
-        FaceUp = 5,
-        FaceDown = 6
+        LandscapeRight = 4
     }
 
     public enum KeyCode
     {
         None = 0,
         Backspace = 8,
-        Tab = 9,
         Return = 13,
         Escape = 27,
-        Space = 32,
         Alpha0 = 48,
         Alpha1 = 49,
         Alpha2 = 50,
@@ -165,9 +146,7 @@ namespace UnityEngine
         Alpha6 = 54,
         Alpha7 = 55,
         Alpha8 = 56,
-        Alpha9 = 57,
         S = 115,
-        Delete = 127,
         KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,

@@ -12,25 +12,17 @@ namespace UnityEngine
             m_extents = size * 0.5f;
         }
 
-        public Vector3 center { get { return m_center; } set { m_center = value; } }
-        public Vector3 size { get { return m_extents * 2f; } set { m_extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_extents; } set { m_extents = value; } }
-        public Vector3 min { get { return m_center - m_extents; } }
-        public Vector3 max { get { return m_center + m_extents; } }
+        public Vector3 center { get { return m_center; } }
+        public Vector3 size { get { return m_extents * 2f; } }
+        internal Vector3 extents { get { return m_extents; } }
 
+        // Slab test.
         public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        // Slab test; distance is where the ray enters the box (0 when it starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
         {
             float tMin = 0f;
             float tMax = float.MaxValue;
-            Vector3 lo = min;
-            Vector3 hi = max;
+            Vector3 lo = m_center - m_extents;
+            Vector3 hi = m_center + m_extents;
             for (int axis = 0; axis < 3; ++axis)
             {
                 float o = axis == 0 ? ray.origin.x : axis == 1 ? ray.origin.y : ray.origin.z;
@@ -41,7 +33,6 @@ namespace UnityEngine
                 {
                     if (o < l || o > h)
                     {
-                        distance = 0f;
                         return false;
                     }
                     continue;
@@ -58,14 +49,10 @@ namespace UnityEngine
                 tMax = Mathf.Min(tMax, t2);
                 if (tMin > tMax)
                 {
-                    distance = 0f;
                     return false;
                 }
             }
-            distance = tMin;
             return true;
         }
-
-        public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_center, m_extents); }
     }
 }

@@ -3,12 +3,12 @@ namespace UnityEngine
 {
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03;
-        public float m10, m11, m12, m13;
-        public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        internal float m00, m01, m02, m03;
+        internal float m10, m11, m12, m13;
+        internal float m20, m21, m22, m23;
+        internal float m30, m31, m32, m33;
 
-        public static Matrix4x4 identity
+        internal static Matrix4x4 identity
         {
             get
             {
@@ -21,7 +21,7 @@ namespace UnityEngine
             }
         }
 
-        public float this[int row, int column]
+        internal float this[int row, int column]
         {
             get
             {
@@ -71,7 +71,7 @@ namespace UnityEngine
             return new Vector3(x, y, z);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 v)
+        internal Vector3 MultiplyPoint3x4(Vector3 v)
         {
             return new Vector3(
                 m00 * v.x + m01 * v.y + m02 * v.z + m03,
@@ -101,7 +101,7 @@ namespace UnityEngine
         }
 
         // General inverse by Gauss-Jordan elimination; a singular matrix gives the zero matrix, as Unity does.
-        public Matrix4x4 inverse
+        internal Matrix4x4 inverse
         {
             get
             {

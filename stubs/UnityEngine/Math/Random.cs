@@ -1,15 +1,10 @@
-// Stand-in for Unity: UnityEngine.Random, one seedable generator shared by the game.
+// Stand-in for Unity: UnityEngine.Random, one generator shared by the game, started from the same seed each run.
 namespace UnityEngine
 {
     public static class Random
     {
         private static System.Random ms_random = new System.Random(0);
 
-        // Restarts the sequence, as Unity's Random.seed setter does.
-        public static int seed
-        {
-            set { ms_random = new System.Random(value); }
-        }
 
         // min inclusive, max exclusive; an empty range gives min, as Unity does.
         public static int Range(int min, int max)
@@ -19,6 +14,12 @@ namespace UnityEngine
                 return min;
             }
             return ms_random.Next(min, max);
+        }
+
+        // The sequence starts again (between tests).
+        internal static void Reset()
+        {
+            ms_random = new System.Random(0);
         }
     }
 }

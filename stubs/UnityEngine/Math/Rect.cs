@@ -29,11 +29,10 @@ namespace UnityEngine
         public float width { get { return m_width; } set { m_width = value; } }
         public float height { get { return m_height; } set { m_height = value; } }
 
-        // Setting a min edge moves it and keeps the max edge, as Unity does.
-        public float xMin { get { return m_x; } set { float max = xMax; m_x = value; m_width = max - m_x; } }
-        public float yMin { get { return m_y; } set { float max = yMax; m_y = value; m_height = max - m_y; } }
-        public float xMax { get { return m_x + m_width; } set { m_width = value - m_x; } }
-        public float yMax { get { return m_y + m_height; } set { m_height = value - m_y; } }
+        public float xMin { get { return m_x; } }
+        public float yMin { get { return m_y; } }
+        public float xMax { get { return m_x + m_width; } }
+        public float yMax { get { return m_y + m_height; } }
 
         public bool Contains(Vector2 point)
         {

@@ -6,11 +6,12 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
+        private const float NearClipPlane = 0.3f;
+        private const float FarClipPlane = 1000f;
+
         private float m_fieldOfView = 60f;
         private float m_orthographicSize = 5f;
         private bool m_orthographic;
-        private float m_nearClipPlane = 0.3f;
-        private float m_farClipPlane = 1000f;
         private float m_depth;
         private int m_cullingMask = -1;
         // The viewport in screen fractions, as Camera.rect.
@@ -19,11 +20,8 @@ namespace UnityEngine
         public float fieldOfView { get { return m_fieldOfView; } set { m_fieldOfView = value; } }
         public float orthographicSize { get { return m_orthographicSize; } set { m_orthographicSize = value; } }
         public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
-        public float nearClipPlane { get { return m_nearClipPlane; } set { m_nearClipPlane = value; } }
-        public float farClipPlane { get { return m_farClipPlane; } set { m_farClipPlane = value; } }
         public float depth { get { return m_depth; } set { m_depth = value; } }
         public int cullingMask { get { return m_cullingMask; } set { m_cullingMask = value; } }
-        public Rect rect { get { return m_rect; } set { m_rect = value; } }
 
         public Rect pixelRect
         {
@@ -41,26 +39,8 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
-        public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
-
-        // The enabled camera tagged "MainCamera".
-        public static Camera main
-        {
-            get
-            {
-                foreach (GameObject go in GameObject.FindGameObjectsWithTag("MainCamera"))
-                {
-                    Camera cam = go.GetComponent<Camera>();
-                    if (cam != null && cam.enabled)
-                    {
-                        return cam;
-                    }
-                }
-                return null;
-            }
-        }
+        private float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
         // Enabled cameras on active objects.
         public static Camera[] allCameras
@@ -68,7 +48,7 @@ namespace UnityEngine
             get
             {
                 List<Camera> cameras = new List<Camera>();
-                foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
+                foreach (Object o in Engine.FindObjectsOfType(typeof(Camera)))
                 {
                     if (((Camera)o).enabled)
                     {
@@ -99,7 +79,7 @@ namespace UnityEngine
             return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        private Vector3 ScreenToWorldPoint(Vector3 position)
         {
             Transform t = transform;
             Rect r = pixelRect;
@@ -116,10 +96,10 @@ namespace UnityEngine
         {
             if (m_orthographic)
             {
-                Vector3 start = ScreenToWorldPoint(new Vector3(position.x, position.y, m_nearClipPlane));
+                Vector3 start = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
                 return new Ray(start, transform.rotation * Vector3.forward);
             }
-            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, m_nearClipPlane));
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
             return new Ray(near, near - transform.position);
         }
 
@@ -127,7 +107,7 @@ namespace UnityEngine
         {
             Vector3 p = WorldToScreenPoint(bounds.center);
             float radius = bounds.extents.magnitude;
-            if (p.z + radius < m_nearClipPlane || p.z - radius > m_farClipPlane)
+            if (p.z + radius < NearClipPlane || p.z - radius > FarClipPlane)
             {
                 return false;
             }

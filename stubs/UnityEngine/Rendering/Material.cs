@@ -27,7 +27,7 @@ namespace UnityEngine
             name = shader != null ? shader.name : string.Empty;
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             m_shader = source.m_shader;
             m_renderQueue = source.m_renderQueue;
@@ -75,13 +75,13 @@ namespace UnityEngine
             return m_properties.TryGetValue(propertyName, out value) && value is float ? (float)value : 0f;
         }
 
-        public Color GetColor(string propertyName)
+        private Color GetColor(string propertyName)
         {
             object value;
             return m_properties.TryGetValue(propertyName, out value) && value is Color ? (Color)value : Color.white;
         }
 
-        public Texture GetTexture(string propertyName)
+        private Texture GetTexture(string propertyName)
         {
             object value;
             return m_properties.TryGetValue(propertyName, out value) ? value as Texture : null;

@@ -25,7 +25,7 @@ namespace UnityEngine
             set { m_triangles = value == null ? new int[0] : (int[])value.Clone(); }
         }
 
-        public Bounds bounds
+        internal Bounds bounds
         {
             get
             {

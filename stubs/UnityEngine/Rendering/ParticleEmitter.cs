@@ -1,5 +1,4 @@
-// Stand-in for Unity: the legacy particle emitter. Its settings are kept; Simulate counts the particles that
-// would live after the given time.
+// Stand-in for Unity: the legacy particle emitter. Its settings are kept; no particle is made or drawn.
 namespace UnityEngine
 {
     public class ParticleEmitter : Component
@@ -10,7 +9,6 @@ namespace UnityEngine
         private float m_minEnergy = 3f;
         private float m_maxEnergy = 3f;
         private Vector3 m_worldVelocity = Vector3.zero;
-        private int m_particleCount;
 
         public bool emit { get { return m_emit; } set { m_emit = value; } }
         public float minEmission { get { return m_minEmission; } set { m_minEmission = value; } }
@@ -18,18 +16,9 @@ namespace UnityEngine
         public float minEnergy { get { return m_minEnergy; } set { m_minEnergy = value; } }
         public float maxEnergy { get { return m_maxEnergy; } set { m_maxEnergy = value; } }
         public Vector3 worldVelocity { get { return m_worldVelocity; } set { m_worldVelocity = value; } }
-        internal int particleCount { get { return m_particleCount; } }
-
-        // Particles emitted at the average rate, each living the average energy.
+        // Runs the emitter ahead by deltaTime: there are no particles to move.
         public void Simulate(float deltaTime)
         {
-            if (!m_emit)
-            {
-                return;
-            }
-            float rate = (m_minEmission + m_maxEmission) * 0.5f;
-            float life = (m_minEnergy + m_maxEnergy) * 0.5f;
-            m_particleCount = Mathf.RoundToInt(rate * Mathf.Min(deltaTime, life));
         }
     }
 }

@@ -20,16 +20,15 @@ namespace UnityEngine
             Host.Log(LogType.Error, message);
         }
 
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             Host.Log(LogType.Exception, exception);
         }
     }
 
-    public enum LogType
+    internal enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4

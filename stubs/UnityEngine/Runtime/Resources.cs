@@ -1,6 +1,6 @@
 // Stand-in for Unity: UnityEngine.Resources. A TextAsset is the file <root>/<path>.<any extension> under the
 // Resources root (src/Assets/Resources by default); a GameObject (prefab) comes from the host's prefab table;
-// art (textures, sounds, materials, shaders, skins, meshes, animation clips) is a blank placeholder named
+// art (textures, sounds, materials, shaders, skins, animation clips) is a blank placeholder named
 // after the path. What cannot be found gives null, as in Unity.
 using System;
 using System.Collections.Generic;
@@ -28,41 +28,19 @@ namespace UnityEngine
             return asset;
         }
 
-        // Every asset of the type in the folder and its subfolders.
+        // Every prefab in the folder and its subfolders (the game loads only prefabs this way).
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             List<Object> result = new List<Object>();
             string folder = path.Trim('/');
-            if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance))
+            foreach (string prefabPath in Host.PrefabPaths())
             {
-                foreach (string prefabPath in Host.PrefabPaths())
+                if (folder.Length == 0 || prefabPath.StartsWith(folder + "/", StringComparison.Ordinal))
                 {
-                    if (folder.Length == 0 || prefabPath.StartsWith(folder + "/", StringComparison.Ordinal))
+                    Object asset = Load(prefabPath, systemTypeInstance);
+                    if (asset != null)
                     {
-                        Object asset = Load(prefabPath, systemTypeInstance);
-                        if (asset != null)
-                        {
-                            result.Add(asset);
-                        }
-                    }
-                }
-            }
-            else if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
-            {
-                string directory = Path.Combine(Host.ResourcesRoot, folder);
-                if (Directory.Exists(directory))
-                {
-                    List<string> files = new List<string>(Directory.GetFiles(directory, "*", SearchOption.AllDirectories));
-                    files.Sort(StringComparer.Ordinal);
-                    foreach (string file in files)
-                    {
-                        string relative = Path.GetRelativePath(Host.ResourcesRoot, file).Replace('\\', '/');
-                        string assetPath = relative.Substring(0, relative.Length - Path.GetExtension(relative).Length);
-                        Object asset = Load(assetPath, typeof(TextAsset));
-                        if (asset != null)
-                        {
-                            result.Add(asset);
-                        }
+                        result.Add(asset);
                     }
                 }
             }
@@ -82,17 +60,12 @@ namespace UnityEngine
             {
                 return Host.LoadPrefab(path);
             }
-            if (typeof(Component).IsAssignableFrom(type))
-            {
-                GameObject prefab = Host.LoadPrefab(path);
-                return prefab != null ? prefab.GetComponent(type) : null;
-            }
             if (type == typeof(TextAsset))
             {
                 string file = FindFile(path);
                 return file != null ? new TextAsset(name, File.ReadAllBytes(file)) : null;
             }
-            if (type == typeof(Texture) || type == typeof(Texture2D))
+            if (type == typeof(Texture))
             {
                 return Placeholders.Texture(name);
             }
@@ -119,16 +92,6 @@ namespace UnityEngine
                 GUISkin skin = new GUISkin();
                 skin.name = name;
                 return skin;
-            }
-            if (type == typeof(Mesh))
-            {
-                Mesh mesh = new Mesh();
-                mesh.name = name;
-                return mesh;
-            }
-            if (type == typeof(Object))
-            {
-                return Find(path, FindFile(path) != null ? typeof(TextAsset) : typeof(GameObject));
             }
             Debug.LogWarning("Resources.Load: no placeholder for type " + type.Name + " (" + path + ")");
             return null;
@@ -204,9 +167,5 @@ namespace UnityEngine
         {
             get { return new System.Text.UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); }
         }
-    }
-
-    public class ScriptableObject : Object
-    {
     }
 }

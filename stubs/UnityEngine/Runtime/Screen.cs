@@ -1,5 +1,5 @@
-// Stand-in for Unity: UnityEngine.Screen. The window size is the host's (default 1024x768); a resolution
-// change asked by the game takes effect at the end of the frame, as in Unity.
+// Stand-in for Unity: UnityEngine.Screen. The window is 1024x768 until the game changes the resolution, which
+// takes effect at the end of the frame, as in Unity.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,8 +11,8 @@ namespace UnityEngine
         private static bool ms_fullScreen;
         private static bool ms_showCursor = true;
         private static ScreenOrientation ms_orientation = ScreenOrientation.LandscapeLeft;
-        private static Resolution ms_desktop = new Resolution(1920, 1080);
-        private static Resolution[] ms_resolutions = DefaultResolutions();
+        private static readonly Resolution ms_desktop = new Resolution(1920, 1080);
+        private static readonly Resolution[] ms_resolutions = DefaultResolutions();
         private static Resolution? ms_pending;
         private static bool ms_pendingFullScreen;
 
@@ -22,7 +22,6 @@ namespace UnityEngine
         public static bool fullScreen
         {
             get { return ms_fullScreen; }
-            set { SetResolution(ms_width, ms_height, value); }
         }
 
         public static bool showCursor
@@ -66,18 +65,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void SetSize(int width, int height)
-        {
-            ms_width = width;
-            ms_height = height;
-        }
-
-        internal static void SetDisplay(Resolution desktop, Resolution[] modes)
-        {
-            ms_desktop = desktop;
-            ms_resolutions = (Resolution[])modes.Clone();
-        }
-
         private static Resolution[] DefaultResolutions()
         {
             List<Resolution> modes = new List<Resolution>();
@@ -96,8 +83,6 @@ namespace UnityEngine
             ms_fullScreen = false;
             ms_showCursor = true;
             ms_orientation = ScreenOrientation.LandscapeLeft;
-            ms_desktop = new Resolution(1920, 1080);
-            ms_resolutions = DefaultResolutions();
             ms_pending = null;
         }
     }
@@ -113,15 +98,14 @@ namespace UnityEngine
             m_height = height;
         }
 
-        public int width { get { return m_width; } set { m_width = value; } }
-        public int height { get { return m_height; } set { m_height = value; } }
+        public int width { get { return m_width; } }
+        public int height { get { return m_height; } }
 
         public override string ToString() { return m_width + " x " + m_height; }
     }
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
         Portrait = 1,
         PortraitUpsideDown = 2,
         LandscapeLeft = 3,

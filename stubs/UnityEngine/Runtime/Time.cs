@@ -1,10 +1,11 @@
-// Stand-in for Unity: UnityEngine.Time. Each frame the host runs advances time by a fixed step (default
-// 1/60 s) scaled by timeScale; realtimeSinceStartup advances by the unscaled step.
+// Stand-in for Unity: UnityEngine.Time. Each frame the host runs advances time by a fixed step (1/60 s)
+// scaled by timeScale; realtimeSinceStartup advances by the unscaled step.
 namespace UnityEngine
 {
     public static class Time
     {
-        private static float ms_step = 1f / 60f;
+        private const float Step = 1f / 60f;
+
         private static float ms_time;
         private static float ms_deltaTime;
         private static float ms_realtime;
@@ -22,23 +23,16 @@ namespace UnityEngine
             set { ms_timeScale = value < 0f ? 0f : value; }
         }
 
-        internal static float step
-        {
-            get { return ms_step; }
-            set { ms_step = value; }
-        }
-
         internal static void BeginFrame()
         {
             ++ms_frameCount;
-            ms_realtime += ms_step;
-            ms_deltaTime = ms_step * ms_timeScale;
+            ms_realtime += Step;
+            ms_deltaTime = Step * ms_timeScale;
             ms_time += ms_deltaTime;
         }
 
         internal static void Reset()
         {
-            ms_step = 1f / 60f;
             ms_time = 0f;
             ms_deltaTime = 0f;
             ms_realtime = 0f;

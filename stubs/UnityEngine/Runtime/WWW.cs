@@ -70,8 +70,7 @@ namespace UnityEngine
             ms_pending.Add(this);
         }
 
-        internal string url { get { return m_url; } }
-        public bool isDone { get { return m_isDone; } }
+        internal bool isDone { get { return m_isDone; } }
         public string text { get { return m_isDone ? m_text : string.Empty; } }
 
         // Null on success.

@@ -1,9 +1,6 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Switches a feature of the level (what the player may select, place, sell, scroll; the bars and indicators; the
-/// AI director) or of the campaign map's upgrades screens on or off. Every option starts enabled in a new level;
-/// IsEnabled tells what the flow has left it at.
+/// AI director) or of the campaign map's upgrades screens on or off. Every option starts enabled in a new level.
 /// </summary>
 public class SetEnabledCommand : Command
 {
@@ -55,9 +52,6 @@ public class SetEnabledCommand : Command
         BuildingPlacementLineSegment
     }
 
-    private static readonly HashSet<OptionType> ms_disabledOptions = new HashSet<OptionType>();
-    private static LevelBase ms_optionsLevel;
-
     private readonly OptionType m_option;
     private readonly bool m_enabled;
 
@@ -67,30 +61,8 @@ public class SetEnabledCommand : Command
         m_enabled = enabled;
     }
 
-    /// <summary>
-    /// Whether the current level's game flow has left the option enabled.
-    /// </summary>
-    public static bool IsEnabled(OptionType option)
-    {
-        return (ms_optionsLevel != LevelBase.TheLevelBase) || !ms_disabledOptions.Contains(option);
-    }
-
     public override bool Execute(GameFlowController gameFlowController, float deltaTime)
     {
-        if (ms_optionsLevel != LevelBase.TheLevelBase)
-        {
-            ms_disabledOptions.Clear();
-            ms_optionsLevel = LevelBase.TheLevelBase;
-        }
-        if (m_enabled)
-        {
-            ms_disabledOptions.Remove(m_option);
-        }
-        else
-        {
-            ms_disabledOptions.Add(m_option);
-        }
-
         switch (m_option)
         {
             // Camera and flow presentation, on any level with a game flow
@@ -142,7 +114,7 @@ public class SetEnabledCommand : Command
             case OptionType.ShowPowerIndicators: Level.TheLevel.ShowPowerIndicators = m_enabled; break;
             case OptionType.DiagonalBattle: Level.TheLevel.AllowDiagonalBattles = m_enabled; break;
 
-            // GeneralIndicator: the level reads it through IsEnabled.
+            // GeneralIndicator switches nothing: no general indicator is shown.
         }
         return true;
     }

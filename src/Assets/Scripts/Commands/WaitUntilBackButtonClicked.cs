@@ -1,38 +1,31 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// Holds the flow until the player clicks the back button of the campaign map's HUD; meanwhile the button is
 /// highlighted if the flow uses highlighting.
 /// </summary>
-public class WaitUntilBackButtonClicked : Command
+public class WaitUntilBackButtonClicked : WaitUntilEventCommand
 {
-    private bool m_listening;
-    private bool m_clicked;
-
-    public override bool Execute(GameFlowController gameFlowController, float deltaTime)
+    protected override void Listen(bool listen)
     {
-        if (!m_listening)
+        if (listen)
         {
-            m_listening = true;
-            m_clicked = false;
             UpgradesHUDAbstractInterface.OnBackButtonClicked += OnBackButtonClicked;
-            if (gameFlowController.UseHighlighting)
-            {
-                gameFlowController.AddHighlightedItems(UpgradesHUDAbstractInterface.GetUIElementsForBackButton());
-            }
         }
-        if (!m_clicked)
+        else
         {
-            return false;
+            UpgradesHUDAbstractInterface.OnBackButtonClicked -= OnBackButtonClicked;
         }
+    }
 
-        UpgradesHUDAbstractInterface.OnBackButtonClicked -= OnBackButtonClicked;
-        gameFlowController.RemoveHighlightedItems(UpgradesHUDAbstractInterface.GetUIElementsForBackButton());
-        m_listening = false;
-        return true;
+    protected override IEnumerable<UIElement> HighlightedItems()
+    {
+        return UpgradesHUDAbstractInterface.GetUIElementsForBackButton();
     }
 
     private bool OnBackButtonClicked()
     {
-        m_clicked = true;
+        m_happened = true;
         return true;
     }
 }

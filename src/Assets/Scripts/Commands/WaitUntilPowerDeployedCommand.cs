@@ -3,17 +3,16 @@ using System.Collections.Generic;
 /// <summary>
 /// Holds the flow until the player has applied a power of the given type to one of their units.
 /// </summary>
-public class WaitUntilPowerDeployedCommand : Command
+public class WaitUntilPowerDeployedCommand : WaitUntilNewUnitCommand
 {
     private readonly PowerType m_powerType;
-    private List<Unit> m_unitsWithPowerBefore;
 
     public WaitUntilPowerDeployedCommand(PowerType powerType)
     {
         m_powerType = powerType;
     }
 
-    public override bool Execute(GameFlowController gameFlowController, float deltaTime)
+    protected override List<Unit> Units(GameFlowController gameFlowController)
     {
         List<Unit> unitsWithPower = new List<Unit>();
         foreach (Unit unit in gameFlowController.BattleField.Units)
@@ -23,22 +22,6 @@ public class WaitUntilPowerDeployedCommand : Command
                 unitsWithPower.Add(unit);
             }
         }
-
-        if (m_unitsWithPowerBefore == null)
-        {
-            m_unitsWithPowerBefore = unitsWithPower;
-            return false;
-        }
-
-        foreach (Unit unit in unitsWithPower)
-        {
-            if (!m_unitsWithPowerBefore.Contains(unit))
-            {
-                m_unitsWithPowerBefore = null;
-                return true;
-            }
-        }
-        m_unitsWithPowerBefore = unitsWithPower;
-        return false;
+        return unitsWithPower;
     }
 }

@@ -1,13 +1,13 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// Holds the flow until the player selects the upgrade at the given line and level on the upgrades screen;
 /// meanwhile its button is highlighted if the flow uses highlighting.
 /// </summary>
-public class WaitUntilUpgradeSelected : Command
+public class WaitUntilUpgradeSelected : WaitUntilEventCommand
 {
     private readonly int m_line;
     private readonly int m_level;
-    private bool m_listening;
-    private bool m_selected;
 
     public WaitUntilUpgradeSelected(int line, int level)
     {
@@ -15,32 +15,26 @@ public class WaitUntilUpgradeSelected : Command
         m_level = level;
     }
 
-    public override bool Execute(GameFlowController gameFlowController, float deltaTime)
+    protected override void Listen(bool listen)
     {
-        if (!m_listening)
+        if (listen)
         {
-            m_listening = true;
-            m_selected = false;
             UpgradesScreenAbstractInterface.OnUpgradeSelected += OnUpgradeSelected;
-            if (gameFlowController.UseHighlighting)
-            {
-                gameFlowController.AddHighlightedItems(UpgradesScreenAbstractInterface.GetUIElementsForUpgrade(m_line, m_level));
-            }
         }
-        if (!m_selected)
+        else
         {
-            return false;
+            UpgradesScreenAbstractInterface.OnUpgradeSelected -= OnUpgradeSelected;
         }
+    }
 
-        UpgradesScreenAbstractInterface.OnUpgradeSelected -= OnUpgradeSelected;
-        gameFlowController.RemoveHighlightedItems(UpgradesScreenAbstractInterface.GetUIElementsForUpgrade(m_line, m_level));
-        m_listening = false;
-        return true;
+    protected override IEnumerable<UIElement> HighlightedItems()
+    {
+        return UpgradesScreenAbstractInterface.GetUIElementsForUpgrade(m_line, m_level);
     }
 
     private bool OnUpgradeSelected(int line, int level)
     {
-        m_selected |= (line == m_line) && (level == m_level);
+        m_happened |= (line == m_line) && (level == m_level);
         return true;
     }
 }

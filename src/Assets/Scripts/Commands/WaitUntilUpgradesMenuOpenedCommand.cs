@@ -1,32 +1,23 @@
 /// <summary>
 /// Holds the flow until the player opens the upgrades screen from the campaign map's HUD.
 /// </summary>
-public class WaitUntilUpgradesMenuOpenedCommand : Command
+public class WaitUntilUpgradesMenuOpenedCommand : WaitUntilEventCommand
 {
-    private bool m_listening;
-    private bool m_opened;
-
-    public override bool Execute(GameFlowController gameFlowController, float deltaTime)
+    protected override void Listen(bool listen)
     {
-        if (!m_listening)
+        if (listen)
         {
-            m_listening = true;
-            m_opened = false;
             UpgradesHUDAbstractInterface.OnUpgradesMenuOpened += OnUpgradesMenuOpened;
         }
-        if (!m_opened)
+        else
         {
-            return false;
+            UpgradesHUDAbstractInterface.OnUpgradesMenuOpened -= OnUpgradesMenuOpened;
         }
-
-        UpgradesHUDAbstractInterface.OnUpgradesMenuOpened -= OnUpgradesMenuOpened;
-        m_listening = false;
-        return true;
     }
 
     private bool OnUpgradesMenuOpened()
     {
-        m_opened = true;
+        m_happened = true;
         return true;
     }
 }

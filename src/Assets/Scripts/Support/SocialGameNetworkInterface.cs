@@ -15,8 +15,6 @@ public class SocialGameNetworkInterface : AsynchronousInterface
 {
 	private const string LeaderboardName = "Highscore";
 
-	private static readonly List<AchievementDescription> ms_achievementDescriptions = new List<AchievementDescription>();
-
 	public static bool AuthenticatedActiveProfilesAccount { get; set; }
 
 	public override void RemoveCallbacks()
@@ -110,19 +108,11 @@ public class SocialGameNetworkInterface : AsynchronousInterface
 	}
 
 	/// <summary>
-	/// Keeps the achievement descriptions the network sent: one achievement a line, its fields separated by tabs
-	/// in AchievementDescription's order.
+	/// The achievement descriptions the network sent; the game names its achievements from its own list
+	/// (Achievements.AchievementNameFromIDentifier), so they are not kept.
 	/// </summary>
 	public static void CacheAchivementDescriptions(string achievementDescriptions)
 	{
-		ms_achievementDescriptions.Clear();
-		foreach (string line in achievementDescriptions.Split('\n'))
-		{
-			if (line.Trim().Length > 0)
-			{
-				ms_achievementDescriptions.Add(new AchievementDescription(new List<string>(line.TrimEnd('\r').Split('\t'))));
-			}
-		}
 	}
 
 	public static void OpenDashboard()

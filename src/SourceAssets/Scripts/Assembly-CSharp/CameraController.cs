@@ -19,8 +19,8 @@ public class CameraController
         public readonly float MaxVelocity;
         public readonly float Friction;         // Seconds the momentum takes to die away
         public readonly float FrictionDelay;    // A drag held still for longer than this stops without momentum
-        public readonly Camera Camera;
 
+        // The camera is not kept: the CameraController moves the one it is given
         public ScrollDetails(float minimumX, float maximumX, float dragScale, float velocityScalar, float maxVelocity, float friction, float frictionDelay, Camera camera)
         {
             MinimumX = minimumX;
@@ -30,7 +30,6 @@ public class CameraController
             MaxVelocity = maxVelocity;
             Friction = friction;
             FrictionDelay = frictionDelay;
-            Camera = camera;
         }
     }
 

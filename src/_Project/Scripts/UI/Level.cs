@@ -169,11 +169,8 @@ public class Level : LevelBase
     public FingerID TrackingFingerPlayer2 { get; private set; }
 
     // Events that the game flow waits for
-    public bool TooltipShowing { get; private set; }
     public MovementOrder LastPlayerMovementOrder { get; private set; }
     public int PlayerMovementOrderCount { get; private set; }
-    public PowerType LastDeployedPowerType { get; private set; }
-    public Side LastContactAttackedBuildingSide { get; private set; }
     public int BuildingsPackedUpCount { get; private set; }
 
     public Func<Unit, bool> OnUnitDeployed;
@@ -263,7 +260,6 @@ public class Level : LevelBase
 
     private bool m_resourcesBarEnabled = true;
     private bool m_pauseButtonEnabled = true;
-    private bool m_unitsBarEnabled = true;
     private float m_timeStepRemainder;
     private Vector2 m_previousFingerPosition;
     private int m_selectedBuildingIndex = -1;
@@ -1340,21 +1336,7 @@ public class Level : LevelBase
     public void EnableUnitsMenuBar(UnitsMenuBar unitsMenuBar, bool enable)
     {
         if (unitsMenuBar != null)
-            unitsMenuBar.Enabled = enable && m_unitsBarEnabled;
-    }
-
-    /// <summary>
-    /// Shows or hides the players' units bars (the game flow hides them during introductions).
-    /// </summary>
-    public bool UnitsBarEnabled
-    {
-        get { return m_unitsBarEnabled; }
-        set
-        {
-            m_unitsBarEnabled = value;
-            foreach (UnitsMenuBar unitsMenuBar in m_unitsMenuBars)
-                unitsMenuBar.Enabled = value;
-        }
+            unitsMenuBar.Enabled = enable;
     }
 
     public void SetInfoBarMessage(Side side, LocalizedStringID stringID)
@@ -1420,14 +1402,13 @@ public class Level : LevelBase
              : name;
     }
 
+    // The game flow waits on the tooltip's own Enabled (WaitUntilTooltipDisplayedCommand)
     public void TooltipOpened()
     {
-        TooltipShowing = true;
     }
 
     public void TooltipClosed()
     {
-        TooltipShowing = false;
     }
 
     public void CutsceneEnded()
@@ -1636,7 +1617,6 @@ public class Level : LevelBase
 
     public void PowerDeployed(PowerType powerType, Side side)
     {
-        LastDeployedPowerType = powerType;
         if (!Multiplayer)
             ProfileManager.PowerDeployed(powerType, side);
     }
@@ -2007,9 +1987,9 @@ public class Level : LevelBase
         m_disruptedPlayerBuildings.Remove(buildingUnit);
     }
 
+    // The game flow waits on the attackers' own state (WaitUntilBuildingContactAttackCommand)
     public void BuildingContactAttackStarted(BuildingUnit buildingUnit)
     {
-        LastContactAttackedBuildingSide = buildingUnit.Side;
     }
 
     /// <summary>
