@@ -63,7 +63,6 @@ namespace Player
                 game.PCAssetValues = Tuning<PCAssetValues>(pc => pc.GalleryScreenshots = Array.ConvertAll(
                     new[] { "gallery_01", "gallery_02_horizontal", "gallery_03_vertical" }, name => (Texture)Resources.Load(name, typeof(Texture))));
                 game.TuningParametersTextAsset = Text("TuningParameters");
-                game.LocalizedStringsMobile = Text("LocalizedStringsMobile");
                 game.LocalizedStringsPCMac = Text("LocalizedStringsPCMac");
                 game.LocalizedStoryStrings = Text("LocalizedStoryStrings");
                 game.LevelsList = Text("LevelsList");

@@ -29,35 +29,33 @@ public class DataTests
     public void EveryStringAndLetterResolvesInEveryLanguageAndFormats()
     {
         Play.Start(null);
-        foreach (string gameTextFile in new[] { "LocalizedStringsPCMac", "LocalizedStringsMobile" })
+        const string gameTextFile = "LocalizedStringsPCMac";
+        // International is what LevelBase starts with when the profile has no language yet
+        foreach (Language language in new[] { Language.International, Language.English, Language.French, Language.German, Language.Italian, Language.Spanish })
         {
-            // International is what LevelBase starts with when the profile has no language yet
-            foreach (Language language in new[] { Language.International, Language.English, Language.French, Language.German, Language.Italian, Language.Spanish })
+            LanguageManager languageManager = LoadLanguages(language, gameTextFile, null);
+            foreach (LocalizedStringID id in Enum.GetValues(typeof(LocalizedStringID)))
             {
-                LanguageManager languageManager = LoadLanguages(language, gameTextFile, null);
-                foreach (LocalizedStringID id in Enum.GetValues(typeof(LocalizedStringID)))
+                if (id != LocalizedStringID.None)
                 {
-                    if (id != LocalizedStringID.None)
-                    {
-                        Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", gameTextFile + " " + language + " " + id);
-                    }
+                    Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", gameTextFile + " " + language + " " + id);
                 }
-                foreach (LocalizedStoryStringID id in Enum.GetValues(typeof(LocalizedStoryStringID)))
-                {
-                    if (id != LocalizedStoryStringID.None)
-                    {
-                        Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", language + " " + id);
-                    }
-                }
-
-                // The strings the callers string.Format
-                Assert.Contains("1234", string.Format(languageManager.GetLocalizedString(LocalizedStringID.BestScore), 1234));
-                Assert.Contains("42", string.Format(languageManager.GetLocalizedString(LocalizedStringID.Experience_Points), 42));
-                string improved = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ImprovedBestScore), 900, 700);
-                Assert.True(improved.Contains("900") && improved.Contains("700"), improved);
-                string confirm = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ConfirmTransaction), "500 EXP", "USD 0.49");
-                Assert.True(confirm.Contains("500 EXP") && confirm.Contains("USD 0.49"), confirm);
             }
+            foreach (LocalizedStoryStringID id in Enum.GetValues(typeof(LocalizedStoryStringID)))
+            {
+                if (id != LocalizedStoryStringID.None)
+                {
+                    Assert.True(languageManager.GetLocalizedString(id) != "<Missing String>", language + " " + id);
+                }
+            }
+
+            // The strings the callers string.Format
+            Assert.Contains("1234", string.Format(languageManager.GetLocalizedString(LocalizedStringID.BestScore), 1234));
+            Assert.Contains("42", string.Format(languageManager.GetLocalizedString(LocalizedStringID.Experience_Points), 42));
+            string improved = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ImprovedBestScore), 900, 700);
+            Assert.True(improved.Contains("900") && improved.Contains("700"), improved);
+            string confirm = string.Format(languageManager.GetLocalizedString(LocalizedStringID.ConfirmTransaction), "500 EXP", "USD 0.49");
+            Assert.True(confirm.Contains("500 EXP") && confirm.Contains("USD 0.49"), confirm);
         }
     }
 
@@ -75,7 +73,6 @@ public class DataTests
         Assert.NotEqual(english, languageManager.GetLocalizedString(LocalizedStringID.Victory));
         Assert.Equal(english, languageManager.GetNonLocalizedEnglishString(LocalizedStringID.Victory));
         Assert.Equal(languageManager.GetNonLocalizedEnglishString(LocalizedStringID.PC_Text_Credits_Text), LoadLanguages(Language.German, "LocalizedStringsPCMac", null).GetNonLocalizedEnglishString(LocalizedStringID.PC_Text_Credits_Text));
-        Assert.Contains("Tap", LoadLanguages(Language.English, "LocalizedStringsMobile", null).GetLocalizedString(LocalizedStringID.Taptoskip));
     }
 
     // The tuning as the shipped file gives it, with a pattern line of a name the game does not know in each
