@@ -93,8 +93,8 @@ namespace Player
             // units and buildings), 6 to 10 past the middle of the field (the targets they point at)
             for (int i = 0; i < 5; ++i)
             {
-                Marker(grid, "SpawnPoint" + (i + 1), grid.CellCountX - 1, i);
-                Marker(grid, "SpawnPoint" + (i + 6), RightCampLimitX + 1, i);
+                Marker(grid, "SpawnPoint" + (i + 1), RightCampLimitX, i);
+                Marker(grid, "SpawnPoint" + (i + 6), grid.CellCountX - 1, i);
                 Marker(grid, "HexTag" + (i + 1), LeftCampLimitX - 1, i);
                 Marker(grid, "HexTag" + (i + 6), 13, i);
             }

@@ -86,7 +86,7 @@ public class AITests
         AITuningValues aitv = director.GetComponent<AITuningValues>();
         AttackAction attack = new AttackAction(director, aitv);
         Assert.Equal(2, director.CurrentAttackWaveCount);
-        Assert.Equal(8, director.CommandPowerAvailable);  // the authored 9, less the general's
+        Assert.Equal(9, director.CommandPowerAvailable);  // the authored 9 (the general costs none)
 
         bool reevaluate;
         Assert.Equal(0f, attack.CalculateScore());
@@ -104,47 +104,61 @@ public class AITests
         List<BattleUnit> wave = new List<BattleUnit>(director.UnitsOnField);
         Assert.Equal(4, wave.Count);
         Assert.All(wave, unit => Assert.True(unit.Cell.X >= 15 && unit.Side == Side.Right));
-        Assert.Equal(4, director.CommandPowerAvailable);
+        Assert.Equal(5, director.CommandPowerAvailable);
 
-        // one unit of command power left for a wave of four
+        // one unit of command power left for a wave of four: the marching units may not be disbanded, so the
+        // director picks another wave; a unit standing still may, and is disbanded first
         director.ProduceAttackingPattern(Definition(AttackingPatternType.SamuraiCharge));
         director.ProduceAttackingPattern(Definition(AttackingPatternType.SpearAdvance));
-        for (int y = 0; y < 3; y++)
-            Assert.NotNull(director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(18, y == 2 ? 4 : y)));
+        BattleUnit[] samurai = new BattleUnit[4];
+        for (int y = 0; y < 4; y++)
+            samurai[y] = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(18, y < 2 ? y : y + 1));
+        Host.RunFrames(120);
         Assert.Equal(1, director.CommandPowerAvailable);
         Assert.Equal(aitv.AttackScore / 4, attack.CalculateScore());
         Assert.Equal(AIAction.Status.InsufficientCommandPower, attack.ExecuteAction());
         Assert.Equal(3, attack.NumUnitsNeedingDisband);
-        Assert.Equal(AIActionType.DisbandUnit, attack.NextActionType(AIAction.Status.InsufficientCommandPower, out reevaluate));
+        Assert.Equal(AIActionType.None, attack.NextActionType(AIAction.Status.InsufficientCommandPower, out reevaluate));
+        Assert.False(reevaluate);
         Assert.Equal(2, director.AvailableAttackingPatterns.Length);
+        foreach (BattleUnit unit in samurai)
+            unit.Stop();
+        Host.RunFrames(120);
+        Assert.Equal(aitv.AttackScore, attack.CalculateScore());
+        Assert.Equal(AIActionType.DisbandUnit, attack.NextActionType(AIAction.Status.InsufficientCommandPower, out reevaluate));
+        Assert.True(reevaluate);
 
         Host.RunFrames(600);
         Assert.Contains(wave, unit => unit.Cell.X < 15);
     }
 
-    // Disbanding trades marching units that lost men for fresh ones, the weakest first, and all or nothing.
+    // Disbanding takes the units standing still (not the general), the weakest first, and all or nothing.
     [Fact]
-    public void DisbandingTakesTheWeakestWeakenedUnits()
+    public void DisbandingTakesTheWeakestStandingUnits()
     {
         AIDirector director = LoadBattle(null);
         DisbandUnitAction disband = new DisbandUnitAction(director, director.GetComponent<AITuningValues>());
         BattleUnit intact = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(19, 0));
-        BattleUnit weak = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(19, 2));
+        BattleUnit weak = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(19, 3));
         BattleUnit weaker = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(19, 4));
+        BattleUnit marching = director.TryDeployBattleUnit(UnitType.Samurai, Level.TheLevel.BattleField.GetGridCell(17, 1));
+        intact.Stop();
+        weak.Stop();
+        weaker.Stop();
         Host.RunFrames(120);
         weak.SetAtomCount(3);
         weaker.SetAtomCount(2);
         Assert.Equal(0f, disband.CalculateScore());
 
-        Assert.Equal(AIAction.Status.Failed, disband.ExecuteAction(3));
+        Assert.Equal(AIAction.Status.Failed, disband.ExecuteAction(4));
         Assert.False(weak.IsDisbanding || weaker.IsDisbanding || intact.IsDisbanding);
         Assert.Equal(AIAction.Status.Success, disband.ExecuteAction());
         Assert.True(weaker.IsDisbanding);
         Assert.False(weak.IsDisbanding);
-        Assert.Equal(AIAction.Status.Success, disband.ExecuteAction(1));
-        Assert.True(weak.IsDisbanding);
+        Assert.Equal(AIAction.Status.Success, disband.ExecuteAction(2));
+        Assert.True(weak.IsDisbanding && intact.IsDisbanding);
         Assert.Equal(AIAction.Status.Failed, disband.ExecuteAction(1));
-        Assert.False(intact.IsDisbanding);
+        Assert.False(marching.IsDisbanding);
     }
 
     // A reactive defence scores by the enemies closing on its point (the closer, the more) less the defenders

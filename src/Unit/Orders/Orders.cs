@@ -18,8 +18,8 @@ public enum Orders : int
 	WalkSlow,
 	EquipRangeWeapon,
 	Special,
-	Standoff,
-	Spearwall,
-	Tsk,
-	OhYeah
+	Standoff = None,
+	Spearwall = Special,
+	Tsk = Attack,
+	OhYeah = Defend
 }

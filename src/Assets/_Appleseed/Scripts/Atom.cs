@@ -1307,7 +1307,7 @@ public abstract class Atom
                 targetPosition = GetMissPosition(this, enemyAtom);
             }
 
-            firingOrder = suppressAim ? Orders.Aim : Orders.Fire;
+            firingOrder = suppressAim ? Orders.Fire : Orders.Aim;
         }
 
         if (soundTuning)

@@ -385,8 +385,8 @@ public class Level : LevelBase
         AllowDeselectingUnits = AllowDeselectMenuBarOptions = AllowMoveAfterBattle = true;
         GeneralCanFight = ShowPowerIndicators = CanShowTooltip = CanShowTooltipForDeployedUnit = true;
         CanShowBuildingPlacementLineSegment = ShowVictoryConditions = UpdateVictoryConditions = true;
-        CanZoom = AIDirectorEnabled = true;
-        AllowUnitSelectionOnlyInIndicatedCells = AllowDiagonalBattles = KeepSlotOnDeployUnit = Force100PercentArmour = false;
+        CanZoom = AIDirectorEnabled = AllowDiagonalBattles = true;
+        AllowUnitSelectionOnlyInIndicatedCells = KeepSlotOnDeployUnit = Force100PercentArmour = false;
     }
 
     protected override void Start()

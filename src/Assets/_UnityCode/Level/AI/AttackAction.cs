@@ -36,8 +36,8 @@ public class AttackAction : AIAction
 	#region public methods
 
 	/// <summary>
-	/// Worth the full score once the bar holds a whole wave and the command power to deploy it is free, a part
-	/// of it for a part of either; held back for a while after a reactive defence.
+	/// Worth the full score once the bar holds a whole wave and the command power to deploy it is free or held by
+	/// units that may be disbanded, a part of it for a part of either; held back for a while after a reactive defence.
 	/// </summary>
 	public override float CalculateScore()
 	{
@@ -48,7 +48,7 @@ public class AttackAction : AIAction
 		}
 		int commandPowerNeeded = CommandPowerNeeded(wave);
 		float readiness = (float)wave.Count / WaveSize;
-		float affordability = commandPowerNeeded == 0 ? 1.0f : Mathf.Clamp01((float)CommandPowerAvailableSoon / commandPowerNeeded);
+		float affordability = commandPowerNeeded == 0 ? 1.0f : Mathf.Clamp01((float)(CommandPowerAvailableSoon + m_director.GetNumDisbandableUnits()) / commandPowerNeeded);
 		float score = m_aitv.AttackScore * readiness * affordability;
 		if (m_director.RecentlyDefended)
 		{
@@ -100,10 +100,16 @@ public class AttackAction : AIAction
 	}
 
 	/// <summary>
-	/// A wave short of patterns makes one first; a wave short of command power frees it by disbanding.
+	/// A wave short of patterns makes one first; a wave short of command power frees it by disbanding, if there are
+	/// units enough to disband: else nothing, and the director picks the size of another wave.
 	/// </summary>
 	public override AIActionType NextActionType(Status status, out bool needsImmediateReevaluation)
 	{
+		if (status == Status.InsufficientCommandPower && m_director.GetNumDisbandableUnits() < NumUnitsNeedingDisband)
+		{
+			needsImmediateReevaluation = false;
+			return AIActionType.None;
+		}
 		return ActionForShortage(status, AIActionType.CreateAttackingPattern, out needsImmediateReevaluation);
 	}
 

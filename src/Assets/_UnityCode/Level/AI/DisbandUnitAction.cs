@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Frees command power for another action by trading marching units that have lost men for fresh ones:
-/// disbands the weakened units, the weakest first. Only run when another action asks for it, so it never
-/// scores by itself.
+/// Frees command power for another action: disbands the units the director may disband, the weakest first.
+/// Only run when another action asks for it, so it never scores by itself.
 /// </summary>
 public class DisbandUnitAction : AIAction
 {
@@ -30,8 +29,7 @@ public class DisbandUnitAction : AIAction
 		List<BattleUnit> candidates = new List<BattleUnit>();
 		foreach (BattleUnit battleUnit in m_director.UnitsOnField)
 		{
-			if (!battleUnit.IsDisbanding && !battleUnit.HasSkill(SkillType.NoCommand) && m_director.CanDisband(battleUnit)
-				&& battleUnit.AliveAtomCount < battleUnit.InitialAtomCount)
+			if (!battleUnit.IsDisbanding && !battleUnit.HasSkill(SkillType.NoCommand) && m_director.CanDisband(battleUnit))
 			{
 				candidates.Add(battleUnit);
 			}

@@ -2963,7 +2963,7 @@ public abstract partial class BattleUnit : Unit
 		SoundTuningStart,
 		SoundTuning,
 		WaitMove = Wait,
-		Walking = Move,
+		Walking = Wait,
 		Ready = Wait,
 	}
 
