@@ -887,6 +887,8 @@ public class LevelBase : MonoBehaviour
     protected virtual void LoadState(TextReader reader)
     {
         reader.ReadLine();
+        GameFlowController gameFlowController = m_gameFlowController;
+        m_gameFlowController = null; // A save without a game flow was made after the flow ended
         bool loadingCompleted = false;
         while (!loadingCompleted)
         {
@@ -897,6 +899,7 @@ public class LevelBase : MonoBehaviour
                     m_cameraController.LoadState(reader);
                     break;
                 case "gameflow":
+                    m_gameFlowController = gameFlowController;
                     m_gameFlowController.LoadState(reader);
                     break;
                 default:

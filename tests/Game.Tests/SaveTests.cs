@@ -98,4 +98,37 @@ public class SaveTests
             File.Delete(SaveFile);
         }
     }
+
+    // Chap2_30_GP's game flow switches the bars and the victory condition off, then on again before it ends: a save
+    // made with them off resumes with them off, and one made after the flow's end resumes with the flow ended.
+    [Fact]
+    public void ABattleResumesItsGameFlowWhereItWas()
+    {
+        const string battle = "Chap2_30_GP";
+        try
+        {
+            File.Delete(SaveFile);
+            string data = Play.Start(battle);
+            Host.RunFrames(120);
+            Host.CloseWindow();
+            Play.Restart(battle, data);
+            Host.RunFrames(60);
+            Assert.False(Play.Showing("TopBar"));
+            Assert.Equal(0f, Level.TheLevel.VictoryConditionTimer);
+
+            Host.RunFrames(1200);
+            float timer = Level.TheLevel.VictoryConditionTimer;
+            Assert.True(Play.Showing("TopBar") && timer > 0);
+            Host.CloseWindow();
+            Play.Restart(battle, data);
+            Host.RunFrames(60);
+            Assert.True(Play.Showing("TopBar"));
+            Assert.True(Level.TheLevel.VictoryConditionTimer > timer);
+            Play.AssertNoException();
+        }
+        finally
+        {
+            File.Delete(SaveFile);
+        }
+    }
 }

@@ -1,6 +1,7 @@
 /// <summary>
 /// Switches a feature of the level (what the player may select, place, sell, scroll; the bars and indicators; the
-/// AI director) or of the campaign map's upgrades screens on or off. Every option starts enabled in a new level.
+/// AI director) or of the campaign map's upgrades screens on or off. Every option starts enabled in a new level;
+/// a battle keeps what its flow switched, to save it.
 /// </summary>
 public class SetEnabledCommand : Command
 {
@@ -63,6 +64,8 @@ public class SetEnabledCommand : Command
 
     public override bool Execute(GameFlowController gameFlowController, float deltaTime)
     {
+        if (Level.TheLevel != null)
+            Level.TheLevel.GameFlowSwitches[m_option] = m_enabled;
         switch (m_option)
         {
             // Camera and flow presentation, on any level with a game flow

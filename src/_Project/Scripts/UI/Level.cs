@@ -991,6 +991,9 @@ public class Level : LevelBase
 
     // ---- Saving and resuming
 
+    // What the game flow's SetEnabled commands have switched in this battle, saved with it
+    public readonly Dictionary<SetEnabledCommand.OptionType, bool> GameFlowSwitches = new Dictionary<SetEnabledCommand.OptionType, bool>();
+
     // The battle is saved when the application goes to the background; it is not needed once it comes back
     private new void OnApplicationPause(bool pause)
     {
@@ -1008,8 +1011,8 @@ public class Level : LevelBase
     }
 
     /// <summary>
-    /// The battle's own state before the camera and the game flow: its clock, the resources, every unit standing
-    /// (with where it stands, then its own state), the battle field and the players' units bars.
+    /// The battle's own state before the camera and the game flow: its clock, the resources, the game flow's switches,
+    /// every unit standing (with where it stands, then its own state), the battle field and the players' units bars.
     /// </summary>
     protected override void SaveState(StreamWriter writer)
     {
@@ -1019,6 +1022,8 @@ public class Level : LevelBase
         writer.WriteLine(string.Format("{0} {1} {2} {3} {4}", "state", m_gameTime, GameplayTimer, VictoryConditionTimer, UnitLossesCountPlayer1));
         for (int player = 0; player < m_resources.Length; ++player)
             writer.WriteLine("resources " + player + " " + string.Join(" ", Array.ConvertAll(m_resources[player], amount => amount.ToString())));
+        foreach (KeyValuePair<SetEnabledCommand.OptionType, bool> option in GameFlowSwitches)
+            writer.WriteLine(string.Format("{0} {1} {2}", "enabled", option.Key, option.Value));
 
         foreach (Unit unit in BattleField.Units)
         {
@@ -1063,6 +1068,10 @@ public class Level : LevelBase
                     float[] resources = m_resources[int.Parse(words[1])];
                     for (int i = 0; i < resources.Length; ++i)
                         resources[i] = float.Parse(words[2 + i]);
+                    break;
+                case "enabled":
+                    SetEnabledCommand.OptionType option = (SetEnabledCommand.OptionType)Enum.Parse(typeof(SetEnabledCommand.OptionType), words[1]);
+                    new SetEnabledCommand(option, bool.Parse(words[2])).Execute(m_gameFlowController, 0);
                     break;
                 case "unit":
                     UnitType unitType = (UnitType)Enum.Parse(typeof(UnitType), words[1]);
