@@ -219,12 +219,18 @@ namespace Player
             return models;
         }
 
-        // The UI atlas: one sprite for every ManagedTextureID, named after it.
+        // The UI atlas: one sprite for every ManagedTextureID, named after it, 64x32 but for the sizes a layout
+        // measures: the options' slider bar, long enough for its tab (64 wide) to slide over 0.8 of it, and the
+        // mark laid over the bottom of an upgrades category's button, small enough to leave the button clickable.
         private static tk2dSpriteCollectionData UIAtlas()
         {
             tk2dSpriteCollectionData atlas = new GameObject("UIAtlas").AddComponent<tk2dSpriteCollectionData>();
             string[] names = Enum.GetNames(typeof(ManagedTextureID));
             atlas.SpriteDefinitions = Array.ConvertAll(names, name => new tk2dSpriteDefinition { name = name, width = 64, height = 32, uvs = new Vector2[4] });
+            atlas.SpriteDefinitions[Array.IndexOf(names, "sliderBase")].width = 256;
+            tk2dSpriteDefinition mark = atlas.SpriteDefinitions[Array.IndexOf(names, "upgradedOne")];
+            mark.width = 24;
+            mark.height = 12;
             atlas.TextureName = "UIAtlas";
             atlas.Transparent = true;
             return atlas;

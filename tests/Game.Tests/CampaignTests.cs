@@ -103,8 +103,9 @@ public class CampaignTests
         Play.Click(52, 20, 100);    // back, as the tutorial asks
         Assert.True(profile.CompletedJapanMapTutorial);
 
-        Play.Click(892, 20, 60);
-        Play.Click(600, 544, 30);
+        Play.Click(892, 20, 60);    // the screen opens on the Trading Post
+        Play.Click(600, 544, 30);   // the Dojo again, its upgrade marked on its button
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.PC_Dojo_Upgrades)));
         Play.Click(184, 324, 30);   // the next upgrade of the line: 300 points
         Play.Click(954, 324, 30);
         Assert.Equal(points - 100, profile.Experience);

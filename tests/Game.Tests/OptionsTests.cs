@@ -71,9 +71,9 @@ public class OptionsTests
         Assert.True(kept.Valid && kept.Fullscreen);
         Assert.Equal(Screen.width, kept.Width);
 
-        Play.Drag(978, 858, 930, 858); // the resolution slider to its smallest mode
+        Play.Drag(1036, 858, 988, 858); // the resolution slider from the largest mode to a middle one
         Play.Click(784, 926, 60);   // apply
-        Assert.Equal(Screen.resolutions[0].width, Screen.width);
+        Assert.Equal(Screen.resolutions[3].width, Screen.width);
         Assert.True(Play.ShowsTextStartingWith(Play.Text(LocalizedStringID.PC_Resolution_Confirm)));
         Host.RunFrames(700);        // no answer within ten seconds
         Assert.Equal(kept.Width, Screen.width);
