@@ -11,7 +11,7 @@
 //                       for one frame, then release it for one frame
 //   type text           type the characters (one frame)
 //   scroll D            turn the mouse wheel by D (positive: away from the user) for one frame
-//   dump                print what the last frame showed
+//   dump                print what the last frame showed and the sounds playing
 //   quit                close the window (the game gets OnApplicationQuit) and stop
 // Coordinates in the script and in the dump are GUI pixels: origin at the top-left of the screen (the player
 // turns them into Input.mousePosition, whose origin is bottom-left). Debug.Log output goes to stdout.
@@ -173,7 +173,7 @@ namespace Player
         }
 
         // The GUI drawn in the last frame, then the active objects with an enabled renderer, placed on the
-        // screen by the first camera (in depth order) that sees their layer.
+        // screen by the first camera (in depth order) that sees their layer, then the sounds playing.
         private static void Dump()
         {
             Console.WriteLine("=== dump: scene '" + Application.loadedLevelName + "', frame " + Time.frameCount
@@ -206,6 +206,17 @@ namespace Player
                     }
                 }
                 Console.WriteLine("  " + go.name + " texture=" + (texture != null ? texture.name : "none") + " " + where);
+            }
+            Console.WriteLine("Sounds playing:");
+            foreach (GameObject go in Host.SceneObjects)
+            {
+                foreach (AudioSource source in go.GetComponents<AudioSource>())
+                {
+                    if (source.enabled && source.isPlaying)
+                    {
+                        Console.WriteLine("  " + go.name + " clip=" + source.clip.name + (source.loop ? " (loop)" : string.Empty));
+                    }
+                }
             }
         }
     }
