@@ -1,9 +1,11 @@
 /* Stand-in for Steam's native libraries (steam_api and the game's SteamworksPlugin), built as
    libsteam_api.so and libSteamworksPlugin.so. It answers as a copy that Steam did not launch and that nobody
    has signed in to: the launch check asks for a restart through Steam, authentication fails, nothing is
-   uploaded and no purchase is ever authorised. Unlocked achievements are only recorded here.
+   uploaded and no purchase is ever authorised. Unlocked achievements are only recorded here, and printed to
+   stdout ("[Achievement] <id>", flushed so that it keeps its place among the game's own lines).
    C# `bool` crosses as a 4-byte int. */
 #include <stdint.h>
+#include <stdio.h>
 #include <string.h>
 
 #define EXPORT __attribute__((visibility("default")))
@@ -76,6 +78,8 @@ EXPORT void PluginUnlockAchievement(const char *achievementID)
     {
         return;
     }
+    printf("[Achievement] %s\n", achievementID);
+    fflush(stdout);
     for (i = 0; i < ms_achievementCount; ++i)
     {
         if (strncmp(ms_achievements[i], achievementID, MAX_NAME - 1) == 0)
