@@ -8,6 +8,8 @@ public class EditBattleUnitButton : UIButton
         : base(x, y, depth, backgroundTextureName, manager, rotated)
     {
         m_menuBar = menuBar;
+        // The UI takes a press first: in multiplayer it goes on to the level too, which lets a command be dragged onto a unit
+        InputEventsFallThrough = Level.TheLevel.Multiplayer && Level.TheLevel.MultiplayerDraggableUnitEdits;
     }
 
     public override bool Clickable

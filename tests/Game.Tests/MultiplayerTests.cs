@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // Local multiplayer (1024x768): two players on the one screen, player 1 at the bottom bar, player 2 at the top bar;
-// the multiplayer menu's map, mode and rounds, and a match played round by round back to the menu.
+// a command dragged from a command bar onto a unit; the multiplayer menu's map, mode and rounds, and a match played round
+// by round back to the menu.
 [Collection("Engine")]
 public class MultiplayerTests
 {
@@ -24,8 +25,15 @@ public class MultiplayerTests
         Play.Restart("Local_multi_map1", data);
         Host.RunFrames(30);
         Assert.Equal(1, Level.MultiplayerGameInfo.Rounds);
-        GeneralFalls(Side.Right);
-        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));
+        // Played by clicks: player 2 sends a samurai and an archer down the row of player 1's general, who falls
+        Play.Drag(790, 112, 747, 359);  // the samurai of the top bar to cell (17, 2)
+        Play.Drag(910, 112, 790, 359);  // its archer to (18, 2)
+        Play.Click(747, 359, 5);        // each selected, and Go of the top command bar
+        Play.Click(584, 142, 5);
+        Play.Click(790, 359, 5);
+        Play.Click(584, 142, 5);
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)), 6000));
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));  // the multiplayer summary: one side each
         Play.Click(979, 655, 100);  // next
         Assert.StartsWith("title_menu", Application.loadedLevelName);
         Assert.Null(Level.MultiplayerGameInfo);
@@ -106,7 +114,7 @@ public class MultiplayerTests
     }
 
     [Fact]
-    public void BothPlayersDeployFromTheirOwnBarWhateverTouchedTheScreenLast()
+    public void BothPlayersDeployFromTheirOwnBarWhateverTouchedTheScreenLastAndDragCommandsOntoUnits()
     {
         string data = Play.NewPlayer("Hanzo");
         Level.MultiplayerGameInfo = new MultiplayerGameInfo(MultiplayerMode.Mode1, 1);
@@ -128,6 +136,19 @@ public class MultiplayerTests
         }
         deployed.Sort();
         Assert.Equal(new[] { "Left Samurai", "Right Archer", "Right Samurai" }, deployed);
+
+        // Player 1's archer, put in cell (7, 0) and selected, opens its command bar; Go dragged from the bar onto the
+        // samurai sends the samurai, not the archer
+        Play.Drag(114, 655, 290, 410);
+        Play.Click(290, 410, 5);
+        Play.Drag(440, 624, 282, 388);
+        Host.RunFrames(30);
+        foreach (Unit unit in Level.TheLevel.BattleField.Units)
+        {
+            BattleUnit troop = unit as BattleUnit;
+            if (troop != null && troop.Side == Side.Left && troop.Type != UnitType.General)
+                Assert.Equal(troop.Type == UnitType.Samurai, troop.CurrentState == BattleUnit.State.Move);
+        }
         Play.AssertNoException();
     }
 }
