@@ -62,7 +62,8 @@ namespace Player
             return 0;
         }
 
-        private static bool Run(string line)
+        // Plays one line of an input script (false if it cannot be read); the tests play their scripts through it.
+        public static bool Run(string line)
         {
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             string rest = line.Substring(words[0].Length).Trim();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,38 @@ public class BattleTests
     private static float Resource(ResourceType type)
     {
         return Level.TheLevel.GetResourceAmount(Side.Left, type);
+    }
+
+    // The skirmish left to itself: the flow's waves reach the general, who falls; the music has followed the battle to
+    // the defeat's track, the summary says so, and its restart plays the battle again.
+    [Fact]
+    public void ASkirmishLeftIdleIsLostWhenTheGeneralFallsAndItsRestartPlaysItAgain()
+    {
+        Play.NewPlayer("Hanzo");
+        Host.LoadScene(Skirmish);
+        Level level = Level.TheLevel;
+        AudioSource music = GameObject.Find("MusicPlayer").audio;
+        List<string> tracks = new List<string>();
+        bool victory = true;
+        Assert.True(Play.RunUntil(() =>
+        {
+            if (music.isPlaying && !tracks.Contains(music.clip.name))
+                tracks.Add(music.clip.name);
+            return level.LevelEnded(out victory);
+        }, 15000));
+        Assert.Equal("Tension", tracks[0]);
+        Assert.Contains("Battle", tracks);
+        Assert.False(victory);
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)), 600));
+        Assert.False(Play.Shows(Play.Text(LocalizedStringID.Victory)));
+        // the music follows within a state change's delay (the track of a battle state changed just before may come first)
+        Assert.True(Play.RunUntil(() => music.isPlaying && music.clip.name == "Defeat", 60 * 30));
+
+        Click(new Vector2(980, 656), 60);   // restart
+        Assert.NotSame(level, Level.TheLevel);
+        Assert.True(Level.TheLevel.GameTime < 1f);
+        Assert.False(Level.TheLevel.LevelEnded(out victory));
+        Play.AssertNoException();
     }
 
     [Fact]

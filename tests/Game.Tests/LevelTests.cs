@@ -25,7 +25,9 @@ public class LevelTests
     public void FrameUpdatesAdvanceTheBattleAndPausingStopsIt()
     {
         Play.Start(Main.MainMenuLevelName);
-        Level level = LoadBattle(VictoryConditionType.TimedSurvival, "60");
+        Host.LoadScene(Skirmish);
+        Host.RunFrame();
+        Level level = Level.TheLevel;
         Assert.True(level.LevelStarted);
 
         float gameTime = level.GameTime;
@@ -72,26 +74,5 @@ public class LevelTests
         Play.Click(980, 656, 300);
         Assert.StartsWith("title_menu", Application.loadedLevelName);
         Assert.Equal(typeof(MainMenu), Main.FirstMenuToOpen);   // the skirmish menu opened
-    }
-
-    [Fact]
-    public void LosingTheGeneralLosesTheBattleBeforeItsObjectiveAndItsRestartPlaysItAgain()
-    {
-        Play.Start(Main.MainMenuLevelName);
-        Level level = LoadBattle(VictoryConditionType.TimedSurvival, "2");
-        Play.KillGeneral(Side.Left);
-        Host.RunFrames(300);
-
-        bool victory;
-        Assert.True(level.LevelEnded(out victory));
-        Assert.False(victory);
-        Assert.True(Play.Shows(level.GetLocalizedString(LocalizedStringID.Defeat)));
-        Assert.False(Play.Shows(level.GetLocalizedString(LocalizedStringID.Victory)));
-
-        Play.Click(980, 656, 60);   // restart
-        Assert.NotSame(level, Level.TheLevel);
-        Assert.True(Level.TheLevel.GameTime < 1f);
-        Assert.False(Level.TheLevel.LevelEnded(out victory));
-        Play.AssertNoException();
     }
 }

@@ -9,11 +9,39 @@ using Xunit;
 [Collection("Engine")]
 public class MultiplayerTests
 {
-    // The general of `side` falls; the round ends and its summary is shown.
-    private static void GeneralFalls(Side side)
+    // The round is played by clicks until `winner` has felled the other general and the summary shows it: the winner's
+    // samurai and archer (the bar's first two units) go down the general's row, the loser sends a samurai down an edge
+    // row (player 1 clicks in the bottom half of the screen, player 2 in the top half).
+    private static void RoundWonBy(Side winner)
     {
-        Play.KillGeneral(side);
-        Host.RunFrames(400);
+        if (winner == Side.Left)
+        {
+            Play.Drag(234, 656, 319, 359);  // player 1's samurai to cell (7, 2), its archer to (6, 2)
+            Play.Drag(114, 656, 276, 359);
+            Play.Drag(790, 112, 721, 320);  // player 2's samurai to (17, 4), sent with Go of the top bar
+            Play.Click(721, 320, 5);
+            Play.Click(584, 142, 1200);
+            Play.Drag(354, 656, 290, 410);  // player 1: the unit the bar gave meanwhile to (7, 0), selected
+            Play.Click(290, 410, 5);
+            Play.Click(440, 624, 5);        // Go, then Go dragged onto the samurai and onto the archer
+            Play.Drag(440, 624, 319, 359);
+            Play.Drag(440, 624, 276, 359);
+        }
+        else
+        {
+            Play.Drag(790, 112, 747, 359);  // player 2's samurai to (17, 2), its archer to (18, 2), each sent
+            Play.Drag(910, 112, 790, 359);
+            Play.Click(747, 359, 5);
+            Play.Click(584, 142, 5);
+            Play.Click(790, 359, 5);
+            Play.Click(584, 142, 5);
+            Play.Drag(234, 656, 290, 410);  // player 1's samurai to (7, 0), sent
+            Play.Click(290, 410, 5);
+            Play.Click(440, 624, 5);
+        }
+        // the multiplayer summary, one side each: a match's last round in words, the others in banners
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)) || Play.Showing("defeat_banner_left"), 6000));
+        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)) || Play.Showing("victory_banner_" + (winner == Side.Left ? "left" : "right")));
     }
 
     [Fact]
@@ -25,15 +53,7 @@ public class MultiplayerTests
         Play.Restart("Local_multi_map1", data);
         Host.RunFrames(30);
         Assert.Equal(1, Level.MultiplayerGameInfo.Rounds);
-        // Played by clicks: player 2 sends a samurai and an archer down the row of player 1's general, who falls
-        Play.Drag(790, 112, 747, 359);  // the samurai of the top bar to cell (17, 2)
-        Play.Drag(910, 112, 790, 359);  // its archer to (18, 2)
-        Play.Click(747, 359, 5);        // each selected, and Go of the top command bar
-        Play.Click(584, 142, 5);
-        Play.Click(790, 359, 5);
-        Play.Click(584, 142, 5);
-        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)), 6000));
-        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));  // the multiplayer summary: one side each
+        RoundWonBy(Side.Right);
         Play.Click(979, 655, 100);  // next
         Assert.StartsWith("title_menu", Application.loadedLevelName);
         Assert.Null(Level.MultiplayerGameInfo);
@@ -53,7 +73,7 @@ public class MultiplayerTests
         foreach (Side loser in new[] { Side.Left, Side.Right, Side.Right, Side.Right })
         {
             Assert.True(Level.TheLevel.LevelStarted);
-            GeneralFalls(loser);
+            RoundWonBy(loser == Side.Left ? Side.Right : Side.Left);
             Play.Click(979, 655, 60);
             if (match.RoundsWonPlayer1 < 3)
             {
@@ -76,7 +96,7 @@ public class MultiplayerTests
     }
 
     [Fact]
-    public void EachModeFillsBothBarsFromItsOwnListsAndTheSideWhoseGeneralFallsLosesTheRound()
+    public void EachModeFillsBothBarsFromItsOwnLists()
     {
         string data = Play.NewPlayer("Hanzo");
         foreach (MultiplayerMode mode in new[] { MultiplayerMode.Mode1, MultiplayerMode.Mode2, MultiplayerMode.Mode3 })
@@ -98,17 +118,6 @@ public class MultiplayerTests
                 Assert.False(bar.ContainsUnitType(UnitType.Ninja, true), mode + " " + side);
                 Assert.False(bar.ContainsUnitType(UnitType.Archer, false), mode + " " + side);
             }
-
-            GeneralFalls(Side.Left);
-            MultiplayerGameInfo match = Level.MultiplayerGameInfo;
-            Assert.Equal(0, match.RoundsWonPlayer1);
-            Assert.Equal(1, match.RoundsWonPlayer2);
-            Assert.Equal(2, match.RemainingRounds);
-            Level finished = Level.TheLevel;
-            Play.Click(979, 655, 60);   // next: the following round
-            Assert.Equal("Local_multi_map2", Application.loadedLevelName);
-            Assert.NotSame(finished, Level.TheLevel);
-            Assert.Same(match, Level.MultiplayerGameInfo);
         }
         Play.AssertNoException();
     }

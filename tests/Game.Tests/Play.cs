@@ -92,19 +92,13 @@ public static class Play
         return data;
     }
 
-    // The general of `side` falls (the battle's rules end it in the frames after).
-    public static void KillGeneral(Side side)
+    // Plays the input script tests/Game.Tests/Scripts/`name` (the player's commands, see the README) as the player does.
+    public static void Script(string name, [CallerFilePath] string testFile = "")
     {
-        foreach (Unit unit in Level.TheLevel.BattleField.Units)
+        foreach (string line in File.ReadAllLines(Path.Combine(Path.GetDirectoryName(testFile), "Scripts", name)))
         {
-            if (unit.Type == UnitType.General && unit.Side == side)
-            {
-                foreach (Atom atom in ((BattleUnit)unit).Atoms)
-                {
-                    if (atom != null)
-                        atom.Die();
-                }
-            }
+            if (line.Trim().Length > 0 && !line.Trim().StartsWith("#"))
+                Assert.True(Player.Program.Run(line.Trim()), line);
         }
     }
 

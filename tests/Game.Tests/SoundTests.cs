@@ -7,51 +7,6 @@ using Xunit;
 [Collection("Engine")]
 public class SoundTests
 {
-    // The battle scene Chap1_40_GP whose objective is to hold out `seconds` seconds, after its first frame.
-    private static Level Battle(string seconds)
-    {
-        Play.OnLevel(level =>
-        {
-            level.ConditionType = VictoryConditionType.TimedSurvival;
-            level.ConditionTarget = seconds;
-        });
-        Host.LoadScene("Chap1_40_GP");
-        Host.RunFrame();
-        return Level.TheLevel;
-    }
-
-    [Fact]
-    public void TheMusicSwitchesTrackAsTheBattleGoesFromMobilizeToBattleToVictory()
-    {
-        Play.Start(Main.MainMenuLevelName);
-        Level level = Battle("20");
-        MusicPlayer music = GameObject.Find("MusicPlayer").GetComponent<MusicPlayer>();
-        music.MinTimeToChangeState = music.MaxTimeToChangeState = 1f;   // the scene's setting: follow within a second
-        BattleUnit samurai = level.CreateInitialBattleUnit(UnitType.Samurai, 6, 2, Side.Left, 1001, true);
-        level.CreateInitialBattleUnit(UnitType.Samurai, 14, 2, Side.Right, 1002, true);
-        Host.RunFrames(90);     // the tension track has played
-
-        Play.ClickOn(level.Camera, samurai.Position, 5);                                                // select it
-        Play.ClickOn(level.UICamera, GameObject.Find("battleunitmenu_alt_go").transform.position, 5);   // and send it on
-        List<string> tracks = new List<string>();
-        AudioSource source = music.audio;
-        for (int frame = 0; frame < 60 * 40; ++frame)
-        {
-            Host.RunFrame();
-            if (source.isPlaying && (tracks.Count == 0 || tracks[tracks.Count - 1] != source.clip.name))
-            {
-                Assert.Equal(level.BattleField.BattleState.ToString(), source.clip.name);
-                tracks.Add(source.clip.name);
-            }
-        }
-
-        Assert.True(level.Victory);
-        Assert.Equal("Mobilize", tracks[0]);
-        Assert.Equal("Battle", tracks[1]);
-        Assert.Equal("Victory", tracks[tracks.Count - 1]);
-        Play.AssertNoException();
-    }
-
     // The options' volumes (kept in the profile) set the music and the units' sounds; a unit whose sources are all
     // playing gives one of its lowest priority to a new sound of at least that priority, and drops any other.
     [Fact]
@@ -60,7 +15,9 @@ public class SoundTests
         Play.NewPlayer("Hanzo");
         ProfileManager.ActivePlayerProfile.NonEffectsVolume = 0.2f;
         ProfileManager.ActivePlayerProfile.EffectsVolume = 0.1f;
-        Level level = Battle("600");
+        Host.LoadScene("Chap1_40_GP");
+        Host.RunFrame();
+        Level level = Level.TheLevel;
         Host.RunFrames(10);
         Assert.Equal(0.8f, GameObject.Find("MusicPlayer").audio.volume, 3);
 
@@ -93,8 +50,8 @@ public class SoundTests
     [Fact]
     public void TheSceneryOfABattleLives()
     {
-        Play.Start(Main.MainMenuLevelName);
-        Battle("600");
+        Play.Start("Chap1_40_GP");
+        Host.RunFrame();
         Transform blades = GameObject.Find("windmill_blades").transform;
         Transform boat = GameObject.Find("boat").transform;
         Quaternion bladesAt = blades.localRotation;

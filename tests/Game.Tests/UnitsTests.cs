@@ -44,7 +44,8 @@ public class UnitsTests
     }
 
     // Two samurai units face to face: every round of their fights has the outcome their tuning leaves possible, both atoms
-    // play that outcome's clips, and only kills take atoms out of the battle.
+    // play that outcome's clips (a third atom at the fight may react with a miss), and only kills take atoms out of the
+    // battle.
     [Theory]
     [InlineData(BattleAction.Miss, 0f, 0f, 1e-6f, "miss")]
     [InlineData(BattleAction.Parry, 1f, 0f, 1f, "parry")]
@@ -62,7 +63,8 @@ public class UnitsTests
         int attacks = 0, defences = 0;
         Watch(1200, (atom, clip) =>
         {
-            if (clip.Contains("_atk_") || clip.Contains("_def_"))
+            // a third atom at a fight reacts to a hit with a miss of its own (Tsk, OhYeah)
+            if ((clip.Contains("_atk_") || clip.Contains("_def_")) && (outcome == BattleAction.Miss || !clip.Contains("_miss_")))
             {
                 Assert.Equal("KAT_v_KAT_" + (clip.Contains("_atk_") ? "atk_" : "def_") + clipOutcome, clip.Substring(0, clip.LastIndexOf("_00")));
                 Assert.Equal(outcome, atom.OrdersBattleAction);

@@ -71,7 +71,7 @@ namespace UnityEngine
             }
             if (type == typeof(AudioClip))
             {
-                return Placeholders.AudioClip(name);
+                return Placeholders.AudioClip(name, path.StartsWith("Music/") ? Placeholders.TrackLength : Placeholders.SoundLength);
             }
             if (type == typeof(AnimationClip))
             {
@@ -128,6 +128,7 @@ namespace UnityEngine
     {
         internal const int TextureSize = 64;
         internal const float SoundLength = 1f;
+        internal const float TrackLength = 120f;    // a piece of music (a placeholder under "Music/")
 
         internal static Texture2D Texture(string name)
         {
@@ -136,9 +137,9 @@ namespace UnityEngine
             return texture;
         }
 
-        internal static AudioClip AudioClip(string name)
+        internal static AudioClip AudioClip(string name, float length)
         {
-            return new AudioClip(name, SoundLength, 2, 44100);
+            return new AudioClip(name, length, 2, 44100);
         }
 
         internal static AnimationClip AnimationClip(string name)
