@@ -88,7 +88,8 @@ namespace Player
                 Marker(grid, "AttackPoint", 16, y).AddComponent<StrategyPoint>().Weight = StrategyPointWeight;
                 Marker(grid, "DefencePoint", 19, y).AddComponent<StrategyPoint>().Weight = StrategyPointWeight;
             }
-            // Spawn points 1 to 5 on the right edge, 6 to 10 in front of the right camp, 11 and 12 on the left edge;
+            // Spawn points 1 to 5 (the front row, as the AI's ninja assault reads them) at the right camp's limit, 6 to 10
+            // (the back row) on the right edge, 11 and 12 on the left edge;
             // hex tags 1 to 5 in the left camp, in front of its buildings (where the tutorials have the player deploy
             // units and buildings), 6 to 10 past the middle of the field (the targets they point at)
             for (int i = 0; i < 5; ++i)

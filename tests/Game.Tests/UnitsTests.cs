@@ -140,6 +140,65 @@ public class UnitsTests
         Assert.True(shotDown > 0);
     }
 
+    // Arrows that always miss a samurai fighting in contact do not hold his fight: the misses fly at once, and the
+    // fight goes on to its end.
+    [Fact]
+    public void ArrowsMissingAFighterLeaveHisFightToEnd()
+    {
+        Level level = Play.Battle(null);
+        SamuraiTuning(level, 0f, 0f, 0.5f);
+        level.GetBattleUnitDefinition(UnitType.Archer).TuningValues.RangeAttackHitChance = 0f;
+        BattleUnit left = level.CreateInitialBattleUnit(UnitType.Samurai, 11, 2, Side.Left, 1001, true);
+        BattleUnit right = level.CreateInitialBattleUnit(UnitType.Samurai, 12, 2, Side.Right, 1002, true);
+        BattleUnit archers = level.CreateInitialBattleUnit(UnitType.Archer, 15, 2, Side.Right, 1003, true);
+        left.Stop();
+        right.Stop();
+        archers.RangeAttackEnabled = true;
+
+        Assert.True(Play.RunUntil(() => !left.IsAlive || !right.IsAlive, 3600));
+        Play.AssertNoException();
+    }
+
+    // A unit marching along its row fights an enemy it passes in the next row, unless a flow has switched diagonal
+    // battles off (as the tutorials do).
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void UnitsFightAcrossRowsWhileDiagonalBattlesAreOn(bool diagonal)
+    {
+        Level level = Play.Battle(null);
+        SamuraiTuning(level, 1f, 1f, 1f);
+        if (!diagonal)
+            new SetEnabledCommand(SetEnabledCommand.OptionType.DiagonalBattle, false).Execute(null, 0f);
+        BattleUnit standing = level.CreateInitialBattleUnit(UnitType.Samurai, 12, 2, Side.Right, 1002, true);
+        BattleUnit marching = level.CreateInitialBattleUnit(UnitType.Samurai, 8, 1, Side.Left, 1001, true);
+        standing.Stop();
+        marching.Go();
+        bool fought = false;
+        Watch(900, (atom, clip) => fought |= clip.Contains("_atk_"), standing, marching);
+        Assert.Equal(diagonal, fought);
+    }
+
+    // Yari standing before an enemy raise their spear wall in front and hold in the rear, and still fight the samurai
+    // who comes at them to the end.
+    [Fact]
+    public void YariRaiseTheirSpearWallAndFightToTheEnd()
+    {
+        Level level = Play.Battle(null);
+        SamuraiTuning(level, 0f, 0f, 0.5f);
+        BattleUnit yari = level.CreateInitialBattleUnit(UnitType.Yari, 12, 2, Side.Right, 1002, true);
+        BattleUnit samurai = level.CreateInitialBattleUnit(UnitType.Samurai, 8, 2, Side.Left, 1001, true);
+        yari.Stop();
+        samurai.Stop();
+        bool spearWall = false;
+        Watch(120, (atom, clip) => spearWall |= clip.StartsWith("YAR_cmbt_to_spearwall"), yari);
+        Assert.True(spearWall);
+
+        samurai.Go();
+        Assert.True(Play.RunUntil(() => !yari.IsAlive || !samurai.IsAlive, 3600));
+        Play.AssertNoException();
+    }
+
     // The camp's general waits on his stool in the meditate cell, stands up and jumps to the battle cell (the next one) when
     // an enemy comes, and fights there; a cavalry unit gallops in and fights samurai. Each atom only plays the clips
     // its atom type registered, and the rider's fight clips are the ones against a samurai.
