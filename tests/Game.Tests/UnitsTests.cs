@@ -179,6 +179,22 @@ public class UnitsTests
         Assert.Equal(diagonal, fought);
     }
 
+    // An enemy beside the general's meditation cell does not keep him from fighting: when enemies stand in his fight
+    // cells he jumps out and fights them.
+    [Fact]
+    public void AnEnemyBesideTheMeditatingGeneralDoesNotStopHisFight()
+    {
+        Level level = Play.Battle(null);
+        BattleUnit general = (BattleUnit)level.BattleField.Units.First(unit => unit.Type == UnitType.General && unit.Side == Side.Right);
+        BattleUnit beside = level.CreateInitialBattleUnit(UnitType.Samurai, 20, 1, Side.Left, 1001, true);
+        BattleUnit facing = level.CreateInitialBattleUnit(UnitType.Samurai, 18, 2, Side.Left, 1002, true);
+        beside.Stop();
+        facing.Stop();
+        bool fought = false;
+        Watch(1800, (atom, clip) => fought |= atom.MyUnit == general && clip.Contains("_atk_"), general);
+        Assert.True(fought);
+    }
+
     // Yari standing before an enemy raise their spear wall in front and hold in the rear, and still fight the samurai
     // who comes at them to the end.
     [Fact]

@@ -136,7 +136,7 @@ public class GeneralBattleUnit : BattleUnit
 	protected override State UpdateBattleState()
 	{
 		State state = base.UpdateBattleState();
-		if (state == State.Battle && (MeditateCell.VisibleBattleUnit != null || MeditateCell.InvisibleBattleUnit != null))
+		if (state == State.Battle && Cell != MeditateCell && (MeditateCell.VisibleBattleUnit != null || MeditateCell.InvisibleBattleUnit != null))
 		{
 			Atoms[0].CanFight = false;
 			m_canBattle = false;
