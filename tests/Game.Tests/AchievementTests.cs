@@ -15,7 +15,7 @@ public class AchievementTests
     [DllImport("SteamworksPlugin")]
     private static extern IntPtr SteamStandIn_Achievement(int index);
 
-    private static List<string> UnlockedOnSteam()
+    internal static List<string> UnlockedOnSteam()
     {
         List<string> unlocked = new List<string>();
         for (int i = 0; i < SteamStandIn_AchievementCount(); ++i)
@@ -24,36 +24,10 @@ public class AchievementTests
     }
 
     // The active account's progress towards `id` in percent (-1: none yet).
-    private static float Progress(ApplicationProfile.AchievementID id)
+    internal static float Progress(ApplicationProfile.AchievementID id)
     {
         ApplicationProfile.AchievementPercentPair entry = ProfileManager.ApplicationProfile.AchievementEntries().Find(pair => pair.ID == id);
         return entry != null ? entry.Percent : -1f;
-    }
-
-    [Fact]
-    public void WinningACampaignBattleWithThreeStarsUnlocksItsAchievementOnceAndTheProfileKeepsIt()
-    {
-        string data = Play.NewPlayer("Hanzo");
-        SteamInterface.ClearAchievements();
-        Play.OnLevel(level =>
-        {
-            level.ConditionType = VictoryConditionType.TimedSurvival;     // hold out for two seconds
-            level.ConditionTarget = "2";
-        });
-        for (int battle = 0; battle < 2; ++battle)
-        {
-            Host.LoadScene("Chap1_40_GP");
-            Host.RunFrames(1200);
-            Assert.True(Level.TheLevel.Victory);
-        }
-
-        Assert.Equal(100f, Progress(ApplicationProfile.AchievementID.Stubborn_Pursuer_Of_Victory));
-        Assert.InRange(Progress(ApplicationProfile.AchievementID.Against_All_Odds), 1f, 99f);   // one level of many
-        Assert.Equal(new[] { "Stubborn_Pursuer_Of_Victory" }, UnlockedOnSteam());
-        Play.AssertNoException();
-
-        Play.Restart(Main.MainMenuLevelName, data);
-        Assert.Equal(100f, Progress(ApplicationProfile.AchievementID.Stubborn_Pursuer_Of_Victory));
     }
 
     // Progress only grows; only a complete achievement is unlocked on Steam. When Steam signs the player in, the

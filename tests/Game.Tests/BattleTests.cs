@@ -21,15 +21,9 @@ public class BattleTests
     private static readonly Vector2 CellAwayFromHQ = new Vector2(145, 384);   // (4, 1)
     private static readonly Vector2 CellInCamp = new Vector2(233, 360);       // (5, 2)
 
-    // Scene `scene` loaded for the player who has the active profile, its level won by commanding `troops` ronin.
-    private static Level LoadBattle(string scene, string troops)
+    // Scene `scene` loaded for the player who has the active profile.
+    private static Level LoadBattle(string scene)
     {
-        Play.OnLevel(level =>
-        {
-            level.ConditionType = VictoryConditionType.CommandNumberOfTroops;
-            level.ConditionUnitType = UnitType.Ronin;
-            level.ConditionTarget = troops;
-        });
         Host.LoadScene(scene);
         Host.RunFrames(30);
         return Level.TheLevel;
@@ -78,11 +72,10 @@ public class BattleTests
     }
 
     [Fact]
-    public void TroopsDeployedFromTheUnitsBarWinTheBattleAndTheProfileKeepsTheVictory()
+    public void ATradingPostHiresRoninWhoAreDeployedFromTheUnitsBar()
     {
-        string data = Play.NewPlayer("Hanzo");
-        float experience = ProfileManager.ActivePlayerProfile.Experience;
-        Level level = LoadBattle(ExperienceLevel, "1");
+        Play.NewPlayer("Hanzo");
+        Level level = LoadBattle(ExperienceLevel);
         BattleField field = level.BattleField;
 
         Play.Key(KeyCode.Alpha1, 5);
@@ -100,11 +93,21 @@ public class BattleTests
         Assert.True(Resource(ResourceType.Gold) > gold - 40f + 5f);   // the trading post's gold
         Play.Drag(FirstSlot.x, FirstSlot.y, CellInCamp.x, CellInCamp.y);
         Host.RunFrames(300);
-
         Assert.Contains(field.Units, unit => unit.Type == UnitType.Ronin && unit.Side == Side.Left && unit.Cell.X == 5);
-        bool victory;
-        Assert.True(level.LevelEnded(out victory) && victory);
-        Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)));
+        Play.AssertNoException();
+    }
+
+    // A side level won by a user's clicks and drags (Scripts/Chap1_401_SD-win.txt, played again after a loss) gives
+    // the experience of its first victory; the profile keeps the victory and the experience.
+    [Fact]
+    public void AnExperienceLevelWonGivesItsExperienceAndTheProfileKeepsIt()
+    {
+        string data = Play.NewPlayer("Hanzo");
+        float experience = ProfileManager.ActivePlayerProfile.Experience;
+        Host.LoadScene(ExperienceLevel);
+        Play.WinByScript(ExperienceLevel + "-win.txt");
+        Level level = Level.TheLevel;
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Victory)), 600));
         Assert.True(ProfileManager.IsCompletedLevel(ExperienceLevel, Difficulty.None));
         Assert.True(ProfileManager.StarCount(ExperienceLevel) > 0);
         Assert.True(level.UnlockedExperience > 0);
@@ -128,7 +131,7 @@ public class BattleTests
     public void WhatThePlayerCannotPayOrPlaceIsRefusedWithItsReason()
     {
         Play.NewPlayer("Hanzo");
-        LoadBattle(Skirmish, "5");
+        LoadBattle(Skirmish);
 
         // Two trading posts take all the wood; a third is refused
         Play.Key(KeyCode.Alpha1, 5);
@@ -153,7 +156,7 @@ public class BattleTests
     public void ATooltipHeldOpenPausesTheBattleUntilItIsClosed()
     {
         Play.NewPlayer("Hanzo");
-        Level level = LoadBattle(Skirmish, "5");
+        Level level = LoadBattle(Skirmish);
 
         Play.Key(KeyCode.Alpha1, 5);
         Host.MouseMove(FirstBuildButton.x, Screen.height - FirstBuildButton.y);

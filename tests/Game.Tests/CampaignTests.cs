@@ -8,8 +8,8 @@ using Xunit;
 public class CampaignTests
 {
     // A new player who has finished the tutorials (and, if `mapTutorialDone`, the map's own tutorial) opens the
-    // campaign from the title menu.
-    private static string OpenMap(bool mapTutorialDone)
+    // campaign from the title menu; with `nextLevel`, every campaign level before it is won too.
+    private static string OpenMap(bool mapTutorialDone, string nextLevel = null)
     {
         string data = Play.NewPlayer("Hanzo");
         // the game flow's switches of the HUD as a new process has them (a test before may have left a tutorial half-way)
@@ -17,6 +17,12 @@ public class CampaignTests
         typeof(UpgradesScreenAbstractInterface).TypeInitializer.Invoke(null, null);
         foreach (string tutorial in Main.TutorialLevelNames)
             ProfileManager.LevelCompleted(tutorial, Difficulty.None, 0, 0);
+        foreach (LevelBase.LevelDescription level in LevelBase.LevelDescriptions)
+        {
+            if (nextLevel == null || level.FileName == nextLevel)
+                break;
+            ProfileManager.LevelCompleted(level.FileName, Difficulty.None, 1, 0);
+        }
         if (mapTutorialDone)
             ProfileManager.JapanMapTutorialCompleted();
         Play.Click(248, 744, 200);  // campaign
@@ -140,6 +146,43 @@ public class CampaignTests
         Assert.DoesNotContain(TransactionResult.Completed, results);
         Assert.Equal(points, ProfileManager.ActivePlayerProfile.Experience);
         Assert.Equal(0, ProfileManager.ApplicationProfile.PurchasedExperience);
+        Play.AssertNoException();
+    }
+
+    // A campaign battle won by a user's clicks and drags (Scripts/Chap2_30_GP-win.txt, played again after a loss):
+    // its summary leads back to the map, where the next level opens and its letter leads to its battle. Three stars
+    // on it (a score the script reaches in most battles) unlock its achievement on Steam.
+    [Fact]
+    public void ACampaignBattleWonOpensTheNextLevelOnTheMap()
+    {
+        OpenMap(true, "Chap2_30_GP");
+        SteamInterface.ClearAchievements();
+        ClickOn(Node("Chap2_30_GP"), "marker", 30);
+        Play.Click(980, 612, 300);  // accept
+        Host.RunFrames(200);
+        ClickOn(null, "letter_next", 1);
+        Assert.True(Play.RunUntil(() => Application.loadedLevelName == "Chap2_30_GP", 300));
+        Play.WinByScript("Chap2_30_GP-win.txt");
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Victory)), 600));
+        Play.Click(512, 654, 600);  // details
+        int stars = ProfileManager.StarCount("Chap2_30_GP");
+        Assert.InRange(stars, 1, 3);
+        Assert.Equal(stars == 3 ? 100f : -1f, AchievementTests.Progress(ApplicationProfile.AchievementID.Stubborn_Pursuer_Of_Victory));
+        Assert.Equal(stars == 3, AchievementTests.UnlockedOnSteam().Contains("Stubborn_Pursuer_Of_Victory"));
+        if (stars == 3)
+            Assert.InRange(AchievementTests.Progress(ApplicationProfile.AchievementID.Against_All_Odds), 1f, 99f);   // one level of many
+        Play.Click(980, 656, 120);
+        Play.Click(980, 656, 120);
+        Assert.Equal(Main.JapanMapLevelName, Application.loadedLevelName);
+
+        Assert.StartsWith(JapanMap.TheJapanMap.MarkerLevelCompleted.name, Node("Chap2_30_GP").Find("marker").renderer.sharedMaterial.name);
+        ClickOn(Node("Chap2_40_GP"), "marker", 30);
+        Play.Click(980, 612, 300);
+        Assert.Equal(LocalizedStoryStringID.Chap2_40_letter, LetterScreen.LetterTextStringID);
+        Host.RunFrames(200);
+        ClickOn(null, "letter_next", 300);
+        Assert.Equal("Chap2_40_GP", Application.loadedLevelName);
+        Assert.True(Level.TheLevel.LevelStarted);
         Play.AssertNoException();
     }
 }

@@ -92,13 +92,34 @@ public static class Play
         return data;
     }
 
-    // Plays the input script tests/Game.Tests/Scripts/`name` (the player's commands, see the README) as the player does.
-    public static void Script(string name, [CallerFilePath] string testFile = "")
+    // Plays the input script tests/Game.Tests/Scripts/`name` (the player's commands, see the README) as the player does,
+    // until its end or until `stop` holds.
+    public static void Script(string name, Func<bool> stop = null, [CallerFilePath] string testFile = "")
     {
         foreach (string line in File.ReadAllLines(Path.Combine(Path.GetDirectoryName(testFile), "Scripts", name)))
         {
+            if (stop != null && stop())
+                return;
             if (line.Trim().Length > 0 && !line.Trim().StartsWith("#"))
                 Assert.True(Player.Program.Run(line.Trim()), line);
+        }
+    }
+
+    // Plays the battle with the input script `name` until it is won. Every battle has its own random seed and the
+    // script wins most, not all: a battle lost is restarted from its summary, as a user would, and played again.
+    public static void WinByScript(string name)
+    {
+        for (int attempt = 1; ; ++attempt)
+        {
+            Level level = Level.TheLevel;
+            bool victory = false;
+            Script(name, () => level.LevelEnded(out victory));
+            Assert.True(RunUntil(() => level.LevelEnded(out victory), 12000), "no end in battle " + attempt);
+            if (victory)
+                return;
+            Assert.True(attempt < 3, "three battles lost");
+            Assert.True(RunUntil(() => Shows(Text(LocalizedStringID.Defeat)), 600));
+            Click(980, 656, 60);    // restart
         }
     }
 

@@ -11,17 +11,14 @@ public class SkirmishTests
         return Play.Text(id).Split(':')[1].Trim();
     }
 
+    // The village won by a user's clicks and drags (Scripts/Sk_01_Village-win.txt) at Shogun difficulty (played again
+    // after a loss): the summary
+    // scores the time taken and the losses, the victory is recorded under that difficulty only, and the map's
+    // presentation marks it.
     [Fact]
-    public void ASkirmishStartedAtOneDifficultyIsWonAndRecordedUnderThatDifficultyOnly()
+    public void ASkirmishWonAtOneDifficultyIsRecordedUnderThatDifficultyOnly()
     {
         Play.NewPlayer("Hanzo");
-        // The battle scene sets a timed objective with one target per difficulty: only Shogun's is short
-        Play.OnLevel(scene =>
-        {
-            scene.ConditionType = VictoryConditionType.TimedSurvival;
-            scene.ConditionTarget = "900,900,2";
-        });
-
         Play.Click(512, 744, 100);  // skirmish
         foreach (string map in Main.SkirmishLevelNames)
             Assert.Contains(Host.SceneObjects, go => go.name == map + "_Screenshot");
@@ -31,20 +28,34 @@ public class SkirmishTests
         Assert.True(Play.Shows(Objective(LocalizedStringID.Sk_01_Village_Objective_Easy)));
         Play.Click(736, 708, 5);    // Shogun
         Assert.True(Play.Shows(Objective(LocalizedStringID.Sk_01_Village_Objective_Hard)));
-        Play.Click(992, 708, 300);  // start
+        Play.Click(992, 708, 0);    // start
+        Assert.True(Play.RunUntil(() => Application.loadedLevelName == "Sk_01_Village", 60));
 
-        Assert.Equal("Sk_01_Village", Application.loadedLevelName);
-        Level level = Level.TheLevel;
-        Assert.NotNull(level.GetComponent<Gameflow_Sk_01>());
+        Assert.NotNull(Level.TheLevel.GetComponent<Gameflow_Sk_01>());
         Assert.Equal(Difficulty.Shogun, Level.Difficulty);
-        bool victory = false;
-        Assert.True(Play.RunUntil(() => level.LevelEnded(out victory), 400));
-        Assert.True(victory);
-        Host.RunFrames(30);
-        Assert.True(Play.Shows(LevelBase.GetDifficultyString(Difficulty.Shogun, level.LanguageManager)));
+        Play.WinByScript("Sk_01_Village-win.txt");
+        Level level = Level.TheLevel;
+        Assert.Equal(Difficulty.Shogun, Level.Difficulty);
+        Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Victory)), 600));
+        Assert.False(Play.Shows(Play.Text(LocalizedStringID.Defeat)));
+        Assert.True(Play.RunUntil(() => Play.Shows(LevelBase.GetDifficultyString(Difficulty.Shogun, level.LanguageManager)), 600));
+        GPSetup setup = Level.GamePlaySetup;
+        Assert.Equal(setup.CompletionBonus + setup.DeadUnitPenalty * (setup.MaxCompletionDeaths - Mathf.Min(setup.MaxCompletionDeaths, level.UnitLossesCountPlayer1))
+                     + setup.PerSecondPenalty * (setup.MaxCompletionSeconds - Mathf.Min(setup.MaxCompletionSeconds, Mathf.FloorToInt(level.VictoryConditionTimer))),
+                     level.LevelCompletionBonus());
         Assert.True(ProfileManager.IsCompletedLevel("Sk_01_Village", Difficulty.Shogun));
         Assert.False(ProfileManager.IsCompletedLevel("Sk_01_Village", Difficulty.Normal));
         Assert.False(ProfileManager.IsCompletedLevel("Sk_01_Village", Difficulty.Hard));
+
+        // The details, then on: a skirmish unlocks nothing and leaves for the skirmish menu
+        Play.Click(512, 654, 60);
+        Play.Click(980, 656, 300);
+        Assert.StartsWith("title_menu", Application.loadedLevelName);
+        Play.Click(512, 406, 60);   // the village again: its mark of success at Shogun, not at Normal
+        Play.Click(736, 708, 5);
+        Assert.True(Play.Showing("success"));
+        Play.Click(288, 708, 5);
+        Assert.False(Play.Showing("success"));
         Play.AssertNoException();
     }
 }
