@@ -114,7 +114,7 @@ public class BattleTests
         Assert.Equal(experience + level.UnlockedExperience, ProfileManager.ActivePlayerProfile.Experience);
 
         // The details, the experience won, then the campaign map
-        Click(new Vector2(512, 654), 60);
+        Play.SummaryDetails();
         Click(new Vector2(980, 656), 60);
         Assert.True(Play.Shows(string.Format(Play.Text(LocalizedStringID.Experience_Points), level.UnlockedExperience)));
         Click(new Vector2(980, 656), 120);

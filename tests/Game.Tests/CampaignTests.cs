@@ -164,15 +164,14 @@ public class CampaignTests
         Assert.True(Play.RunUntil(() => Application.loadedLevelName == "Chap2_30_GP", 300));
         Play.WinByScript("Chap2_30_GP-win.txt");
         Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Victory)), 600));
-        Play.Click(512, 654, 600);  // details
+        Play.SummaryDetails();
         int stars = ProfileManager.StarCount("Chap2_30_GP");
         Assert.InRange(stars, 1, 3);
         Assert.Equal(stars == 3 ? 100f : -1f, AchievementTests.Progress(ApplicationProfile.AchievementID.Stubborn_Pursuer_Of_Victory));
         Assert.Equal(stars == 3, AchievementTests.UnlockedOnSteam().Contains("Stubborn_Pursuer_Of_Victory"));
         if (stars == 3)
             Assert.InRange(AchievementTests.Progress(ApplicationProfile.AchievementID.Against_All_Odds), 1f, 99f);   // one level of many
-        Play.Click(980, 656, 120);
-        Play.Click(980, 656, 120);
+        Play.Click(980, 656, 120);  // next
         Assert.Equal(Main.JapanMapLevelName, Application.loadedLevelName);
 
         Assert.StartsWith(JapanMap.TheJapanMap.MarkerLevelCompleted.name, Node("Chap2_30_GP").Find("marker").renderer.sharedMaterial.name);

@@ -123,6 +123,14 @@ public static class Play
         }
     }
 
+    // A battle's summary: once its tokens are counted and "Click for details" shows, a click on it opens the details.
+    public static void SummaryDetails()
+    {
+        Host.RunFrames(300);
+        Click(512, 404, 60);
+        Assert.True(Showing("statsBody"));
+    }
+
     // Runs frames until `condition` holds, at most `maxFrames`; false if it never did.
     public static bool RunUntil(Func<bool> condition, int maxFrames)
     {

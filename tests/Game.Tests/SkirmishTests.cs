@@ -48,7 +48,7 @@ public class SkirmishTests
         Assert.False(ProfileManager.IsCompletedLevel("Sk_01_Village", Difficulty.Hard));
 
         // The details, then on: a skirmish unlocks nothing and leaves for the skirmish menu
-        Play.Click(512, 654, 60);
+        Play.SummaryDetails();
         Play.Click(980, 656, 300);
         Assert.StartsWith("title_menu", Application.loadedLevelName);
         Play.Click(512, 406, 60);   // the village again: its mark of success at Shogun, not at Normal
