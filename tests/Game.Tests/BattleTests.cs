@@ -64,8 +64,8 @@ public class BattleTests
         // the music follows within a state change's delay (the track of a battle state changed just before may come first)
         Assert.True(Play.RunUntil(() => music.isPlaying && music.clip.name == "Defeat", 60 * 30));
 
-        Click(new Vector2(980, 656), 60);   // restart
-        Assert.NotSame(level, Level.TheLevel);
+        Click(new Vector2(980, 656), 0);    // restart
+        Assert.True(Play.RunUntil(() => Level.TheLevel != level, 120));
         Assert.True(Level.TheLevel.GameTime < 1f);
         Assert.False(Level.TheLevel.LevelEnded(out victory));
         Play.AssertNoException();
