@@ -41,10 +41,6 @@ namespace Player
             {
                 ++lineNumber;
                 line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
-                {
-                    continue;
-                }
                 if (!Run(line))
                 {
                     Console.Error.WriteLine("line " + lineNumber + ": cannot read '" + line + "'");
@@ -62,9 +58,15 @@ namespace Player
             return 0;
         }
 
-        // Plays one line of an input script (false if it cannot be read); the tests play their scripts through it.
+        // Plays one line of an input script (blank lines and `#` comments do nothing; false if it cannot be read); the
+        // tests play their scripts through it.
         public static bool Run(string line)
         {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return true;
+            }
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             string rest = line.Substring(words[0].Length).Trim();
             float[] n = Numbers(words);

@@ -100,8 +100,7 @@ public static class Play
         {
             if (stop != null && stop())
                 return;
-            if (line.Trim().Length > 0 && !line.Trim().StartsWith("#"))
-                Assert.True(Player.Program.Run(line.Trim()), line);
+            Assert.True(Player.Program.Run(line), line);
         }
     }
 
