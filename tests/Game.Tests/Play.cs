@@ -118,7 +118,8 @@ public static class Play
                 return;
             Assert.True(attempt < 3, "three battles lost");
             Assert.True(RunUntil(() => Shows(Text(LocalizedStringID.Defeat)), 600));
-            Click(980, 656, 60);    // restart
+            Click(980, 656, 0);     // restart
+            Assert.True(RunUntil(() => Level.TheLevel != level, 120));
         }
     }
 
