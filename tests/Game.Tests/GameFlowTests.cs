@@ -137,4 +137,20 @@ public class GameFlowTests
         Host.RunFrames(120);
         Assert.Equal(39f, Level.TheLevel.Camera.transform.position.x, 1);
     }
+
+    // The arrow keys scroll the camera only the way the flow allows.
+    [Fact]
+    public void TheArrowKeysScrollOnlyWhileTheFlowAllowsIt()
+    {
+        StartLevelFlow(new SetEnabledCommand(SetEnabledCommand.OptionType.ScrollRight, false), new WaitCommand(3),
+                       new SetEnabledCommand(SetEnabledCommand.OptionType.ScrollRight, true), new WaitCommand(100));
+        Transform camera = Level.TheLevel.Camera.transform;
+        float start = camera.position.x;
+        Play.Key(KeyCode.RightArrow, 5);
+        Assert.Equal(start, camera.position.x);
+
+        Host.RunFrames(200);
+        Play.Key(KeyCode.RightArrow, 5);
+        Assert.True(camera.position.x > start);
+    }
 }

@@ -1211,10 +1211,12 @@ public class Level : LevelBase
         switch (inputEvent.Type)
         {
             case InputEvent.EventType.ScrollLeft:
-                m_cameraController.ForceScroll(0.01f, m_cameraController.UnzoomedPositionX - 10.0f * m_deltaTime * inputEvent.Pressure);
+                if (m_cameraController.LeftScrollAllowed)
+                    m_cameraController.ForceScroll(0.01f, m_cameraController.UnzoomedPositionX - 10.0f * m_deltaTime * inputEvent.Pressure);
                 return true;
             case InputEvent.EventType.ScrollRight:
-                m_cameraController.ForceScroll(0.01f, m_cameraController.UnzoomedPositionX + 10.0f * m_deltaTime * inputEvent.Pressure);
+                if (m_cameraController.RightScrollAllowed)
+                    m_cameraController.ForceScroll(0.01f, m_cameraController.UnzoomedPositionX + 10.0f * m_deltaTime * inputEvent.Pressure);
                 return true;
             case InputEvent.EventType.ZoomIn:
             case InputEvent.EventType.ZoomOut:
