@@ -5,6 +5,8 @@
 // "Sk_01_Village" Gameflow_Sk_01), and who plays the right side (the AI, or a second player in a multiplayer
 // level).
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Player
@@ -55,9 +57,18 @@ namespace Player
             }
             if (description.IsMultiplayer)
             {
-                levelObject.AddComponent<MultiplayerGameMode1>();
-                levelObject.AddComponent<MultiplayerGameMode2>();
-                levelObject.AddComponent<MultiplayerGameMode3>();
+                // Each mode brings the units that the multiplayer menu shows for it: its bar starts with as many of
+                // them as the mode's own list holds, from the front, and its spawn pool is the whole list
+                UnitType[][] unitsForModes = (UnitType[][])typeof(MultiplayerMenu).GetField("ms_unitsForModes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Type[] modes = { typeof(MultiplayerGameMode1), typeof(MultiplayerGameMode2), typeof(MultiplayerGameMode3) };
+                for (int mode = 0; mode < modes.Length; ++mode)
+                {
+                    Component component = levelObject.AddComponent(modes[mode]);
+                    FieldInfo initialUnits = modes[mode].GetField("InitialUnitsInUnitsBar");
+                    List<UnitType> units = new List<UnitType>(unitsForModes[mode]);
+                    initialUnits.SetValue(component, units.GetRange(0, ((List<UnitType>)initialUnits.GetValue(component)).Count));
+                    modes[mode].GetField("UnitSpawnPool").SetValue(component, units);
+                }
                 levelObject.AddComponent<MultiplayerGameFlow>();
             }
             else

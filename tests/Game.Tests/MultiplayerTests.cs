@@ -9,39 +9,69 @@ using Xunit;
 [Collection("Engine")]
 public class MultiplayerTests
 {
-    // The round is played by clicks until `winner` has felled the other general and the summary shows it: the winner's
-    // samurai and archer (the bar's first two units) go down the general's row, the loser sends a samurai down an edge
-    // row (player 1 clicks in the bottom half of the screen, player 2 in the top half).
-    private static void RoundWonBy(Side winner)
+    // The round is played by clicks until `winner` has felled the other general and the summary shows it: the winner
+    // puts each unit its bar gives in the row beside the generals' (row 1 for player 1, who clicks in the bottom half of
+    // the screen, row 3 for player 2, in the top half) and sends it, and drops each power it gets on its foremost unit;
+    // the loser waits. Returns the types of the units seen on the field.
+    private static HashSet<UnitType> RoundWonBy(Side winner)
     {
-        if (winner == Side.Left)
+        bool left = winner == Side.Left;
+        HexGrid grid = (HexGrid)UnityEngine.Object.FindObjectOfType(typeof(HexGrid));
+        HashSet<UnitType> played = new HashSet<UnitType>();
+        bool victory;
+        for (int wave = 0; wave < 40 && !Level.TheLevel.LevelEnded(out victory); ++wave)
         {
-            Play.Drag(234, 656, 319, 359);  // player 1's samurai to cell (7, 2), its archer to (6, 2)
-            Play.Drag(114, 656, 276, 359);
-            Play.Drag(790, 112, 721, 320);  // player 2's samurai to (17, 4), sent with Go of the top bar
-            Play.Click(721, 320, 5);
-            Play.Click(584, 142, 1200);
-            Play.Drag(354, 656, 290, 410);  // player 1: the unit the bar gave meanwhile to (7, 0), selected
-            Play.Click(290, 410, 5);
-            Play.Click(440, 624, 5);        // Go, then Go dragged onto the samurai and onto the archer
-            Play.Drag(440, 624, 319, 359);
-            Play.Drag(440, 624, 276, 359);
-        }
-        else
-        {
-            Play.Drag(790, 112, 747, 359);  // player 2's samurai to (17, 2), its archer to (18, 2), each sent
-            Play.Drag(910, 112, 790, 359);
-            Play.Click(747, 359, 5);
-            Play.Click(584, 142, 5);
-            Play.Click(790, 359, 5);
-            Play.Click(584, 142, 5);
-            Play.Drag(234, 656, 290, 410);  // player 1's samurai to (7, 0), sent
-            Play.Click(290, 410, 5);
-            Play.Click(440, 624, 5);
+            int cellX = left ? 7 : 17;
+            List<Vector2> units = BarButtons(winner, "Action");
+            foreach (Vector2 unit in units.GetRange(0, Math.Min(3, units.Count)))
+            {
+                Vector2 cell = Play.OnScreen(Level.TheLevel.Camera, grid.GetCellCentreInWorldSpace(cellX, left ? 1 : 3));
+                cellX += left ? -1 : 1;
+                Play.Drag(unit.x, unit.y, cell.x, cell.y);
+                Play.Click(cell.x, cell.y + (left ? 9 : -9), 5);
+                Play.Click(left ? 440 : 584, left ? 624 : 142, 5);  // Go, then back to the units bar
+                Play.Click(left ? 150 : 872, left ? 624 : 142, 5);
+            }
+            foreach (Vector2 power in BarButtons(winner, "Power"))
+            {
+                Unit foremost = null;
+                foreach (Unit unit in Level.TheLevel.BattleField.Units)
+                {
+                    if (unit is BattleUnit && unit.Side == winner && unit.Type != UnitType.General && unit.Cell != null
+                        && (foremost == null || (left ? unit.Cell.X > foremost.Cell.X : unit.Cell.X < foremost.Cell.X)))
+                        foremost = unit;
+                }
+                if (foremost == null)
+                    break;
+                Vector2 target = Play.OnScreen(Level.TheLevel.Camera, grid.GetCellCentreInWorldSpace(foremost.Cell.X, foremost.Cell.Y));
+                Play.Drag(power.x, power.y, target.x, target.y);
+            }
+            foreach (Unit unit in Level.TheLevel.BattleField.Units)
+            {
+                if (unit is BattleUnit && unit.Type != UnitType.General)
+                    played.Add(unit.Type);
+            }
+            Host.RunFrames(300);
         }
         // the multiplayer summary, one side each: a match's last round in words, the others in banners
         Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)) || Play.Showing("defeat_banner_left"), 6000));
         Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)) || Play.Showing("victory_banner_" + (winner == Side.Left ? "left" : "right")));
+        return played;
+    }
+
+    // Where `side`'s units bar (player 1's at the bottom, player 2's at the top) shows its units ("Action") or powers
+    // ("Power").
+    private static List<Vector2> BarButtons(Side side, string kind)
+    {
+        Camera ui = GameObject.Find("UI Camera").camera;
+        List<Vector2> buttons = new List<Vector2>();
+        foreach (GameObject shown in Host.SceneObjects)
+        {
+            Vector2 at = Play.OnScreen(ui, shown.transform.position);
+            if (shown.name.EndsWith(kind) && !shown.name.Contains("blank") && shown.renderer != null && shown.renderer.enabled && (side == Side.Left ? at.y > 600 : at.y < 160))
+                buttons.Add(at);
+        }
+        return buttons;
     }
 
     [Fact]
@@ -95,29 +125,40 @@ public class MultiplayerTests
         Play.AssertNoException();
     }
 
+    // Each mode chosen in the menu brings the units that the menu shows for it: both bars start with its first two, and
+    // a round played to its summary (best of one, back to the menu) brings no other.
     [Fact]
-    public void EachModeFillsBothBarsFromItsOwnLists()
+    public void EachModeChosenInTheMenuBringsTheUnitsTheMenuShowsForIt()
     {
-        string data = Play.NewPlayer("Hanzo");
-        foreach (MultiplayerMode mode in new[] { MultiplayerMode.Mode1, MultiplayerMode.Mode2, MultiplayerMode.Mode3 })
+        UnitType[][] unitsForModes =
         {
-            Level.MultiplayerGameInfo = new MultiplayerGameInfo(mode, 3);
-            Play.Restart("Local_multi_map2", data);
-            // The scene sets each mode's lists; only the chosen mode's are played
-            Type modeType = mode == MultiplayerMode.Mode1 ? typeof(MultiplayerGameMode1) : mode == MultiplayerMode.Mode2 ? typeof(MultiplayerGameMode2) : typeof(MultiplayerGameMode3);
-            Component chosen = Level.TheLevel.GetComponent(modeType);
-            modeType.GetField("InitialUnitsInUnitsBar").SetValue(chosen, new List<UnitType> { UnitType.Cannon });
-            modeType.GetField("UnitSpawnPool").SetValue(chosen, new List<UnitType> { UnitType.Ninja });
-            Host.RunFrames(30);
-
+            new[] { UnitType.Ronin, UnitType.Heimin, UnitType.NaginataMonk, UnitType.EliteNaginataCavalry },
+            new[] { UnitType.Ronin, UnitType.Heimin, UnitType.Samurai, UnitType.Archer, UnitType.ArcherMonk },
+            new[] { UnitType.Samurai, UnitType.Cavalry, UnitType.Matchlock, UnitType.MatchlockMonk, UnitType.Cannon }
+        };
+        string data = Play.NewPlayer("Hanzo");
+        Level.MultiplayerGameInfo = null;
+        Play.Restart("Local_multi_map1", data);
+        Host.RunFrames(30);
+        Play.Key(KeyCode.Escape, 30);   // the level menu's quit, accepted: the multiplayer menu
+        Play.Click(512, 486, 10);
+        Play.Click(972, 648, 100);
+        for (int mode = 0; mode < unitsForModes.Length; ++mode)
+        {
+            Play.Click(418, 206, 5);                // the second map, the mode, one round, go
+            Play.Click(512, 144 + 62 * mode, 5);
+            Play.Click(606, 144, 5);
+            Play.Click(982, 742, 60);
+            Assert.Equal("Local_multi_map2", Application.loadedLevelName);
             foreach (Side side in new[] { Side.Left, Side.Right })
             {
                 UnitsMenuBar bar = Level.TheLevel.UnitsMenuBarForSide(side);
-                Assert.True(bar.ContainsUnitType(UnitType.Cannon, true), mode + " " + side);
-                Assert.True(bar.ContainsUnitType(UnitType.Ninja, false), mode + " " + side);
-                Assert.False(bar.ContainsUnitType(UnitType.Ninja, true), mode + " " + side);
-                Assert.False(bar.ContainsUnitType(UnitType.Archer, false), mode + " " + side);
+                Assert.True(bar.ContainsUnitType(unitsForModes[mode][0], true) && bar.ContainsUnitType(unitsForModes[mode][1], true));
+                foreach (UnitType other in Enum.GetValues(typeof(UnitType)))
+                    Assert.False(other != UnitType.None && Array.IndexOf(unitsForModes[mode], other) < 0 && bar.ContainsUnitType(other, false), mode + " " + other);
             }
+            Assert.Subset(new HashSet<UnitType>(unitsForModes[mode]), RoundWonBy(Side.Left));
+            Play.Click(979, 655, 100);      // next
         }
         Play.AssertNoException();
     }
@@ -130,11 +171,11 @@ public class MultiplayerTests
         Play.Restart("Local_multi_map1", data);
         Host.RunFrames(30);
 
-        Play.Drag(909, 111, 760, 330);  // player 2: the archer of the top bar
+        Play.Drag(909, 111, 760, 330);  // player 2: the ronin of the top bar
         Host.RunFrames(5);
-        Play.Drag(233, 655, 300, 388);  // player 1: the samurai of the bottom bar
+        Play.Drag(233, 655, 300, 388);  // player 1: the heimin of the bottom bar
         Host.RunFrames(5);
-        Play.Drag(909, 111, 700, 330);  // player 2 again: the samurai now first in the top bar
+        Play.Drag(909, 111, 700, 330);  // player 2 again: the heimin now first in the top bar
         Host.RunFrames(5);
 
         List<string> deployed = new List<string>();
@@ -144,10 +185,10 @@ public class MultiplayerTests
                 deployed.Add(unit.Side + " " + unit.Type);
         }
         deployed.Sort();
-        Assert.Equal(new[] { "Left Samurai", "Right Archer", "Right Samurai" }, deployed);
+        Assert.Equal(new[] { "Left Heimin", "Right Heimin", "Right Ronin" }, deployed);
 
-        // Player 1's archer, put in cell (7, 0) and selected, opens its command bar; Go dragged from the bar onto the
-        // samurai sends the samurai, not the archer
+        // Player 1's ronin, put in cell (7, 0) and selected, opens its command bar; Go dragged from the bar onto the
+        // heimin sends the heimin, not the ronin
         Play.Drag(114, 655, 290, 410);
         Play.Click(290, 410, 5);
         Play.Drag(440, 624, 282, 388);
@@ -156,7 +197,7 @@ public class MultiplayerTests
         {
             BattleUnit troop = unit as BattleUnit;
             if (troop != null && troop.Side == Side.Left && troop.Type != UnitType.General)
-                Assert.Equal(troop.Type == UnitType.Samurai, troop.CurrentState == BattleUnit.State.Move);
+                Assert.Equal(troop.Type == UnitType.Heimin, troop.CurrentState == BattleUnit.State.Move);
         }
         Play.AssertNoException();
     }
