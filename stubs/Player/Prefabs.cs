@@ -56,12 +56,24 @@ namespace Player
                 ui.UIAtlases = new[] { UIAtlas() };
                 ui.UnitsBarShelfShadowsDown = Models("UnitsBarShelfShadowDown", 8);
                 ui.UnitsBarShelfShadowsUp = Models("UnitsBarShelfShadowUp", 8);
+                // the units bar's shelf, which the bar centres on the screen by its width: 15 wide, 945 pixels at the
+                // bar's scale, as long as its eight slots
+                GameObject shelf = Art.Blank("UnitsBarShelfBackground");
+                shelf.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(15f, 1f, 0f) } };
+                ui.UnitsBarShelfBackground = shelf.transform;
             });
             RegisterTuning<GameTuningValues>(Mandatory, game =>
             {
                 // the gallery's screenshots: a still one and one of each scrolling kind
-                game.PCAssetValues = Tuning<PCAssetValues>(pc => pc.GalleryScreenshots = Array.ConvertAll(
-                    new[] { "gallery_01", "gallery_02_horizontal", "gallery_03_vertical" }, name => (Texture)Resources.Load(name, typeof(Texture))));
+                game.PCAssetValues = Tuning<PCAssetValues>(pc =>
+                {
+                    pc.GalleryScreenshots = Array.ConvertAll(
+                        new[] { "gallery_01", "gallery_02_horizontal", "gallery_03_vertical" }, name => (Texture)Resources.Load(name, typeof(Texture)));
+                    // the letter, which LetterScreen lays out by the size of its background and top: the screen's size,
+                    // its top a band across it
+                    pc.LetterBackgroundPC = new Texture2D(1024, 768) { name = "LetterBackgroundPC" };
+                    pc.LetterTopTexturePC = new Texture2D(1024, 128) { name = "LetterTopTexturePC" };
+                });
                 game.TuningParametersTextAsset = Text("TuningParameters");
                 game.LocalizedStringsPCMac = Text("LocalizedStringsPCMac");
                 game.LocalizedStoryStrings = Text("LocalizedStoryStrings");
@@ -220,8 +232,10 @@ namespace Player
         }
 
         // The UI atlas: one sprite for every ManagedTextureID, named after it, 64x32 but for the sizes a layout
-        // measures: the options' slider bar, long enough for its tab (64 wide) to slide over 0.8 of it, and the
-        // mark laid over the bottom of an upgrades category's button, small enough to leave the button clickable.
+        // measures: the options' slider bar, long enough for its tab (64 wide) to slide over 0.8 of it, the
+        // mark laid over the bottom of an upgrades category's button, small enough to leave the button clickable,
+        // and the level presentation's objective and challenge panels, wide enough for their text (404 from x 8)
+        // and their headers (75 narrower).
         private static tk2dSpriteCollectionData UIAtlas()
         {
             tk2dSpriteCollectionData atlas = new GameObject("UIAtlas").AddComponent<tk2dSpriteCollectionData>();
@@ -231,6 +245,12 @@ namespace Player
             tk2dSpriteDefinition mark = atlas.SpriteDefinitions[Array.IndexOf(names, "upgradedOne")];
             mark.width = 24;
             mark.height = 12;
+            foreach (string panel in new[] { "Objective", "Challenge" })
+            {
+                tk2dSpriteDefinition definition = atlas.SpriteDefinitions[Array.IndexOf(names, panel)];
+                definition.width = 420;
+                definition.height = 64;
+            }
             atlas.TextureName = "UIAtlas";
             atlas.Transparent = true;
             return atlas;

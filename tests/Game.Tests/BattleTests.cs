@@ -11,11 +11,13 @@ public class BattleTests
     private const string ExperienceLevel = "Chap1_401_SD";
 
     // Where the scene's layout puts things on a 1024x768 screen: the first button of a selected building's bar (the
-    // headquarters' trading post), the trading post's ronin, the first slot of the units bar, the OK of a building
-    // placement, and grid cells.
+    // headquarters' trading post), the trading post's heimin and ronin, the first and fifth of the units bar's eight
+    // slots, the OK of a building placement, and grid cells.
     private static readonly Vector2 FirstBuildButton = new Vector2(412, 166);
+    private static readonly Vector2 HeiminBuildButton = new Vector2(462, 166);
     private static readonly Vector2 RoninBuildButton = new Vector2(512, 166);
-    private static readonly Vector2 FirstSlot = new Vector2(566, 636);
+    private static readonly Vector2 FirstSlot = new Vector2(94, 636);
+    private static readonly Vector2 FifthSlot = new Vector2(566, 636);
     private static readonly Vector2 PlacementOK = new Vector2(788, 622);
     private static readonly Vector2 CellNextToHQ = new Vector2(109, 339);     // (2, 3)
     private static readonly Vector2 CellAwayFromHQ = new Vector2(145, 384);   // (4, 1)
@@ -94,6 +96,33 @@ public class BattleTests
         Play.Drag(FirstSlot.x, FirstSlot.y, CellInCamp.x, CellInCamp.y);
         Host.RunFrames(300);
         Assert.Contains(field.Units, unit => unit.Type == UnitType.Ronin && unit.Side == Side.Left && unit.Cell.X == 5);
+        Play.AssertNoException();
+    }
+
+    // The units bar shows its eight slots on the screen: five heimin hired by a trading post fill the first five, and
+    // the fifth, once ready, is deployed from where the bar shows it.
+    [Fact]
+    public void AUnitInTheFifthSlotOfTheUnitsBarIsDeployed()
+    {
+        Play.NewPlayer("Hanzo");
+        Level level = LoadBattle(Skirmish);
+        Play.Key(KeyCode.Alpha1, 5);
+        Click(FirstBuildButton, 700);
+        Play.Drag(FirstSlot.x, FirstSlot.y, CellNextToHQ.x, CellNextToHQ.y);
+        Click(PlacementOK, 700);
+        Play.Key(KeyCode.Alpha2, 5);
+        for (int heimin = 0; heimin < 5; ++heimin)
+            Click(HeiminBuildButton, 0);
+        Host.RunFrames(3000);
+        List<Vector2> slots = Play.BarButtons(Side.Left, "Action");
+        Assert.Equal(5, slots.Count);
+        Assert.Contains(slots, slot => (slot - FifthSlot).magnitude < 1f);
+        Assert.All(slots, slot => Assert.InRange(slot.x, 0f, Screen.width));
+
+        Play.Drag(FifthSlot.x, FifthSlot.y, CellInCamp.x, CellInCamp.y);
+        Host.RunFrames(300);
+        Assert.Contains(level.BattleField.Units, unit => unit.Type == UnitType.Heimin && unit.Side == Side.Left && unit.Cell.X == 5);
+        Assert.Equal(4, Play.BarButtons(Side.Left, "Action").Count);
         Play.AssertNoException();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +58,8 @@ public class CampaignTests
         Assert.False(Play.Shows(Play.Text(LocalizedStringID.Map_name_Chap1_GP31)));
         ClickOn(Node("Chap1_30_GP"), "marker", 30);
         Assert.True(Play.Shows(presented));
+        GUIDraw header = Host.Draws.First(draw => draw.Text == Play.Text(LocalizedStringID.Objective));
+        Assert.True(header.Rect.width >= GUI.skin.label.CalcSize(new GUIContent(header.Text)).x);   // the objective's header fits its box
         Play.Click(44, 612, 30);    // cancel
         Assert.False(Play.Shows(presented));
 
@@ -65,6 +68,11 @@ public class CampaignTests
         Assert.Equal(LetterScreen.LetterLevelName, Application.loadedLevelName);
         Assert.Equal(LocalizedStoryStringID.Chap1_30_letter, LetterScreen.LetterTextStringID);
         Host.RunFrames(200);        // the next button shows after a while
+        // the letter on the screen, in lines of several words across it
+        GUIDraw letter = Host.Draws.First(draw => draw.Text != null && draw.Text.Contains("\n"));
+        Assert.InRange(letter.Rect.y, 0f, Screen.height / 2);
+        Assert.True(letter.Rect.width > Screen.width / 2);
+        Assert.True(letter.Text.Split(' ', '\n').Count(word => word.Length > 0) > 5 * letter.Text.Split('\n').Length);
         ClickOn(null, "letter_next", 300);
         Assert.Equal("Chap1_30_GP", Application.loadedLevelName);
         Assert.True(Level.TheLevel.LevelStarted);

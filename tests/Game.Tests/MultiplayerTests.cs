@@ -22,7 +22,7 @@ public class MultiplayerTests
         for (int wave = 0; wave < 40 && !Level.TheLevel.LevelEnded(out victory); ++wave)
         {
             int cellX = left ? 7 : 17;
-            List<Vector2> units = BarButtons(winner, "Action");
+            List<Vector2> units = Play.BarButtons(winner, "Action");
             foreach (Vector2 unit in units.GetRange(0, Math.Min(3, units.Count)))
             {
                 Vector2 cell = Play.OnScreen(Level.TheLevel.Camera, grid.GetCellCentreInWorldSpace(cellX, left ? 1 : 3));
@@ -32,7 +32,7 @@ public class MultiplayerTests
                 Play.Click(left ? 440 : 584, left ? 624 : 142, 5);  // Go, then back to the units bar
                 Play.Click(left ? 150 : 872, left ? 624 : 142, 5);
             }
-            foreach (Vector2 power in BarButtons(winner, "Power"))
+            foreach (Vector2 power in Play.BarButtons(winner, "Power"))
             {
                 Unit foremost = null;
                 foreach (Unit unit in Level.TheLevel.BattleField.Units)
@@ -57,21 +57,6 @@ public class MultiplayerTests
         Assert.True(Play.RunUntil(() => Play.Shows(Play.Text(LocalizedStringID.Defeat)) || Play.Showing("defeat_banner_left"), 6000));
         Assert.True(Play.Shows(Play.Text(LocalizedStringID.Victory)) || Play.Showing("victory_banner_" + (winner == Side.Left ? "left" : "right")));
         return played;
-    }
-
-    // Where `side`'s units bar (player 1's at the bottom, player 2's at the top) shows its units ("Action") or powers
-    // ("Power").
-    private static List<Vector2> BarButtons(Side side, string kind)
-    {
-        Camera ui = GameObject.Find("UI Camera").camera;
-        List<Vector2> buttons = new List<Vector2>();
-        foreach (GameObject shown in Host.SceneObjects)
-        {
-            Vector2 at = Play.OnScreen(ui, shown.transform.position);
-            if (shown.name.EndsWith(kind) && !shown.name.Contains("blank") && shown.renderer != null && shown.renderer.enabled && (side == Side.Left ? at.y > 600 : at.y < 160))
-                buttons.Add(at);
-        }
-        return buttons;
     }
 
     [Fact]

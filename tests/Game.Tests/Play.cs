@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
@@ -129,6 +130,21 @@ public static class Play
         Host.RunFrames(300);
         Click(512, 404, 60);
         Assert.True(Showing("statsBody"));
+    }
+
+    // Where `side`'s units bar (player 1's at the bottom, player 2's at the top in multiplayer) shows its units
+    // ("Action") or powers ("Power").
+    public static List<Vector2> BarButtons(Side side, string kind)
+    {
+        Camera ui = GameObject.Find("UI Camera").camera;
+        List<Vector2> buttons = new List<Vector2>();
+        foreach (GameObject shown in Host.SceneObjects)
+        {
+            Vector2 at = OnScreen(ui, shown.transform.position);
+            if (shown.name.EndsWith(kind) && !shown.name.Contains("blank") && shown.renderer != null && shown.renderer.enabled && (side == Side.Left ? at.y > 600 : at.y < 160))
+                buttons.Add(at);
+        }
+        return buttons;
     }
 
     // Runs frames until `condition` holds, at most `maxFrames`; false if it never did.

@@ -10,7 +10,7 @@ public class TutorialTests
     private static void DragFromUnitsBar(GridCell cell)
     {
         Vector2 target = Play.OnScreen(Level.TheLevel.Camera, cell.WorldPosition);
-        Play.Drag(566, 636, target.x, target.y);
+        Play.Drag(94, 636, target.x, target.y);
         Host.RunFrames(5);
     }
 
@@ -29,7 +29,7 @@ public class TutorialTests
         Assert.True(Play.RunUntil(() => Play.Shows(tradingPost), 600));
         Host.RunFrames(600);
         Assert.True(Play.Shows(tradingPost));
-        Play.Click(566, 636, 5);
+        Play.Click(94, 636, 5);
         BattleField battleField = Level.TheLevel.BattleField;
         DragFromUnitsBar(battleField.GetGridCell(2, 0));
         Play.Click(788, 622, 5);    // accept the place

@@ -23,7 +23,8 @@ namespace UnityEngine
         public TextAnchor alignment { get { return m_alignment; } set { m_alignment = value; } }
         public GUIStyleState normal { get { return m_normal; } }
 
-        // The font is 16 pixels: each character is half that wide and each line 1.25 times that high.
+        // The font is 16 pixels: each character is half that wide and each line 1.25 times that high; the spaces that
+        // end a line take no width.
         public Vector2 CalcSize(GUIContent content)
         {
             const float size = 16f;
@@ -31,7 +32,7 @@ namespace UnityEngine
             int longest = 0;
             foreach (string line in lines)
             {
-                longest = Mathf.Max(longest, line.Length);
+                longest = Mathf.Max(longest, line.TrimEnd(' ').Length);
             }
             return new Vector2(longest * size * 0.5f, lines.Length * size * 1.25f);
         }

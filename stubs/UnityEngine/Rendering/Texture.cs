@@ -21,6 +21,10 @@ namespace UnityEngine
     {
         private readonly TextureFormat m_format;
 
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32)
+        {
+        }
+
         internal Texture2D(int width, int height, TextureFormat format)
         {
             m_width = width;

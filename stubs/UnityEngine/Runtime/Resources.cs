@@ -71,7 +71,7 @@ namespace UnityEngine
             }
             if (type == typeof(AudioClip))
             {
-                return Placeholders.AudioClip(name, path.StartsWith("Music/") ? Placeholders.TrackLength : Placeholders.SoundLength);
+                return Placeholders.AudioClip(name, path.StartsWith("Music/") || path.Contains("/LetterVoiceOvers/") ? Placeholders.TrackLength : Placeholders.SoundLength);
             }
             if (type == typeof(AnimationClip))
             {
@@ -128,7 +128,7 @@ namespace UnityEngine
     {
         internal const int TextureSize = 64;
         internal const float SoundLength = 1f;
-        internal const float TrackLength = 120f;    // a piece of music (a placeholder under "Music/")
+        internal const float TrackLength = 120f;    // a piece of music (a placeholder under "Music/"), or a letter read out
 
         internal static Texture2D Texture(string name)
         {
