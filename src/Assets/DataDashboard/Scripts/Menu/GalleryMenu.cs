@@ -47,6 +47,11 @@ public class GalleryMenu : Menu
 		set
 		{
 			base.Enabled = value;
+			if (m_pcAssetValues == null)
+			{
+				EnableBackButton(false);
+				return;
+			}
 			m_topBackButton.Enabled = value;
 			m_backgroundLabel.Enabled = value;
 			m_screenshotLabel.Enabled = value;
@@ -155,6 +160,11 @@ public class GalleryMenu : Menu
 
 	public override void Destroy()
 	{
+		if (m_pcAssetValues == null)
+		{
+			base.Destroy();
+			return;
+		}
 		m_topBackButton.Destroy();
 		m_topBackButton = null;
 		m_backgroundLabel.Destroy();
