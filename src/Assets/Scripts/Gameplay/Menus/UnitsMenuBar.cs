@@ -193,7 +193,7 @@ public class UnitsMenuBar : MenuBar
             }
             else if (Unit.IsBuildingUnit(button.UnitType))
             {
-                if (!m_level.BuildingIsPlaceable(button.UnitType, Side.Left))
+                if (!m_level.BuildingIsPlaceable(button.UnitType, Side))
                 {
                     button.Placeable = false;
                 }
