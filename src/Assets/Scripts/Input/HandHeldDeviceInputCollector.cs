@@ -14,7 +14,7 @@ public class HandHeldDeviceInputCollector : InputCollector
 		{
 			if (touch.fingerId == 0)
 			{
-				if (touch.tapCount >= 2)
+				if (touch.tapCount >= 2 && touch.phase == TouchPhase.Began)
 				{
 					FireEvent(InputEvent.EventType.FingerDoubleTap, touch.position, FingerID.Finger0);
 				}
