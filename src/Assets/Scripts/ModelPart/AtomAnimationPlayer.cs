@@ -45,7 +45,7 @@ public class AtomAnimationPlayer  {
     }
 
     public string PlayingClipName { get { return m_infos[m_state1.AnimationIndex].ClipName; } }
-    public float PlayingClipTime { get { return (m_state1.NormalizedTime > 1.0f ?  m_state1.NormalizedTime - (int)m_state1.NormalizedTime : m_state1.NormalizedTime) * m_infos[m_state1.AnimationIndex].Length; } set { ForceUpdateAnimationTime(value); } }
+    public float PlayingClipTime { get { return (m_state1.NormalizedTime > 1.0f ?  m_state1.NormalizedTime - (int)m_state1.NormalizedTime : m_state1.NormalizedTime) * m_infos[m_state1.AnimationIndex].Length; } set { ForceUpdateAnimationTime(value / m_infos[m_state1.AnimationIndex].Length); } }
     public float PlayingClipLength { get { return m_infos[m_state1.AnimationIndex].Length; } }
     public int PlayingClipIndex { get { return m_state1.AnimationIndex; } }
     public int NumberOfClips { get { return m_infos.Count; } }
@@ -295,6 +295,7 @@ public class AtomAnimationPlayer  {
         state.UnityAnimationState.enabled = true;
         state.NormalizedTime = reverseAnimation ? 1 : 0;
         state.NormalizedSpeed = (reverseAnimation ? -speed  : speed) / atomInfo.Length;
+        state.NormalizedTime += state.NormalizedSpeed * initialTime;
         state.LocalTranslation = (float)(reverseAnimation ? -1 : 1) * localTranslation;
         state.DoTranslation = state.LocalTranslation != Vector3.zero;
             
