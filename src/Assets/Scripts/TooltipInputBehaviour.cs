@@ -93,7 +93,7 @@ const float HoldThresholdTime = 0.75f;
 		MenuBar menuBar = m_menuBar.IsInside(m_fingerPosition) ? m_menuBar : m_menuBar2;
 		if (menuBar != null && menuBar.IsInside(m_fingerPosition))
 		{
-			m_tooltipElement = menuBar.GetFrontUIElement(m_fingerPosition);
+			if (!m_tooltip.Enabled) m_tooltipElement = menuBar.GetFrontUIElement(m_fingerPosition);
 
 			if (menuBar.IsInside(m_fingerDownPosition))
 			{
