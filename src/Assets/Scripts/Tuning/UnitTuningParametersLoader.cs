@@ -177,7 +177,8 @@ public static class UnitTuningParametersLoader
 
 			int wordsIndex = 0x1;
 			tuningParameters.TimeToFocus = float.Parse(words[wordsIndex++]);
-			tuningParameters.Duration = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex++]);
+			tuningParameters.Duration = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex]);
+			wordsIndex++;
 			tuningParameters.Value = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex]);
 
 			switch(powerType)
