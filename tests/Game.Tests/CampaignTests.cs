@@ -68,11 +68,12 @@ public class CampaignTests
         Assert.Equal(LetterScreen.LetterLevelName, Application.loadedLevelName);
         Assert.Equal(LocalizedStoryStringID.Chap1_30_letter, LetterScreen.LetterTextStringID);
         Host.RunFrames(200);        // the next button shows after a while
-        // the letter on the screen, in lines of several words across it
+        // the letter on the screen, in lines of several words across it from the first line on
         GUIDraw letter = Host.Draws.First(draw => draw.Text != null && draw.Text.Contains("\n"));
         Assert.InRange(letter.Rect.y, 0f, Screen.height / 2);
         Assert.True(letter.Rect.width > Screen.width / 2);
         Assert.True(letter.Text.Split(' ', '\n').Count(word => word.Length > 0) > 5 * letter.Text.Split('\n').Length);
+        Assert.NotEqual('\n', letter.Text[0]);
         ClickOn(null, "letter_next", 300);
         Assert.Equal("Chap1_30_GP", Application.loadedLevelName);
         Assert.True(Level.TheLevel.LevelStarted);

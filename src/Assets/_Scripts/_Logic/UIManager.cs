@@ -585,7 +585,7 @@ public class UIManager
                 workingString += " " + word;
                 origSize = guiStyle.CalcSize(new GUIContent(workingString));
             }
-            if (origSize.x > forRect.width && words.Length > 1)
+            if (origSize.x > forRect.width && i > 0)
             {
                 workingString = workingString.Substring(0, workingString.Length - word.Length);
                 workingString += "\n" + word;
@@ -659,6 +659,9 @@ public class UIManager
             }
         }
         
+        m_uiElementLists.Clear();
+        m_uiRectBorders.Clear();
+
         for (int i = 0; i < m_atlases.Length; ++i)
         {
             m_atlasMaterials[i].mainTexture = null;
