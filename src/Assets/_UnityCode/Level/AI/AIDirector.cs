@@ -1082,9 +1082,9 @@ public class AIDirector : MonoBehaviour
 							if (m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii]] < m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii + 1]])
 							{
 								//swap it and retry without incrementing
-								float onDeckScore = m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii]];
-								m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii]] = m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii + 1]];
-								m_actionScores[(actionSelection as BuildingDefenceAction).ActionSpread[ii + 1]] = onDeckScore;
+								BuildingDefenceAction onDeckAction = (actionSelection as BuildingDefenceAction).ActionSpread[ii];
+								(actionSelection as BuildingDefenceAction).ActionSpread[ii] = (actionSelection as BuildingDefenceAction).ActionSpread[ii + 1];
+								(actionSelection as BuildingDefenceAction).ActionSpread[ii + 1] = onDeckAction;
 								swapHappened = true;
 							}
 						}
