@@ -188,8 +188,8 @@ public class Sprite
 
 	public void DrawNow()
 	{
-		float scaleScalingX = ScreenPositioningX ? 1.0f : m_deviceScaleFactor;
-		float scaleScalingY = ScreenPositioningY ? 1.0f : m_deviceScaleFactor;
+		float scaleScalingX = ScreenScalingX ? 1.0f : m_deviceScaleFactor;
+		float scaleScalingY = ScreenScalingY ? 1.0f : m_deviceScaleFactor;
 		float scaleX = scaleScalingX * m_scale.x * SizeInTexels.x * ( m_xFlipped ? -1 : 1 );
 		float scaleY = scaleScalingY * m_scale.y * SizeInTexels.y * ( m_yFlipped ? -1 : 1 );
 
@@ -298,6 +298,7 @@ public class Sprite
 
 		m_object = new GameObject( name ){ layer = (int)Sprite.Layer.UILayer };
 		m_object.transform.parent = parent;
+		Rotation = rotation;
 
 		MeshFilter meshFilter = (MeshFilter)m_object.AddComponent(typeof(MeshFilter));
 		meshFilter.mesh = m_mesh;
