@@ -1159,6 +1159,7 @@ public abstract partial class BattleUnit : Unit
 					break;
 			}
 		}
+		base.LoadState(reader);
 	}
 
 	protected virtual bool PlayAnimationSoundEvents { get { return true; } }
