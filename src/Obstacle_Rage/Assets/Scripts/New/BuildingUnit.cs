@@ -585,6 +585,11 @@ using UnityEngine;
 				GameObject.Destroy(m_buildingModel.gameObject);
 				m_buildingModel = null;
 			}
+			if (m_currentScaffoldModel != null)
+			{
+				GameObject.Destroy(m_currentScaffoldModel.gameObject);
+				m_currentScaffoldModel = null;
+			}
 			if (m_shadowModel != null)
 			{
 				GameObject.Destroy(m_shadowModel.gameObject);
