@@ -856,8 +856,8 @@ public class LevelBase : MonoBehaviour
             reader.Close();
             if (gameState.Length < 5)
                 return null;
-            var terminator = gameState.Substring(gameState.Length - 5, 3);
-            if (terminator != "eof")
+            var terminator = gameState.TrimEnd();
+            if (!terminator.EndsWith("eof"))
                 return null;
 
             return gameState;
