@@ -544,6 +544,7 @@ public class JapanMap : LevelBase
             {
                 markerMaterial = MarkerNormalLevelUncompleted;
                 var marker1 = (Transform)Instantiate(marker, marker.position, marker.rotation);
+                marker1.parent = marker.parent;
                 marker1.renderer.material = MarkerNormalLevelUncompletedHilite;
                 marker1.renderer.material.renderQueue = 1993;
                 m_nextLevelMarkerHiliteMaterial = marker1.renderer.material;
