@@ -131,7 +131,8 @@ public class MusicPlayer : MonoBehaviour
         }
 
         volume *= LevelBase.TheLevelBase.MusicVolume;
-        volume *= (m_currentTrack < m_volumes.Length ? m_volumes[m_currentTrack] : 1.0f);
+        int trackIndex = (m_currentTrack < m_playlist.Length ? System.Array.IndexOf(m_tracks, m_playlist[m_currentTrack]) : -1);
+        volume *= (trackIndex >= 0 && trackIndex < m_volumes.Length ? m_volumes[trackIndex] : 1.0f);
 
         m_source.volume = volume;
     }
