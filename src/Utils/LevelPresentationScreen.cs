@@ -132,6 +132,9 @@ public class LevelPresentationScreen {
                 m_challengeLabel.Enabled = false;
                 m_challengeTitleLabel.Enabled  = false;
                 m_challengeCompletedLabel.Enabled = false;
+                foreach(var token in m_ratingTokens) {
+                    token.Enabled = false;
+                }
             }
         }
     }
