@@ -264,9 +264,9 @@ public class UpgradeLine {
         LocalizedStringID nameLabel = (LocalizedStringID) Enum.Parse(typeof(LocalizedStringID), parsedProperties[(int) UpgradePropertyType.LocalizationKey] + "_Name");
         LocalizedStringID descLabel = (LocalizedStringID) Enum.Parse(typeof(LocalizedStringID), parsedProperties[(int) UpgradePropertyType.LocalizationKey] + "_Description");
         float[] bonusValues = new float[3];
-        bonusValues[0] = parsedProperties[(int) UpgradePropertyType.BonusValue1] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue1] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue1]) : 0);
-        bonusValues[1] = parsedProperties[(int) UpgradePropertyType.BonusValue2] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue2] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue2]) : 0);
-        bonusValues[2] = parsedProperties[(int) UpgradePropertyType.BonusValue3] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue3] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue3]) : 0);
+        bonusValues[0] = parsedProperties[(int) UpgradePropertyType.BonusValue1] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue1] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue1], System.Globalization.CultureInfo.InvariantCulture) : 0);
+        bonusValues[1] = parsedProperties[(int) UpgradePropertyType.BonusValue2] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue2] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue2], System.Globalization.CultureInfo.InvariantCulture) : 0);
+        bonusValues[2] = parsedProperties[(int) UpgradePropertyType.BonusValue3] == "Yes" ? 100f : (parsedProperties[(int) UpgradePropertyType.BonusValue3] != "N/A" ? float.Parse(parsedProperties[(int) UpgradePropertyType.BonusValue3], System.Globalization.CultureInfo.InvariantCulture) : 0);
         m_percentages = parsedProperties[(int) UpgradePropertyType.Percentage].ToLower() == "yes";
         if(m_percentages) {
             bonusValues[0] *= 100f;
