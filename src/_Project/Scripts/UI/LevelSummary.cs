@@ -863,11 +863,14 @@ public class LevelSummary
                         string currentDeadUnits = deadPenalty.ToString();
 
                         // Only re-evaluate when there's a change.
-                        if (m_statLines[1].RightString != currentDeadUnits && Time.realtimeSinceStartup - m_lastCountingSoundTime >= LevelSummaryDetails.CountingSoundRepeatDelay)
+                        if (m_statLines[1].RightString != currentDeadUnits)
                         {
-                            m_lastCountingSoundTime = Time.realtimeSinceStartup;
+                            if (Time.realtimeSinceStartup - m_lastCountingSoundTime >= LevelSummaryDetails.CountingSoundRepeatDelay)
+                            {
+                                m_lastCountingSoundTime = Time.realtimeSinceStartup;
                             
-                            m_level.PlayUISound(Level.SoundTuningValues2D.LevelSummaryCountingSound, Level.SoundTuningValues2D.LevelSummaryCountingSoundVolume);
+                                m_level.PlayUISound(Level.SoundTuningValues2D.LevelSummaryCountingSound, Level.SoundTuningValues2D.LevelSummaryCountingSoundVolume);
+                            }
                             m_statLines[1].RightString = currentDeadUnits;
                         }
                     }
