@@ -4,12 +4,12 @@ public static class TextureExtensions
 {
 	public static bool HasAlpha(this Texture texture)
 	{
-		var texure2D = texture as Texture2D;
-		if (texure2D == null)
+		var texture2D = texture as Texture2D;
+		if (texture2D == null)
 		{
 			return false;
 		}
-		switch (texure2D.format)
+		switch (texture2D.format)
 		{
 			case TextureFormat.PVRTC_RGBA2:
 			case TextureFormat.PVRTC_RGBA4:
