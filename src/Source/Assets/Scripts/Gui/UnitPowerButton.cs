@@ -409,11 +409,11 @@ public class UnitPowerButton : UIButton
 	{
 		if (this.m_starLabels.Count > 0)
 		{
-			float num = this.m_starsInLeftCorner ? 0f : this.Width - this.m_starLabels[0].Width;
+			float xOffset = this.m_starsInLeftCorner ? 0f : this.Width - this.m_starLabels[0].Width;
 			foreach (UILabel label in this.m_starLabels)
 			{
-				label.Position = new Vector2(this.X + num, this.Y);
-				num += 0.85f * (label.Rotated ? (-label.Width) : label.Width);
+				label.Position = new Vector2(this.X + xOffset, this.Y);
+				xOffset += 0.85f * (label.Rotated ? (-label.Width) : label.Width);
 			}
 		}
 	}
