@@ -128,14 +128,14 @@ public class ProfileMenu : Menu
 		}
 		this.m_profileScoreLabels.Clear();
 		this.m_selectedProfileLabel.Enabled = false;
-		float num = (float)this.MenuController.UIManager.UIHeight - 98f - (this.BackButton.Y + this.BackButton.Height);
+		float availableHeight = (float)this.MenuController.UIManager.UIHeight - 98f - (this.BackButton.Y + this.BackButton.Height);
 		float textureHeight = this.MenuController.UIManager.GetTextureHeight(ManagedTextureID.profileSelection);
-		float num2 = (num - 3f * textureHeight) / 6f;
-		float num3 = 98f + 2f * num2;
+		float spacing = (availableHeight - 3f * textureHeight) / 6f;
+		float buttonY = 98f + 2f * spacing;
 		for (int i = 0; i < 3; i++) {
-			string text = (i >= ProfileManager.PlayerProfiles.Count) ? this.MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.New_Profile) : ProfileManager.PlayerProfiles[i].Name;
-			UIButton uIButton = new UIButton(0f, 0f, 70, ManagedTextureID.profileSelection, this.MenuController.UIManager) {
-				Text = text, 
+			string profileName = (i >= ProfileManager.PlayerProfiles.Count) ? this.MenuController.LanguageManager.GetLocalizedString(LocalizedStringID.New_Profile) : ProfileManager.PlayerProfiles[i].Name;
+			UIButton profileButton = new UIButton(0f, 0f, 70, ManagedTextureID.profileSelection, this.MenuController.UIManager) {
+				Text = profileName, 
 				TextSkin = UISkins.NormalSkin, 
 				TextColour = UnityEngine.Color.white, 
 				TextAnchor = UnityEngine.TextAnchor.UpperLeft, 
@@ -145,14 +145,14 @@ public class ProfileMenu : Menu
 				ClickedSoundVolume = this.MenuController.MenuTuningValues.ProfileMenuProfileButtonSoundVolume, 
 				AllowClickingWhenInActive = true
 			};
-			uIButton.SetScreenCentrePosition();
-			uIButton.Y = UnityEngine.Mathf.RoundToInt(num3);
-			uIButton.TextRect = new UnityEngine.Rect(20f, 14f, 500f, 32f);
-			uIButton.OnClicked += new UIButton.Clicked(this.OnAvailableProfileClicked);
-			this.m_profileButtons.Add(uIButton);
+			profileButton.SetScreenCentrePosition();
+			profileButton.Y = UnityEngine.Mathf.RoundToInt(buttonY);
+			profileButton.TextRect = new UnityEngine.Rect(20f, 14f, 500f, 32f);
+			profileButton.OnClicked += new UIButton.Clicked(this.OnAvailableProfileClicked);
+			this.m_profileButtons.Add(profileButton);
 			if (i < ProfileManager.PlayerProfiles.Count) {
-				ApplicationProfile.GameCenterAccountBoundData gameCentreData = ProfileManager.ApplicationProfile.DataForAccount(ProfileManager.GetPlayerProfileGameCentreAccountName(text));
-				UILabel item = new UILabel(uIButton.X + uIButton.Width * 0.82f, uIButton.Y + uIButton.TextRect.y, 70f, 110, UnityEngine.Mathf.RoundToInt(uIButton.TextRect.height), this.MenuController.UIManager) {
+				ApplicationProfile.GameCenterAccountBoundData gameCentreData = ProfileManager.ApplicationProfile.DataForAccount(ProfileManager.GetPlayerProfileGameCentreAccountName(profileName));
+				UILabel scoreLabel = new UILabel(profileButton.X + profileButton.Width * 0.82f, profileButton.Y + profileButton.TextRect.y, 70f, 110, UnityEngine.Mathf.RoundToInt(profileButton.TextRect.height), this.MenuController.UIManager) {
 					Text = gameCentreData.LeaderboardScore.ToString(), 
 					TextSkin = UISkins.SmallSkin, 
 					TextColour = UnityEngine.Color.white, 
@@ -160,8 +160,8 @@ public class ProfileMenu : Menu
 					Origin = OriginType.TopLeft, 
 					Enabled = true
 				};
-				this.m_profileScoreLabels.Add(item);
-				UILabel item2 = new UILabel(uIButton.X + uIButton.Width * 0.82f, uIButton.Y + 56f, 70f, 110, UnityEngine.Mathf.RoundToInt(uIButton.TextRect.height), this.MenuController.UIManager) {
+				this.m_profileScoreLabels.Add(scoreLabel);
+				UILabel completionLabel = new UILabel(profileButton.X + profileButton.Width * 0.82f, profileButton.Y + 56f, 70f, 110, UnityEngine.Mathf.RoundToInt(profileButton.TextRect.height), this.MenuController.UIManager) {
 					Text = ProfileMenu.GetCampaignCompletePercentage(ProfileManager.PlayerProfiles[i], true).ToString(), 
 					TextSkin = UISkins.SmallSkin, 
 					TextColour = UnityEngine.Color.white, 
@@ -169,12 +169,12 @@ public class ProfileMenu : Menu
 					Origin = OriginType.TopLeft, 
 					Enabled = true
 				};
-				this.m_profileScoreLabels.Add(item2);
+				this.m_profileScoreLabels.Add(completionLabel);
 			}
-			num3 += textureHeight + num2;
+			buttonY += textureHeight + spacing;
 		}
-		foreach (var current in this.m_profileButtons) {
-			this.SelectProfileButton(current, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == current.Text);
+		foreach (var button in this.m_profileButtons) {
+			this.SelectProfileButton(button, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == button.Text);
 		}
 		this.EnableBackButton(ProfileManager.ActivePlayerProfile != null);
 		this.m_deleteProfileButton.Enabled = (ProfileManager.ActivePlayerProfile != null);
@@ -182,33 +182,31 @@ public class ProfileMenu : Menu
 	
 	public static int GetCampaignCompletePercentage(PlayerProfile playerProfile, bool requirePerfectCompletes)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
-		foreach (LevelBase.LevelDescription current in LevelBase.LevelDescriptions) {
-			if (LevelBase.IsCampaignLevel(current.FileName)) {
-				num3++;
-				if (playerProfile.IsCompletedLevel(current.FileName, Difficulty.None)) {
-					num++;
-					if (LevelBase.IsPerfectCompletedLevel(current.FileName, playerProfile)) {
-						num2++;
+		int completedCount = 0;
+		int perfectCount = 0;
+		int campaignLevelCount = 0;
+		foreach (LevelBase.LevelDescription levelDescription in LevelBase.LevelDescriptions) {
+			if (LevelBase.IsCampaignLevel(levelDescription.FileName)) {
+				campaignLevelCount++;
+				if (playerProfile.IsCompletedLevel(levelDescription.FileName, Difficulty.None)) {
+					completedCount++;
+					if (LevelBase.IsPerfectCompletedLevel(levelDescription.FileName, playerProfile)) {
+						perfectCount++;
 					}
 				}
 			}
 		}
-		float num4 = (!requirePerfectCompletes) ? ((float)num / (float)num3) : (((float)num + (float)num2) / (2f * (float)num3));
-		return UnityEngine.Mathf.RoundToInt(num4 * 100f);
+		float completion = (!requirePerfectCompletes) ? ((float)completedCount / (float)campaignLevelCount) : (((float)completedCount + (float)perfectCount) / (2f * (float)campaignLevelCount));
+		return UnityEngine.Mathf.RoundToInt(completion * 100f);
 	}
 	
 	private void SelectProfileButton(UIButton button, bool selected)
 	{
 		button.Active = selected;
-		int num = this.m_profileButtons.IndexOf(button);
-		if (num < ProfileManager.PlayerProfiles.Count) {
-			UILabel uILabel = this.m_profileScoreLabels[num * 2];
-			uILabel.Active = selected;
-			UILabel uILabel2 = this.m_profileScoreLabels[num * 2 + 1];
-			uILabel2.Active = selected;
+		int buttonIndex = this.m_profileButtons.IndexOf(button);
+		if (buttonIndex < ProfileManager.PlayerProfiles.Count) {
+			this.m_profileScoreLabels[buttonIndex * 2].Active = selected;
+			this.m_profileScoreLabels[buttonIndex * 2 + 1].Active = selected;
 		}
 		if (selected) {
 			ProfileManager.ActivateProfile(button.Text);
@@ -226,17 +224,17 @@ public class ProfileMenu : Menu
 	private void OnAvailableProfileClicked(UIElement element, UnityEngine.Vector2 position)
 	{
 		if (!this.m_deleteProfileLabel.Enabled) {
-			int num = this.m_profileButtons.IndexOf(element as UIButton);
-			if (num >= ProfileManager.PlayerProfiles.Count) {
+			int buttonIndex = this.m_profileButtons.IndexOf(element as UIButton);
+			if (buttonIndex >= ProfileManager.PlayerProfiles.Count) {
 				this.MenuController.OpenChildMenu(new CreateProfileMenu(this.MenuController, this));
 			} else {
-				foreach (var current in this.m_profileButtons) {
-					current.TextColour = UnityEngine.Color.white;
-					this.SelectProfileButton(current, false);
+				foreach (var button in this.m_profileButtons) {
+					button.TextColour = UnityEngine.Color.white;
+					this.SelectProfileButton(button, false);
 				}
-				foreach (var current2 in this.m_profileButtons) {
-					if (current2.Text == ((UILabel)element).Text) {
-						this.SelectProfileButton(current2, true);
+				foreach (var button in this.m_profileButtons) {
+					if (button.Text == ((UILabel)element).Text) {
+						this.SelectProfileButton(button, true);
 						break;
 					}
 				}
@@ -250,8 +248,8 @@ public class ProfileMenu : Menu
 		this.m_cancelDeleteProfileButton.Enabled = true;
 		this.m_confirmDeleteProfileButton.Enabled = true;
 		this.m_deleteProfileLabel.Enabled = true;
-		foreach (var current in this.m_profileButtons) {
-			current.Active = false;
+		foreach (var button in this.m_profileButtons) {
+			button.Active = false;
 		}
 		this.ChangeActiveProfileTexture(ManagedTextureID.profileSelectionborder, ManagedTextureID.profileSelectionDelete);
 	}
@@ -270,8 +268,8 @@ public class ProfileMenu : Menu
 		if (ProfileManager.PlayerProfiles.Count > 0) {
 			ProfileManager.ActivateProfile(ProfileManager.PlayerProfiles[0].Name);
 		}
-		foreach (var current in this.m_profileButtons) {
-			this.SelectProfileButton(current, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == current.Text);
+		foreach (var button in this.m_profileButtons) {
+			this.SelectProfileButton(button, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == button.Text);
 		}
 	}
 	
@@ -282,8 +280,8 @@ public class ProfileMenu : Menu
 		this.m_confirmDeleteProfileButton.Enabled = false;
 		this.m_deleteProfileLabel.Enabled = false;
 		this.ChangeActiveProfileTexture(ManagedTextureID.enterNameBackground, ManagedTextureID.profileSelection);
-		foreach (var current in this.m_profileButtons) {
-			this.SelectProfileButton(current, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == current.Text);
+		foreach (var button in this.m_profileButtons) {
+			this.SelectProfileButton(button, ProfileManager.ActivePlayerProfile != null && ProfileManager.ActivePlayerProfile.Name == button.Text);
 		}
 	}
 	
@@ -295,12 +293,12 @@ public class ProfileMenu : Menu
 				this.m_profileButtons[i].BackgroundTextureID = profileButtonID;
 				this.m_profileButtons[i].Enabled = true;
 				this.m_profileButtons[i].DarkenWhenInactive = darkenWhenInactive;
-				int num = i * 2;
-				this.m_profileScoreLabels[num].Enabled = true;
-				this.m_profileScoreLabels[num].DarkenWhenInactive = darkenWhenInactive;
-				num++;
-				this.m_profileScoreLabels[num].Enabled = true;
-				this.m_profileScoreLabels[num].DarkenWhenInactive = darkenWhenInactive;
+				int labelIndex = i * 2;
+				this.m_profileScoreLabels[labelIndex].Enabled = true;
+				this.m_profileScoreLabels[labelIndex].DarkenWhenInactive = darkenWhenInactive;
+				labelIndex++;
+				this.m_profileScoreLabels[labelIndex].Enabled = true;
+				this.m_profileScoreLabels[labelIndex].DarkenWhenInactive = darkenWhenInactive;
 			}
 		}
 	}
