@@ -16,14 +16,14 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 	{
 		this.m_showScoreStars = false;
 		this.m_difficultySetting = Difficulty.Normal;
-		ManagedTextureID[] array = new ManagedTextureID[] {
+		ManagedTextureID[] buttonTextures = new ManagedTextureID[] {
 			ManagedTextureID.skirmishEasy, 
 			ManagedTextureID.skirmishMedium, 
 			ManagedTextureID.skirmishHard
 		};
-		float num = 0.5f * ((float)uiManager.UIWidth - (float)this.m_difficultyButtons.Length * 204f - (float)(this.m_difficultyButtons.Length - 1) * 0.1f * 204f);
+		float buttonX = 0.5f * ((float)uiManager.UIWidth - (float)this.m_difficultyButtons.Length * 204f - (float)(this.m_difficultyButtons.Length - 1) * 0.1f * 204f);
 		for (int i = 0; i < this.m_difficultyButtons.Length; i++) {
-			this.m_difficultyButtons[i] = new UIButton(num, 0f, 69, array[i], true, uiManager) {
+			this.m_difficultyButtons[i] = new UIButton(buttonX, 0f, 69, buttonTextures[i], true, uiManager) {
 				Text = LevelBase.GetDifficultyString((Difficulty)i, languageManager), 
 				TextAnchor = UnityEngine.TextAnchor.MiddleCenter, 
 				TextSkin = UISkins.ChineseRocksNormal, 
@@ -34,14 +34,14 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 			this.m_difficultyButtons[i].OnClicked += new UIButton.Clicked(this.OnDifficultyButtonClicked);
 			this.m_difficultyButtons[i].SetSize(204f, this.m_difficultyButtons[i].Height);
 			this.m_difficultyButtons[i].MaximizeTextRectangle();
-			num += 224.40001f;
+			buttonX += 224.40001f;
 		}
-		UIButton uIButton = this.m_difficultyButtons[(int)this.m_difficultySetting];
-		this.m_buttonHighlight = new UILabel(uIButton.X - 4f, uIButton.Y - 4f, uIButton.Depth + 1f, ManagedTextureID.menu_selector, true, uiManager) {
+		UIButton selectedButton = this.m_difficultyButtons[(int)this.m_difficultySetting];
+		this.m_buttonHighlight = new UILabel(selectedButton.X - 4f, selectedButton.Y - 4f, selectedButton.Depth + 1f, ManagedTextureID.menu_selector, true, uiManager) {
 			Colour = UnityEngine.Color.red, 
 			Enabled = true
 		};
-		this.m_buttonHighlight.SetSize(uIButton.Width + 8f, uIButton.Height + 8f);
+		this.m_buttonHighlight.SetSize(selectedButton.Width + 8f, selectedButton.Height + 8f);
 		this.DoUpdate();
 	}
 	
@@ -57,8 +57,8 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 	{
 		base.Destroy();
 		this.m_buttonHighlight.Destroy();
-		foreach (var uIButton in this.m_difficultyButtons) {
-			uIButton.Destroy();
+		foreach (var difficultyButton in this.m_difficultyButtons) {
+			difficultyButton.Destroy();
 		}
 	}
 	
@@ -67,8 +67,8 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 		set
 		{
 			base.Enabled = value;
-			foreach (var uIButton in this.m_difficultyButtons) {
-				uIButton.Enabled = value;
+			foreach (var difficultyButton in this.m_difficultyButtons) {
+				difficultyButton.Enabled = value;
 			}
 			this.m_buttonHighlight.Enabled = value;
 		}
@@ -78,7 +78,7 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 	{
 		get
 		{
-			return this.m_languageManager.GetLocalizedString((LocalizedStringID)((int)System.Enum.Parse(typeof(LocalizedStringID), this.m_levelName + "_Objective" + this.m_difficultyTokens[(int)this.m_difficultySetting])));
+			return this.m_languageManager.GetLocalizedString((LocalizedStringID)System.Enum.Parse(typeof(LocalizedStringID), this.m_levelName + "_Objective" + this.m_difficultyTokens[(int)this.m_difficultySetting]));
 		}
 	}
 	
@@ -109,11 +109,11 @@ public class SkirmishLevelPresentation : LevelPresentationScreen
 	
 	private void DoUpdate()
 	{
-		foreach (var uIButton in this.m_difficultyButtons) {
-			uIButton.Y = this.m_cancelButton.Y;
+		foreach (var difficultyButton in this.m_difficultyButtons) {
+			difficultyButton.Y = this.m_cancelButton.Y;
 		}
-		UIButton uIButton2 = this.m_difficultyButtons[(int)this.m_difficultySetting];
-		this.m_buttonHighlight.X = uIButton2.X - 4f;
-		this.m_buttonHighlight.Y = uIButton2.Y - 4f;
+		UIButton selectedButton = this.m_difficultyButtons[(int)this.m_difficultySetting];
+		this.m_buttonHighlight.X = selectedButton.X - 4f;
+		this.m_buttonHighlight.Y = selectedButton.Y - 4f;
 	}
 }
