@@ -93,11 +93,11 @@ public class LanguageMenu : Menu
 			index++;
 		}
 		ManagedTextureID currentFlagTexture = FlagForLanguage(LevelBase.TheLevelBase.LanguageManager.Language);
-		foreach (UIButton flag2 in m_flags)
+		foreach (UIButton flag in m_flags)
 		{
-			if (flag2.BackgroundTextureID == currentFlagTexture)
+			if (flag.BackgroundTextureID == currentFlagTexture)
 			{
-				SelectedFlag = (m_originalFlag = flag2);
+				SelectedFlag = (m_originalFlag = flag);
 				break;
 			}
 		}
