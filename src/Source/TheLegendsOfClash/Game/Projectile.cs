@@ -95,9 +95,9 @@ public class Projectile
 			{
 				return UpdateResult.DestroyMe;
 			}
-			float num = (m_normalizedTime - 1f) / m_normalizedSpeed;
+			float timeSinceImpact = (m_normalizedTime - 1f) / m_normalizedSpeed;
 			m_timeAfterImpact = ((m_target != null) ? 1 : 40);
-			if (!m_keepAfterImpact || num > m_timeAfterImpact)
+			if (!m_keepAfterImpact || timeSinceImpact > m_timeAfterImpact)
 			{
 				return UpdateResult.DestroyMe;
 			}
@@ -120,21 +120,21 @@ public class Projectile
 
 	public void FrameStepUpdate()
 	{
-		Vector3 vector = TargetHipsPosition + m_targetOffset;
-		Vector3 vector2;
+		Vector3 aimPosition = TargetHipsPosition + m_targetOffset;
+		Vector3 position;
 		if (m_normalizedTime < 1f)
 		{
-			vector2 = m_startPosition + m_normalizedTime * (vector - m_startPosition);
-			vector2.y += 0.2f * m_totalDistance * m_trajectoryCurvature * Mathf.Sin(Mathf.PI * m_normalizedTime);
-			m_direction = vector - m_startPosition;
+			position = m_startPosition + m_normalizedTime * (aimPosition - m_startPosition);
+			position.y += 0.2f * m_totalDistance * m_trajectoryCurvature * Mathf.Sin(Mathf.PI * m_normalizedTime);
+			m_direction = aimPosition - m_startPosition;
 			m_direction.y += 0.6f * m_totalDistance * m_trajectoryCurvature * Mathf.Cos(Mathf.PI * m_normalizedTime);
 			m_direction.Normalize();
 		}
 		else
 		{
 			float time = (m_normalizedTime - 1f) / m_normalizedSpeed;
-			float num = ((!(time < 20f)) ? (0.01f * (time - 20f)) : 0f);
-			vector2 = new Vector3(vector.x, vector.y - num, vector.z);
+			float sinkDistance = ((!(time < 20f)) ? (0.01f * (time - 20f)) : 0f);
+			position = new Vector3(aimPosition.x, aimPosition.y - sinkDistance, aimPosition.z);
 			if (!m_hit)
 			{
 				if (m_audioSource != null)
@@ -148,7 +148,7 @@ public class Projectile
 				m_hit = true;
 			}
 		}
-		m_transform.localPosition = vector2;
+		m_transform.localPosition = position;
 		m_transform.localRotation = Quaternion.FromToRotation(Vector3.right, m_direction);
 	}
 
