@@ -29,15 +29,15 @@ public class BoatBobbing : MonoBehaviour
 	protected virtual void Update()
 	{
 		m_time += Time.deltaTime;
-		float num = m_time % Interval / Interval;
-		float num2 = Mathf.Cos(num * Mathf.PI * 2f);
-		float num3 = Amplitude * num2;
+		float phase = m_time % Interval / Interval;
+		float wave = Mathf.Cos(phase * Mathf.PI * 2f);
+		float heightOffset = Amplitude * wave;
 		base.gameObject.transform.position = new Vector3
 		{
 			x = base.gameObject.transform.position.x,
 			z = base.gameObject.transform.position.z,
-			y = m_yStart + num3
+			y = m_yStart + heightOffset
 		};
-		base.gameObject.transform.rotation = Quaternion.Euler(m_rotations.x + TiltDegrees * AxisScaleX * num2, m_rotations.y + TiltDegrees * AxisScaleY * num2, m_rotations.z + TiltDegrees * AxisScaleZ * num2);
+		base.gameObject.transform.rotation = Quaternion.Euler(m_rotations.x + TiltDegrees * AxisScaleX * wave, m_rotations.y + TiltDegrees * AxisScaleY * wave, m_rotations.z + TiltDegrees * AxisScaleZ * wave);
 	}
 }
