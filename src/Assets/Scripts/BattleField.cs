@@ -79,8 +79,8 @@ public class BattleField
 
 	static BattleField()
 	{
-		Dictionary<UnitType, UnitType[,]> dictionary = new Dictionary<UnitType, UnitType[,]>();
-		dictionary.Add(UnitType.HQ, new UnitType[,]
+		Dictionary<UnitType, UnitType[,]> unitsBuiltByUnit = new Dictionary<UnitType, UnitType[,]>();
+		unitsBuiltByUnit.Add(UnitType.HQ, new UnitType[,]
 		{
 			{
 				UnitType.LumberCamp,
@@ -99,7 +99,7 @@ public class BattleField
 				UnitType.Market
 			}
 		});
-		dictionary.Add(UnitType.Market, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Market, new UnitType[,]
 		{
 			{
 				UnitType.None,
@@ -110,7 +110,7 @@ public class BattleField
 				UnitType.Heimin
 			}
 		});
-		dictionary.Add(UnitType.Blacksmith, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Blacksmith, new UnitType[,]
 		{
 			{
 				UnitType.Barracks,
@@ -121,7 +121,7 @@ public class BattleField
 				UnitType.Matchlock
 			}
 		});
-		dictionary.Add(UnitType.LumberCamp, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.LumberCamp, new UnitType[,]
 		{
 			{
 				UnitType.LumberCamp,
@@ -132,7 +132,7 @@ public class BattleField
 				UnitType.Wardrum
 			}
 		});
-		dictionary.Add(UnitType.Shrine, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Shrine, new UnitType[,]
 		{
 			{
 				UnitType.Shrine,
@@ -151,7 +151,7 @@ public class BattleField
 				UnitType.StoneTempleMonks
 			}
 		});
-		dictionary.Add(UnitType.Dojo, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Dojo, new UnitType[,]
 		{
 			{
 				UnitType.Dojo,
@@ -170,7 +170,7 @@ public class BattleField
 				UnitType.BlackDevils
 			}
 		});
-		dictionary.Add(UnitType.Monastery, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Monastery, new UnitType[,]
 		{
 			{
 				UnitType.None,
@@ -185,7 +185,7 @@ public class BattleField
 				UnitType.NaginataCavalry
 			}
 		});
-		dictionary.Add(UnitType.Barracks, new UnitType[,]
+		unitsBuiltByUnit.Add(UnitType.Barracks, new UnitType[,]
 		{
 			{
 				UnitType.None,
@@ -204,7 +204,7 @@ public class BattleField
 				UnitType.CrimsonFeathers
 			}
 		});
-		BattleField.m_unitsBuiltByUnit = dictionary;
+		BattleField.m_unitsBuiltByUnit = unitsBuiltByUnit;
 	}
 
 	public BattleField(HexGrid hexGrid, Level level)
@@ -285,10 +285,10 @@ public class BattleField
 	{
 		get
 		{
-			bool flag;
-			if (this.m_level.LevelEnded(out flag))
+			bool victory;
+			if (this.m_level.LevelEnded(out victory))
 			{
-				return (!flag) ? global::BattleState.Defeat : global::BattleState.Victory;
+				return (!victory) ? global::BattleState.Defeat : global::BattleState.Victory;
 			}
 			foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 			{
@@ -320,14 +320,14 @@ public class BattleField
 	{
 		get
 		{
-			List<int> list = new List<int>();
+			List<int> seenIDs = new List<int>();
 			foreach (Unit unit in this.Units)
 			{
-				if (list.Contains(unit.ID))
+				if (seenIDs.Contains(unit.ID))
 				{
 					return false;
 				}
-				list.Add(unit.ID);
+				seenIDs.Add(unit.ID);
 			}
 			return true;
 		}
@@ -377,35 +377,35 @@ public class BattleField
 	public void CalculateBuildingDisruptions(Side side)
 	{
 		int count = this.m_buildingUnits.Count;
-		bool flag;
-		int num = 0;
+		bool anyChanged;
+		int passCount = 0;
 		do
 		{
-			num++;
-			flag = false;
+			passCount++;
+			anyChanged = false;
 			for (int i = 0; i < count; i++)
 			{
-				flag |= this.ChangeBuildingDisruption(this.m_buildingUnits[i], side);
+				anyChanged |= this.ChangeBuildingDisruption(this.m_buildingUnits[i], side);
 			}
 		}
-		while (flag && num <= 10000);
+		while (anyChanged && passCount <= 10000);
 	}
 
 	public BuildingUnit GetClosestDependency(UnitType buildingType, Vector3 position)
 	{
-		UnitType unitType;
-		UnitType unitType2;
-		BuildingUnit.GetRelations(buildingType, out unitType, out unitType2);
-		float num = 1E+09f;
+		UnitType needType;
+		UnitType hateType;
+		BuildingUnit.GetRelations(buildingType, out needType, out hateType);
+		float closestDistance = 1E+09f;
 		BuildingUnit result = null;
 		foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 		{
-			if (buildingUnit.Side == Side.Left && buildingUnit.Type == unitType)
+			if (buildingUnit.Side == Side.Left && buildingUnit.Type == needType)
 			{
 				float magnitude = (buildingUnit.Position - position).magnitude;
-				if (magnitude < num)
+				if (magnitude < closestDistance)
 				{
-					num = magnitude;
+					closestDistance = magnitude;
 					result = buildingUnit;
 				}
 			}
@@ -441,23 +441,23 @@ public class BattleField
 		{
 			foreach (GridCell.Direction[] path in shape.ComponentsDirections)
 			{
-				int x2 = cell.X;
-				int y2 = cell.Y;
+				int componentX = cell.X;
+				int componentY = cell.Y;
 				foreach (GridCell.Direction direction in path)
 				{
-					HexGrid.MoveInDirection(direction, ref x2, ref y2);
+					HexGrid.MoveInDirection(direction, ref componentX, ref componentY);
 				}
-				GridCell cell2 = this.m_hexGrid.GetCell(x2, y2);
-				if (cell2 == null)
+				GridCell componentCell = this.m_hexGrid.GetCell(componentX, componentY);
+				if (componentCell == null)
 				{
 					if (checkInsideCamp == Side.Left)
 					{
-						if (x2 >= this.GetLeftCampLimit(y2))
+						if (componentX >= this.GetLeftCampLimit(componentY))
 						{
 							return PlaceBuildingResultType.OutsideCamp;
 						}
 					}
-					else if (checkInsideCamp == Side.Right && x2 <= this.GetRightCampLimit(y2))
+					else if (checkInsideCamp == Side.Right && componentX <= this.GetRightCampLimit(componentY))
 					{
 						return PlaceBuildingResultType.OutsideCamp;
 					}
@@ -471,20 +471,20 @@ public class BattleField
 				{
 					if (checkInsideCamp == Side.Left)
 					{
-						if (cell2.X >= this.GetLeftCampLimit(cell2.Y))
+						if (componentCell.X >= this.GetLeftCampLimit(componentCell.Y))
 						{
 							return PlaceBuildingResultType.OutsideCamp;
 						}
 					}
-					else if (checkInsideCamp == Side.Right && cell2.X <= this.GetRightCampLimit(cell2.Y))
+					else if (checkInsideCamp == Side.Right && componentCell.X <= this.GetRightCampLimit(componentCell.Y))
 					{
 						return PlaceBuildingResultType.OutsideCamp;
 					}
-					if ((checkUnits && !cell2.CanPlaceUnit) || !cell2.CanPlaceBuildingShape || (checkGeneralBattleCell && cell2 == cell && !cell2.CanPlaceMainBuilding) || (checkClutters && cell2.Clutter != null) || (checkUnits && cell2 == cell && cell2.VisibleBattleUnit != null))
+					if ((checkUnits && !componentCell.CanPlaceUnit) || !componentCell.CanPlaceBuildingShape || (checkGeneralBattleCell && componentCell == cell && !componentCell.CanPlaceMainBuilding) || (checkClutters && componentCell.Clutter != null) || (checkUnits && componentCell == cell && componentCell.VisibleBattleUnit != null))
 					{
 						return PlaceBuildingResultType.NoSpace;
 					}
-					if (checkBuildingOverlaps && cell2.BuildingUnit != null)
+					if (checkBuildingOverlaps && componentCell.BuildingUnit != null)
 					{
 						return PlaceBuildingResultType.NoSpace;
 					}
@@ -504,8 +504,7 @@ public class BattleField
 
 	public bool CanPlaceBuildingUnit(BuildingShape shape, bool checkAdjacentNeeds, bool checkAdjacentHates, bool checkBuildingOverlaps, bool checkGridBounds, bool checkClutters, bool checkUnits, bool checkGeneralBattleCell, Side checkInsideCamp)
 	{
-		PlaceBuildingResultType placeBuildingResultType = this.PlaceBuildingUnitQuery(shape, checkAdjacentNeeds, checkAdjacentHates, checkBuildingOverlaps, checkGridBounds, checkClutters, checkUnits, checkGeneralBattleCell, checkInsideCamp);
-		return placeBuildingResultType == PlaceBuildingResultType.OK;
+		return this.PlaceBuildingUnitQuery(shape, checkAdjacentNeeds, checkAdjacentHates, checkBuildingOverlaps, checkGridBounds, checkClutters, checkUnits, checkGeneralBattleCell, checkInsideCamp) == PlaceBuildingResultType.OK;
 	}
 
 	public bool CellOpenToUnitPlacement(GridCell cell, Side side, bool checkEnemyCamp)
@@ -652,41 +651,40 @@ public class BattleField
 
 	public void CreateInitialBattleUnits()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("InitialBattleUnit");
-		Array.Sort<GameObject>(array, new Comparison<GameObject>(BattleField.GameObjectComparer));
-		GameObject[] array2 = array;
-		foreach (GameObject gameObject in array2)
+		GameObject[] templateObjects = GameObject.FindGameObjectsWithTag("InitialBattleUnit");
+		Array.Sort<GameObject>(templateObjects, new Comparison<GameObject>(BattleField.GameObjectComparer));
+		foreach (GameObject templateObject in templateObjects)
 		{
-			InitialUnitTemplate component = gameObject.GetComponent<InitialUnitTemplate>();
-			if (component != null)
+			InitialUnitTemplate unitTemplate = templateObject.GetComponent<InitialUnitTemplate>();
+			if (unitTemplate != null)
 			{
-				Transform transform = gameObject.transform;
+				Transform transform = templateObject.transform;
 				Vector3 position = transform.position;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
 				if (containingCell == null)
 				{
 					continue;
 				}
-				if (component.UnitType != UnitType.None)
+				if (unitTemplate.UnitType != UnitType.None)
 				{
-					BattleUnit battleUnit = this.m_level.CreateInitialBattleUnit(component.UnitType, containingCell.X, containingCell.Y, component.Side, component.ID, component.Visible);
+					BattleUnit battleUnit = this.m_level.CreateInitialBattleUnit(unitTemplate.UnitType, containingCell.X, containingCell.Y, unitTemplate.Side, unitTemplate.ID, unitTemplate.Visible);
 					if (battleUnit != null)
 					{
-						battleUnit.SetAtomCount(component.AtomCount);
-						battleUnit.IsInvulnerable = component.Invulnerable;
-						battleUnit.CanBeDisbanded = component.CanBeDisbanded;
-						if (component.StartMoving && battleUnit.Definition.CanMove)
+						battleUnit.SetAtomCount(unitTemplate.AtomCount);
+						battleUnit.IsInvulnerable = unitTemplate.Invulnerable;
+						battleUnit.CanBeDisbanded = unitTemplate.CanBeDisbanded;
+						if (unitTemplate.StartMoving && battleUnit.Definition.CanMove)
 						{
 							battleUnit.Go();
 						}
-						else if (!component.StartMoving)
+						else if (!unitTemplate.StartMoving)
 						{
 							battleUnit.Stop();
 						}
 					}
 				}
 			}
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(templateObject);
 		}
 	}
 
@@ -722,10 +720,10 @@ public class BattleField
 
 	private void DestroyUnitTemplates(string tagName)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag(tagName);
-		foreach (GameObject gameObject in array)
+		GameObject[] templateObjects = GameObject.FindGameObjectsWithTag(tagName);
+		foreach (GameObject templateObject in templateObjects)
 		{
-			UnityEngine.Object.DestroyImmediate(gameObject);
+			UnityEngine.Object.DestroyImmediate(templateObject);
 		}
 	}
 
