@@ -878,7 +878,7 @@ public class BattleField
 
 	public IEnumerable<BattleUnit> GetVisibleBattleUnitsSpawnedInLine(Side side, int lineIndex)
 	{
-		List<BattleUnit> list = new List<BattleUnit>();
+		List<BattleUnit> spawnedUnits = new List<BattleUnit>();
 		foreach (BattleUnit battleUnit in this.m_battleUnits)
 		{
 			if (battleUnit.Side == side && battleUnit.IsVisible)
@@ -887,12 +887,12 @@ public class BattleField
 				{
 					if (battleUnit.DestinationCellY == lineIndex)
 					{
-						list.Add(battleUnit);
+						spawnedUnits.Add(battleUnit);
 					}
 				}
 			}
 		}
-		return list;
+		return spawnedUnits;
 	}
 
 	public GridCell GetGridCell(int cellX, int cellY)
@@ -908,50 +908,50 @@ public class BattleField
 	public BuildingUnit[] GetAdjacentConflicts(BuildingShape shape, UnitType hatesType)
 	{
 		IEnumerable<GridCell> adjacentCells = this.GetAdjacentCells(shape);
-		List<BuildingUnit> list = new List<BuildingUnit>();
+		List<BuildingUnit> conflicts = new List<BuildingUnit>();
 		foreach (GridCell gridCell in adjacentCells)
 		{
-			if (gridCell.BuildingUnit != null && gridCell.BuildingUnit.Type == hatesType && !list.Contains(gridCell.BuildingUnit))
+			if (gridCell.BuildingUnit != null && gridCell.BuildingUnit.Type == hatesType && !conflicts.Contains(gridCell.BuildingUnit))
 			{
-				list.Add(gridCell.BuildingUnit);
+				conflicts.Add(gridCell.BuildingUnit);
 			}
 		}
-		return list.ToArray();
+		return conflicts.ToArray();
 	}
 
 	public BuildingUnit[] GetOverlappingBuildings(BuildingShape shape)
 	{
-		List<BuildingUnit> list = new List<BuildingUnit>();
+		List<BuildingUnit> overlappingBuildings = new List<BuildingUnit>();
 		foreach (GridCell gridCell in this.m_hexGrid.GetCells(shape))
 		{
-			if (gridCell.BuildingUnit != null && !list.Contains(gridCell.BuildingUnit))
+			if (gridCell.BuildingUnit != null && !overlappingBuildings.Contains(gridCell.BuildingUnit))
 			{
-				list.Add(gridCell.BuildingUnit);
+				overlappingBuildings.Add(gridCell.BuildingUnit);
 			}
 		}
-		return list.ToArray();
+		return overlappingBuildings.ToArray();
 	}
 
 	public List<GridCell> ShapeCellsAtConflictingPositions(BuildingShape reticuleShape)
 	{
-		List<GridCell> list = new List<GridCell>();
+		List<GridCell> conflictingCells = new List<GridCell>();
 		GridCell containingCell = this.GetContainingCell(reticuleShape.Position);
 		if (containingCell != null)
 		{
 			if (containingCell.VisibleBattleUnit != null || this.IsGeneralBattleCell(containingCell, Side.Left))
 			{
-				list.Add(containingCell);
+				conflictingCells.Add(containingCell);
 			}
 		}
-		List<GridCell> cells = this.m_hexGrid.GetCells(reticuleShape, true);
-		foreach (GridCell gridCell in cells)
+		List<GridCell> shapeCells = this.m_hexGrid.GetCells(reticuleShape, true);
+		foreach (GridCell gridCell in shapeCells)
 		{
-			if (!list.Contains(gridCell))
+			if (!conflictingCells.Contains(gridCell))
 			{
-				bool flag = this.m_hexGrid.GetCell(gridCell.X, gridCell.Y) == null;
-				if (flag || this.GetClutter(gridCell.ScreenPosition) != null || gridCell.X >= this.GetLeftCampLimit(gridCell.Y))
+				bool outsideGrid = this.m_hexGrid.GetCell(gridCell.X, gridCell.Y) == null;
+				if (outsideGrid || this.GetClutter(gridCell.ScreenPosition) != null || gridCell.X >= this.GetLeftCampLimit(gridCell.Y))
 				{
-					list.Add(gridCell);
+					conflictingCells.Add(gridCell);
 				}
 				else
 				{
@@ -959,10 +959,10 @@ public class BattleField
 					{
 						if (buildingUnit.Side == Side.Left && buildingUnit.Shape != null && buildingUnit.Shape != reticuleShape)
 						{
-							List<GridCell> cells2 = this.m_hexGrid.GetCells(buildingUnit.Shape);
-							if (cells2.Contains(gridCell))
+							List<GridCell> buildingCells = this.m_hexGrid.GetCells(buildingUnit.Shape);
+							if (buildingCells.Contains(gridCell))
 							{
-								list.Add(gridCell);
+								conflictingCells.Add(gridCell);
 								break;
 							}
 						}
@@ -970,29 +970,29 @@ public class BattleField
 				}
 			}
 		}
-		return list;
+		return conflictingCells;
 	}
 
 	public List<GridCell> ShapeCellsAtAdjacentConflictingPositions(BuildingShape shape, BuildingUnit[] adjacentBuildings, ref List<GridCell> partnerCells)
 	{
-		List<GridCell> list = new List<GridCell>();
-		List<GridCell> cells = this.m_hexGrid.GetCells(shape);
+		List<GridCell> conflictingCells = new List<GridCell>();
+		List<GridCell> shapeCells = this.m_hexGrid.GetCells(shape);
 		foreach (BuildingUnit buildingUnit in adjacentBuildings)
 		{
 			if (buildingUnit.Side == Side.Left && buildingUnit.Shape != null)
 			{
-				List<GridCell> cells2 = this.m_hexGrid.GetCells(buildingUnit.Shape);
-				foreach (GridCell gridCell in cells)
+				List<GridCell> buildingCells = this.m_hexGrid.GetCells(buildingUnit.Shape);
+				foreach (GridCell shapeCell in shapeCells)
 				{
-					if (this.GetClutter(gridCell.ScreenPosition) == null)
+					if (this.GetClutter(shapeCell.ScreenPosition) == null)
 					{
-						List<GridCell> adjacentCells = gridCell.GetAdjacentCells();
-						foreach (GridCell gridCell2 in cells2)
+						List<GridCell> adjacentCells = shapeCell.GetAdjacentCells();
+						foreach (GridCell buildingCell in buildingCells)
 						{
-							if (!list.Contains(gridCell2) && !cells.Contains(gridCell2) && adjacentCells.Contains(gridCell2))
+							if (!conflictingCells.Contains(buildingCell) && !shapeCells.Contains(buildingCell) && adjacentCells.Contains(buildingCell))
 							{
-								list.Add(gridCell2);
-								partnerCells.Add(gridCell);
+								conflictingCells.Add(buildingCell);
+								partnerCells.Add(shapeCell);
 								break;
 							}
 						}
@@ -1000,23 +1000,23 @@ public class BattleField
 				}
 			}
 		}
-		return list;
+		return conflictingCells;
 	}
 
 	public Clutter[] GetInfluencingClutter(BuildingShape shape, ClutterType clutterType)
 	{
-		List<Clutter> list = new List<Clutter>();
+		List<Clutter> clutters = new List<Clutter>();
 		foreach (GridCell gridCell in this.m_hexGrid.GetCells(shape))
 		{
 			foreach (Clutter clutter in gridCell.InfluencingClutters)
 			{
-				if (clutter.Type == clutterType && !list.Contains(clutter))
+				if (clutter.Type == clutterType && !clutters.Contains(clutter))
 				{
-					list.Add(clutter);
+					clutters.Add(clutter);
 				}
 			}
 		}
-		return list.ToArray();
+		return clutters.ToArray();
 	}
 
 	public BattleFieldObject GetClosestVisibleObject(BattleFieldObject startObject, GridCell.Direction direction)
@@ -1063,15 +1063,15 @@ public class BattleField
 
 	public BuildingUnit[] GetBuildings(UnitType buildingType, Side side)
 	{
-		List<BuildingUnit> list = new List<BuildingUnit>();
+		List<BuildingUnit> buildings = new List<BuildingUnit>();
 		foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 		{
 			if (buildingUnit.Type == buildingType && buildingUnit.Side == side)
 			{
-				list.Add(buildingUnit);
+				buildings.Add(buildingUnit);
 			}
 		}
-		return list.ToArray();
+		return buildings.ToArray();
 	}
 
 	public Clutter GetClutter(Vector2 screenPosition)
@@ -1091,30 +1091,30 @@ public class BattleField
 
 	public bool HasGeneral(Side side)
 	{
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		return list.Count > 0;
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		return generals.Count > 0;
 	}
 
 	public bool IsGeneralAlive(Side side)
 	{
-		bool flag = false;
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		if (list.Count > 0)
+		bool anyAlive = false;
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		if (generals.Count > 0)
 		{
-			foreach (GeneralBattleUnit generalBattleUnit in list)
+			foreach (GeneralBattleUnit generalBattleUnit in generals)
 			{
-				flag |= generalBattleUnit.IsAlive;
+				anyAlive |= generalBattleUnit.IsAlive;
 			}
 		}
-		return flag;
+		return anyAlive;
 	}
 
 	public bool IsGeneralUnderAttack(Side side, bool includeBodyGuards)
 	{
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		if (list.Count > 0)
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		if (generals.Count > 0)
 		{
-			foreach (GeneralBattleUnit generalBattleUnit in list)
+			foreach (GeneralBattleUnit generalBattleUnit in generals)
 			{
 				if (this.IsTarget(generalBattleUnit) || generalBattleUnit.IsInFights)
 				{
@@ -1132,17 +1132,17 @@ public class BattleField
 
 	public Vector3 GetGeneralPosition(Side side)
 	{
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		return (list.Count <= 0) ? Vector3.zero : list[0].Position;
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		return (generals.Count <= 0) ? Vector3.zero : generals[0].Position;
 	}
 
 	private bool IsGeneralUnitOrInGeneralCell(Side side, BattleUnit unit)
 	{
 		bool result = false;
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		if (list.Count > 0)
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		if (generals.Count > 0)
 		{
-			foreach (GeneralBattleUnit generalBattleUnit in list)
+			foreach (GeneralBattleUnit generalBattleUnit in generals)
 			{
 				result |= (unit == generalBattleUnit || unit.Cell == generalBattleUnit.BattleCell);
 			}
@@ -1152,55 +1152,55 @@ public class BattleField
 
 	public Unit GetSelectableBuilding(UnitType buildingType, Side side)
 	{
-		List<Unit> list;
+		List<Unit> candidates;
 		if (buildingType == UnitType.GeneralBuilding)
 		{
-			list = ((side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings);
+			candidates = ((side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings);
 		}
 		else
 		{
-			list = new List<Unit>();
+			candidates = new List<Unit>();
 			foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 			{
 				if (buildingUnit.Type == buildingType && buildingUnit.Side == side && buildingUnit.IsSelectable)
 				{
-					list.Add(buildingUnit);
+					candidates.Add(buildingUnit);
 				}
 			}
 		}
-		if (list.Count > 0)
+		if (candidates.Count > 0)
 		{
-			foreach (Unit unit in list)
+			foreach (Unit unit in candidates)
 			{
 				if (!(unit as BuildingUnit).IsOrphaned)
 				{
 					return unit;
 				}
 			}
-			return list[0];
+			return candidates[0];
 		}
 		return null;
 	}
 
 	public List<Unit> GetSelectableBuildings(Side side)
 	{
-		List<Unit> list = new List<Unit>();
+		List<Unit> selectableBuildings = new List<Unit>();
 		foreach (BuildingUnit buildingUnit in this.m_buildingUnits)
 		{
 			if (buildingUnit.Side == side && buildingUnit.IsSelectable)
 			{
-				list.Add(buildingUnit);
+				selectableBuildings.Add(buildingUnit);
 			}
 		}
-		return list;
+		return selectableBuildings;
 	}
 
 	public bool IsGeneralBuildingCell(Side side, GridCell cell)
 	{
-		List<Unit> list = (side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings;
-		if (list.Count > 0)
+		List<Unit> generalBuildings = (side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings;
+		if (generalBuildings.Count > 0)
 		{
-			foreach (Unit unit in list)
+			foreach (Unit unit in generalBuildings)
 			{
 				if (unit.Cell == cell)
 				{
@@ -1213,10 +1213,10 @@ public class BattleField
 
 	public bool CanProducePowers(Side side)
 	{
-		List<Unit> list = (side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings;
-		if (list.Count > 0)
+		List<Unit> generalBuildings = (side != Side.Left) ? this.m_rightGeneralBuildings : this.m_leftGeneralBuildings;
+		if (generalBuildings.Count > 0)
 		{
-			foreach (GeneralBuildingUnit generalBuildingUnit in list)
+			foreach (GeneralBuildingUnit generalBuildingUnit in generalBuildings)
 			{
 				if (generalBuildingUnit.CanProducePowers)
 				{
@@ -1236,20 +1236,18 @@ public class BattleField
 	{
 		if (side == Side.Left)
 		{
-			int num = this.GetLeftCampLimit(lineIndex) + 2;
-			return num;
+			return this.GetLeftCampLimit(lineIndex) + 2;
 		}
-		int num2 = this.GetRightCampLimit(lineIndex) - 2;
-		return num2;
+		return this.GetRightCampLimit(lineIndex) - 2;
 	}
 
 	public bool IsGeneralBattleCell(GridCell cell, Side side)
 	{
 		bool result = false;
-		List<GeneralBattleUnit> list = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
-		if (list.Count > 0)
+		List<GeneralBattleUnit> generals = (side != Side.Left) ? this.m_rightGenerals : this.m_leftGenerals;
+		if (generals.Count > 0)
 		{
-			foreach (GeneralBattleUnit generalBattleUnit in list)
+			foreach (GeneralBattleUnit generalBattleUnit in generals)
 			{
 				result |= (generalBattleUnit.BattleCell == cell);
 			}
