@@ -1257,88 +1257,88 @@ public class BattleField
 
 	public void LiftPathsToNeedsRelatedBuildings(BuildingUnit unit)
 	{
-		List<BuildingUnit> list = new List<BuildingUnit>
+		List<BuildingUnit> affectedBuildings = new List<BuildingUnit>
 		{
 			unit
 		};
-		int num = 0;
-		while (num < this.m_interBuildingPaths.Count)
+		int pathIndex = 0;
+		while (pathIndex < this.m_interBuildingPaths.Count)
 		{
-			NeedsPath needsPath = this.m_interBuildingPaths[num];
+			NeedsPath needsPath = this.m_interBuildingPaths[pathIndex];
 			if (needsPath.ChildBuilding == unit || needsPath.ParentBuilding == unit)
 			{
 				needsPath.Lift();
-				list.Add((needsPath.ChildBuilding != unit) ? needsPath.ChildBuilding : needsPath.ParentBuilding);
-				this.m_interBuildingPaths.RemoveAt(num);
+				affectedBuildings.Add((needsPath.ChildBuilding != unit) ? needsPath.ChildBuilding : needsPath.ParentBuilding);
+				this.m_interBuildingPaths.RemoveAt(pathIndex);
 			}
 			else
 			{
-				num++;
+				pathIndex++;
 			}
 		}
-		foreach (BuildingUnit unit2 in list)
+		foreach (BuildingUnit building in affectedBuildings)
 		{
-			foreach (GridCell gridCell in this.m_hexGrid.GetCells(unit2.Shape))
+			foreach (GridCell gridCell in this.m_hexGrid.GetCells(building.Shape))
 			{
 				gridCell.UpdatePathElement(this.m_buildingsGroup.transform);
 			}
-			unit2.Cell.RegeneratePathEnds(this.m_buildingsGroup.transform);
+			building.Cell.RegeneratePathEnds(this.m_buildingsGroup.transform);
 		}
 	}
 
 	public void PlacePathsToNeedsRelatedBuildings(BuildingUnit unit)
 	{
-		List<BuildingUnit> list = new List<BuildingUnit>();
+		List<BuildingUnit> affectedBuildings = new List<BuildingUnit>();
 		IEnumerable<BuildingUnit> adjacentNonOrphanedParents = this.GetAdjacentNonOrphanedParents(unit);
 		IEnumerable<BuildingUnit> adjacentNonOrphanedChildren = this.GetAdjacentNonOrphanedChildren(unit);
-		foreach (BuildingUnit buildingUnit in adjacentNonOrphanedParents)
+		foreach (BuildingUnit parent in adjacentNonOrphanedParents)
 		{
-			bool flag = true;
+			bool pathMissing = true;
 			foreach (NeedsPath needsPath in this.m_interBuildingPaths)
 			{
-				if ((needsPath.ChildBuilding == unit && needsPath.ParentBuilding == buildingUnit) || (needsPath.ChildBuilding == buildingUnit && needsPath.ParentBuilding == unit))
+				if ((needsPath.ChildBuilding == unit && needsPath.ParentBuilding == parent) || (needsPath.ChildBuilding == parent && needsPath.ParentBuilding == unit))
 				{
-					flag = false;
+					pathMissing = false;
 					break;
 				}
 			}
-			if (flag)
+			if (pathMissing)
 			{
-				GridCell[] path = this.CalculatePathToParent(unit, buildingUnit);
-				NeedsPath needsPath2 = new NeedsPath(unit, buildingUnit, path);
-				this.m_interBuildingPaths.Add(needsPath2);
-				needsPath2.Place();
-				list.Add(buildingUnit);
+				GridCell[] path = this.CalculatePathToParent(unit, parent);
+				NeedsPath newPath = new NeedsPath(unit, parent, path);
+				this.m_interBuildingPaths.Add(newPath);
+				newPath.Place();
+				affectedBuildings.Add(parent);
 			}
 		}
-		foreach (BuildingUnit buildingUnit2 in adjacentNonOrphanedChildren)
+		foreach (BuildingUnit child in adjacentNonOrphanedChildren)
 		{
-			bool flag2 = true;
-			foreach (NeedsPath needsPath3 in this.m_interBuildingPaths)
+			bool pathMissing = true;
+			foreach (NeedsPath needsPath in this.m_interBuildingPaths)
 			{
-				if ((needsPath3.ChildBuilding == buildingUnit2 && needsPath3.ParentBuilding == unit) || (needsPath3.ChildBuilding == unit && needsPath3.ParentBuilding == buildingUnit2))
+				if ((needsPath.ChildBuilding == child && needsPath.ParentBuilding == unit) || (needsPath.ChildBuilding == unit && needsPath.ParentBuilding == child))
 				{
-					flag2 = false;
+					pathMissing = false;
 					break;
 				}
 			}
-			if (flag2)
+			if (pathMissing)
 			{
-				GridCell[] path2 = this.CalculatePathToParent(buildingUnit2, unit);
-				NeedsPath needsPath4 = new NeedsPath(buildingUnit2, unit, path2);
-				this.m_interBuildingPaths.Add(needsPath4);
-				needsPath4.Place();
-				list.Add(buildingUnit2);
+				GridCell[] path = this.CalculatePathToParent(child, unit);
+				NeedsPath newPath = new NeedsPath(child, unit, path);
+				this.m_interBuildingPaths.Add(newPath);
+				newPath.Place();
+				affectedBuildings.Add(child);
 			}
 		}
-		list.Add(unit);
-		foreach (BuildingUnit unit2 in list)
+		affectedBuildings.Add(unit);
+		foreach (BuildingUnit building in affectedBuildings)
 		{
-			foreach (GridCell gridCell in this.m_hexGrid.GetCells(unit2.Shape))
+			foreach (GridCell gridCell in this.m_hexGrid.GetCells(building.Shape))
 			{
 				gridCell.UpdatePathElement(this.m_buildingsGroup.transform);
 			}
-			unit2.Cell.RegeneratePathEnds(this.m_buildingsGroup.transform);
+			building.Cell.RegeneratePathEnds(this.m_buildingsGroup.transform);
 		}
 	}
 
@@ -1378,22 +1378,22 @@ public class BattleField
 
 	public Projectile ShootProjectile(BattleUnit firedByUnit, ProjectileType type, Vector3 start, object target, Vector3 targetOffset, float normalizedSpeed, float buildingHitDamage, ProjectileOutcome outcome, float curvatureScale)
 	{
-		bool flag = false;
+		bool landsInLake = false;
 		if (target == null)
 		{
 			GridCell containingCell = this.m_hexGrid.GetContainingCell(targetOffset);
 			if (containingCell != null && containingCell.Clutter != null && containingCell.Clutter.Type == ClutterType.Lake)
 			{
-				flag = true;
+				landsInLake = true;
 				targetOffset.y -= 0.2f;
 			}
 		}
-		bool fake = type == ProjectileType.Cannonball && target == null && !flag;
-		bool noisy = (type == ProjectileType.Arrow || type == ProjectileType.FireArrow || type == ProjectileType.CrimsonFeathersArrow) && !flag;
-		float num = curvatureScale * BattleField.GetProjectileCurve(type);
+		bool fake = type == ProjectileType.Cannonball && target == null && !landsInLake;
+		bool noisy = (type == ProjectileType.Arrow || type == ProjectileType.FireArrow || type == ProjectileType.CrimsonFeathersArrow) && !landsInLake;
+		float trajectoryCurvature = curvatureScale * BattleField.GetProjectileCurve(type);
 		Transform transform = (Transform)UnityEngine.Object.Instantiate(BattleField.GetProjectilePrefab(type));
 		transform.parent = this.m_projectilesGroup.transform;
-		Projectile projectile = new Projectile(firedByUnit, type, this, transform, start, target, targetOffset, normalizedSpeed * BattleField.GetProjectileSpeed(type), num, fake, noisy, buildingHitDamage, outcome);
+		Projectile projectile = new Projectile(firedByUnit, type, this, transform, start, target, targetOffset, normalizedSpeed * BattleField.GetProjectileSpeed(type), trajectoryCurvature, fake, noisy, buildingHitDamage, outcome);
 		this.m_projectiles.Add(projectile);
 		projectile.TimeStepUpdate(0f);
 		if (target is Atom)
@@ -1407,8 +1407,8 @@ public class BattleField
 
 	public void ShowHideSpawnBoundary(Side side, bool show)
 	{
-		int num = 5;
-		for (int i = 0; i < num; i++)
+		int lineCount = 5;
+		for (int i = 0; i < lineCount; i++)
 		{
 			int spawnLimitCellIndex = this.GetSpawnLimitCellIndex(side, i);
 			GridCell cell = this.m_hexGrid.GetCell(spawnLimitCellIndex, i);
@@ -1510,8 +1510,7 @@ public class BattleField
 		{
 			return null;
 		}
-		BattleUnit battleUnit = this.CreateUnit(unitType, id, cell, side, null, 0f, buildCost, Unit.DeploysVisible(unitType), false, cheer) as BattleUnit;
-		return battleUnit;
+		return this.CreateUnit(unitType, id, cell, side, null, 0f, buildCost, Unit.DeploysVisible(unitType), false, cheer) as BattleUnit;
 	}
 
 	public bool UnitProductionCanBeCompleted(UnitType unitType)
@@ -1546,8 +1545,7 @@ public class BattleField
 
 	public void RemoveParticleEffect(ParticleEffect effect)
 	{
-		bool flag = this.m_particleEffects.Contains(effect);
-		if (flag)
+		if (this.m_particleEffects.Contains(effect))
 		{
 			this.m_particleEffects.Remove(effect);
 		}
@@ -1569,13 +1567,13 @@ public class BattleField
 
 	private bool IsBuffed(BattleUnit unit, SkillType skillType)
 	{
-		bool flag;
-		return this.IsBuffed(unit, skillType, out flag);
+		bool buffingUnitHasFocusSkill;
+		return this.IsBuffed(unit, skillType, out buffingUnitHasFocusSkill);
 	}
 
 	public bool IsBuffed(BattleUnit unit, SkillType skillType, out bool buffingUnitHasFocusSkill)
 	{
-		bool flag = false;
+		bool isBuffed = false;
 		buffingUnitHasFocusSkill = false;
 		if (!unit.CanUseBuff(skillType))
 		{
@@ -1593,10 +1591,10 @@ public class BattleField
 						{
 							if (battleUnit.Cell.Y == unit.Cell.Y)
 							{
-								int num = (unit.Cell.X - battleUnit.Cell.X) * (int)unit.Side;
-								if (num >= 0 && num <= Level.SkillTuningParameters.TaikoRangeMax)
+								int cellDistance = (unit.Cell.X - battleUnit.Cell.X) * (int)unit.Side;
+								if (cellDistance >= 0 && cellDistance <= Level.SkillTuningParameters.TaikoRangeMax)
 								{
-									flag = true;
+									isBuffed = true;
 									buffingUnitHasFocusSkill |= battleUnit.HasSkill(SkillType.Focus);
 								}
 							}
@@ -1604,10 +1602,10 @@ public class BattleField
 						else
 						{
 							float magnitude = (battleUnit.Position - unit.Position).magnitude;
-							float num2 = (battleUnit.Type != UnitType.StoneTempleMonks) ? 1.6f : 2.4f;
-							if (magnitude < num2 * this.m_hexGrid.CellWidth)
+							float buffRangeInCells = (battleUnit.Type != UnitType.StoneTempleMonks) ? 1.6f : 2.4f;
+							if (magnitude < buffRangeInCells * this.m_hexGrid.CellWidth)
 							{
-								flag = true;
+								isBuffed = true;
 								buffingUnitHasFocusSkill |= battleUnit.HasSkill(SkillType.Focus);
 							}
 						}
@@ -1615,15 +1613,15 @@ public class BattleField
 				}
 			}
 		}
-		return flag;
+		return isBuffed;
 	}
 
 	public bool[] AreLeftSideResourcesBoosted()
 	{
-		bool[] array = new bool[5];
+		bool[] boostedResources = new bool[5];
 		if (this.m_deployedFlag == null)
 		{
-			return array;
+			return boostedResources;
 		}
 		for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
 		{
@@ -1633,11 +1631,11 @@ public class BattleField
 				BuildingUnit mainBuilding = cell.MainBuilding;
 				if (mainBuilding != null && mainBuilding.Side == Side.Left && !mainBuilding.IsOrphaned)
 				{
-					array[(int)mainBuilding.ResourceProduced] = true;
+					boostedResources[(int)mainBuilding.ResourceProduced] = true;
 				}
 			}
 		}
-		return array;
+		return boostedResources;
 	}
 
 	public bool HasFlagNeighbour(GridCell cell, bool onlyActiveFlag)
@@ -1651,8 +1649,8 @@ public class BattleField
 		}
 		for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
 		{
-			GridCell gridCell = (this.m_deployedFlag != null) ? this.m_deployedFlag.Cell : this.HighlightedCellForWarbannerFlag;
-			if (gridCell.GetCell(direction) == cell)
+			GridCell flagCell = (this.m_deployedFlag != null) ? this.m_deployedFlag.Cell : this.HighlightedCellForWarbannerFlag;
+			if (flagCell.GetCell(direction) == cell)
 			{
 				return true;
 			}
@@ -1756,7 +1754,7 @@ public class BattleField
 	public Unit GetClosestUnit(Vector2 screenPosition, Side side, Unit unitToIgnore = null)
 	{
 		Unit result = null;
-		float num = 1E+08f;
+		float closestDistance = 1E+08f;
 		Ray ray = this.m_level.Camera.ScreenPointToRay(screenPosition);
 		foreach (Unit unit in this.m_units)
 		{
@@ -1772,9 +1770,9 @@ public class BattleField
 			if (bounds.IntersectRay(ray))
 			{
 				float magnitude = Vector3.Cross(ray.direction, bounds.center - ray.origin).magnitude;
-				if (magnitude < num)
+				if (magnitude < closestDistance)
 				{
-					num = magnitude;
+					closestDistance = magnitude;
 					result = unit;
 				}
 			}
@@ -1816,21 +1814,21 @@ public class BattleField
 
 	public void StartRainOfSteel(GridCell centreCell, Side side, bool useFireArrows)
 	{
-		List<BattleUnit> list = new List<BattleUnit>();
-		this.ShootRainOfSteelArrows(centreCell, side, useFireArrows, list);
+		List<BattleUnit> targetedUnits = new List<BattleUnit>();
+		this.ShootRainOfSteelArrows(centreCell, side, useFireArrows, targetedUnits);
 		for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
 		{
 			GridCell cell = centreCell.GetCell(direction);
 			if (cell != null)
 			{
-				this.ShootRainOfSteelArrows(cell, side, useFireArrows, list);
+				this.ShootRainOfSteelArrows(cell, side, useFireArrows, targetedUnits);
 			}
 		}
 	}
 
 	public List<BattleUnit> GetRangedAttackers(Unit targetUnit)
 	{
-		List<BattleUnit> list = new List<BattleUnit>();
+		List<BattleUnit> rangedAttackers = new List<BattleUnit>();
 		foreach (BattleUnit battleUnit in this.m_battleUnits)
 		{
 			if (battleUnit.IsAlive && battleUnit.CurrentState == BattleUnit.State.RangedAttack)
@@ -1839,12 +1837,12 @@ public class BattleField
 				{
 					if (targetUnit == unit)
 					{
-						list.Add(battleUnit);
+						rangedAttackers.Add(battleUnit);
 					}
 				}
 			}
 		}
-		return list;
+		return rangedAttackers;
 	}
 
 	public virtual void SaveState(StreamWriter writer)
@@ -1908,11 +1906,11 @@ public class BattleField
 		}
 		Vector3 worldPosition = targetCell.WorldPosition;
 		worldPosition.x -= (float)((int)side * 20);
-		int num = 0;
-		int num2 = 0;
+		int atomIndex = 0;
+		int aliveAtomCount = 0;
 		if (battleUnit != null)
 		{
-			num2 = battleUnit.AliveAtomCount;
+			aliveAtomCount = battleUnit.AliveAtomCount;
 			if (!Level.TheLevel.Multiplayer && battleUnit is GeneralBattleUnit)
 			{
 				battleUnit.ApplyPower(PowerType.GeneralSustain, true, 5f);
@@ -1922,20 +1920,20 @@ public class BattleField
 		{
 			ProjectileOutcome projectileOutcome = ProjectileOutcome.Miss;
 			Atom atom = null;
-			Vector3 vector = targetCell.WorldPosition + new Vector3(Level.GameStateRandom(-0.9f, 0.9f), 0.01f, Level.GameStateRandom(-0.9f, 0.9f));
-			if (battleUnit != null && num < num2)
+			Vector3 targetOffset = targetCell.WorldPosition + new Vector3(Level.GameStateRandom(-0.9f, 0.9f), 0.01f, Level.GameStateRandom(-0.9f, 0.9f));
+			if (battleUnit != null && atomIndex < aliveAtomCount)
 			{
-				float num3 = (!useFireArrows) ? 0.33f : 0f;
-				float num4 = Level.TheLevel.PowerTuningParameters[PowerType.RainOfSteel].Value * ((battleUnit.Side != side) ? 1f : num3);
-				if (Level.GameStateRandom() < num4)
+				float friendlyFireScale = (!useFireArrows) ? 0.33f : 0f;
+				float killChance = Level.TheLevel.PowerTuningParameters[PowerType.RainOfSteel].Value * ((battleUnit.Side != side) ? 1f : friendlyFireScale);
+				if (Level.GameStateRandom() < killChance)
 				{
 					projectileOutcome = ProjectileOutcome.Kill;
-					vector = new Vector3(0f, 0.2f, 0f);
-					atom = battleUnit.Atoms[num];
+					targetOffset = new Vector3(0f, 0.2f, 0f);
+					atom = battleUnit.Atoms[atomIndex];
 				}
-				num++;
+				atomIndex++;
 			}
-			Projectile projectile = this.ShootProjectile(null, (!useFireArrows) ? ProjectileType.Arrow : ProjectileType.FireArrow, worldPosition, atom, vector, Level.GameStateRandom(0.9f, 1.2f), 0f, projectileOutcome, 2f);
+			Projectile projectile = this.ShootProjectile(null, (!useFireArrows) ? ProjectileType.Arrow : ProjectileType.FireArrow, worldPosition, atom, targetOffset, Level.GameStateRandom(0.9f, 1.2f), 0f, projectileOutcome, 2f);
 			if (projectileOutcome == ProjectileOutcome.Kill)
 			{
 				if (atom is GeneralAtom)
