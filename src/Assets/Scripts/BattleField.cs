@@ -1966,9 +1966,9 @@ public class BattleField
 
 	private GridCell[] CalculatePathToParent(BuildingUnit startUnit, BuildingUnit parentUnit)
 	{
-		GridCell containingCell = this.m_hexGrid.GetContainingCell(startUnit.Shape.Position);
-		GridCell containingCell2 = this.m_hexGrid.GetContainingCell(parentUnit.Shape.Position);
-		return this.m_hexGrid.GetBestPathInShapes(containingCell, containingCell2, startUnit.Shape, parentUnit.Shape);
+		GridCell startCell = this.m_hexGrid.GetContainingCell(startUnit.Shape.Position);
+		GridCell parentCell = this.m_hexGrid.GetContainingCell(parentUnit.Shape.Position);
+		return this.m_hexGrid.GetBestPathInShapes(startCell, parentCell, startUnit.Shape, parentUnit.Shape);
 	}
 
 	private bool ChangeBuildingDisruption(BuildingUnit building, Side side)
@@ -2011,20 +2011,20 @@ public class BattleField
 		BuildingUnitDefinition buildingUnitDefinition = this.m_level.GetBuildingUnitDefinition(type);
 		Vector3 position = shape.Position;
 		BuildingUnit.TuningParameters tuningParameters = this.m_level.BuildingUnitTuningParameters[type];
-		UnitType[,] array = new UnitType[0, 0];
+		UnitType[,] unitsBuilt = new UnitType[0, 0];
 		if (BattleField.m_unitsBuiltByUnit.ContainsKey(type))
 		{
-			array = BattleField.m_unitsBuiltByUnit[type];
+			unitsBuilt = BattleField.m_unitsBuiltByUnit[type];
 		}
 		if (type == UnitType.GeneralBuilding)
 		{
-			return new GeneralBuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, array, buildCost, initialHealthAmount, isInitialBuild, true, this.m_level);
+			return new GeneralBuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, unitsBuilt, buildCost, initialHealthAmount, isInitialBuild, true, this.m_level);
 		}
 		if (type == UnitType.WatchtowerBuilding)
 		{
-			return new WatchtowerBuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, array, buildCost, initialHealthAmount, isInitialBuild, false, this.m_level);
+			return new WatchtowerBuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, unitsBuilt, buildCost, initialHealthAmount, isInitialBuild, false, this.m_level);
 		}
-		return new BuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, array, buildCost, initialHealthAmount, isInitialBuild, false, true, this.m_level);
+		return new BuildingUnit(id, type, battleField, tuningParameters, originCell, side, buildingUnitDefinition.BuildingPrefab, buildingUnitDefinition.ShadowPrefab, buildingUnitDefinition.ScaffoldPrefab, position, shape, unitsBuilt, buildCost, initialHealthAmount, isInitialBuild, false, true, this.m_level);
 	}
 
 	private Unit CreateBattleUnit(int id, UnitType type, GridCell originCell, Side side, UnitCost buildCost, bool cheer, bool visible)
@@ -2115,16 +2115,16 @@ public class BattleField
 
 	private void CreateInitialClutter(ClutterType clutterType, bool destroy)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag(clutterType + "Clutter");
-		foreach (GameObject gameObject in array)
+		GameObject[] clutterObjects = GameObject.FindGameObjectsWithTag(clutterType + "Clutter");
+		foreach (GameObject clutterObject in clutterObjects)
 		{
-			Vector3 position = gameObject.transform.position;
+			Vector3 position = clutterObject.transform.position;
 			position.y = 0f;
 			int x;
 			int y;
 			this.m_hexGrid.GetContainingCellPosition(position, out x, out y);
-			gameObject.transform.position = this.m_hexGrid.GetCellCentreInWorldSpace(x, y);
-			Clutter clutter = new Clutter(clutterType, x, y, gameObject.transform.position, this.m_level);
+			clutterObject.transform.position = this.m_hexGrid.GetCellCentreInWorldSpace(x, y);
+			Clutter clutter = new Clutter(clutterType, x, y, clutterObject.transform.position, this.m_level);
 			this.DebugCheckForMultipleCluttersInCell(clutter);
 			this.m_clutters.Add(clutter);
 			GridCell cell = this.m_hexGrid.GetCell(x, y);
@@ -2135,10 +2135,10 @@ public class BattleField
 			}
 			for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
 			{
-				int x2 = x;
-				int y2 = y;
-				HexGrid.MoveInDirection(direction, ref x2, ref y2);
-				cell = this.m_hexGrid.GetCell(x2, y2);
+				int neighbourX = x;
+				int neighbourY = y;
+				HexGrid.MoveInDirection(direction, ref neighbourX, ref neighbourY);
+				cell = this.m_hexGrid.GetCell(neighbourX, neighbourY);
 				if (cell != null)
 				{
 					cell.AddClutterInfluence(clutter);
@@ -2146,7 +2146,7 @@ public class BattleField
 			}
 			if (destroy)
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(clutterObject);
 			}
 		}
 	}
@@ -2157,25 +2157,25 @@ public class BattleField
 
 	private void CreateInitialBuildings(UnitType type, string tagName, Vector3 localOriginOffset)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag(tagName);
-		foreach (GameObject gameObject in array)
+		GameObject[] templateObjects = GameObject.FindGameObjectsWithTag(tagName);
+		foreach (GameObject templateObject in templateObjects)
 		{
-			BuildingTemplate component = gameObject.GetComponent<BuildingTemplate>();
-			if (component != null)
+			BuildingTemplate buildingTemplate = templateObject.GetComponent<BuildingTemplate>();
+			if (buildingTemplate != null)
 			{
-				Transform transform = gameObject.transform;
+				Transform transform = templateObject.transform;
 				float y = transform.localRotation.eulerAngles.y;
-				int num = (int)Mathf.Floor((180f - y + 30f) / 60f);
-				if (num < 0)
+				int rotation = (int)Mathf.Floor((180f - y + 30f) / 60f);
+				if (rotation < 0)
 				{
-					num += 6;
+					rotation += 6;
 				}
-				else if (num > 5)
+				else if (rotation > 5)
 				{
-					num -= 6;
+					rotation -= 6;
 				}
-				Matrix4x4 lhs = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, y - 180f, 0f), Vector3.one);
-				Vector3 position = transform.position + lhs.MultiplyVector(localOriginOffset);
+				Matrix4x4 rotationMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, y - 180f, 0f), Vector3.one);
+				Vector3 position = transform.position + rotationMatrix.MultiplyVector(localOriginOffset);
 				position.y = 0f;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
 				if (containingCell == null)
@@ -2185,43 +2185,43 @@ public class BattleField
 				Side side = (containingCell.X > this.GetLeftCampLimit(containingCell.Y)) ? Side.Right : Side.Left;
 				if (type != UnitType.GeneralBuilding)
 				{
-					AIBuildingSlot aibuildingSlot = this.m_level.AddBuildingTemplateSlot(component.RebuildOrder, component.InitialHealthPercent, type, component.DefendedByAI, component.ID, containingCell.X, containingCell.Y, side, num);
-					if (component.IsInitiallyDeployed)
+					AIBuildingSlot aibuildingSlot = this.m_level.AddBuildingTemplateSlot(buildingTemplate.RebuildOrder, buildingTemplate.InitialHealthPercent, type, buildingTemplate.DefendedByAI, buildingTemplate.ID, containingCell.X, containingCell.Y, side, rotation);
+					if (buildingTemplate.IsInitiallyDeployed)
 					{
 						aibuildingSlot.Occupied = true;
 					}
 				}
-				if (component.IsInitiallyDeployed)
+				if (buildingTemplate.IsInitiallyDeployed)
 				{
-					BuildingUnit buildingUnit = this.m_level.CreateBuildingUnit(type, component.ID, component.InitialHealthPercent / 100f, containingCell.X, containingCell.Y, side, num, true);
-					buildingUnit.IsInvulnerable = component.Invulnerable;
-					buildingUnit.CanBePackedEver = (type != UnitType.GeneralBuilding && component.CanBePackedUp);
+					BuildingUnit buildingUnit = this.m_level.CreateBuildingUnit(type, buildingTemplate.ID, buildingTemplate.InitialHealthPercent / 100f, containingCell.X, containingCell.Y, side, rotation, true);
+					buildingUnit.IsInvulnerable = buildingTemplate.Invulnerable;
+					buildingUnit.CanBePackedEver = (type != UnitType.GeneralBuilding && buildingTemplate.CanBePackedUp);
 				}
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(templateObject);
 			}
 		}
 	}
 
 	private IEnumerable<GridCell> GetAdjacentCells(global::BuildingShape buildingShape)
 	{
-		List<GridCell> cells = this.m_hexGrid.GetCells(buildingShape);
-		HashSet<GridCell> hashSet = new HashSet<GridCell>();
-		if (cells.Count == 0)
+		List<GridCell> shapeCells = this.m_hexGrid.GetCells(buildingShape);
+		HashSet<GridCell> adjacentCells = new HashSet<GridCell>();
+		if (shapeCells.Count == 0)
 		{
-			return hashSet;
+			return adjacentCells;
 		}
-		foreach (GridCell gridCell in cells)
+		foreach (GridCell shapeCell in shapeCells)
 		{
 			for (GridCell.Direction direction = GridCell.Direction.E; direction < GridCell.Direction.Count; direction++)
 			{
-				GridCell cell = gridCell.GetCell(direction);
-				if (cell != null)
+				GridCell adjacentCell = shapeCell.GetCell(direction);
+				if (adjacentCell != null)
 				{
-					hashSet.Add(cell);
+					adjacentCells.Add(adjacentCell);
 				}
 			}
 		}
-		return hashSet;
+		return adjacentCells;
 	}
 
 	private static float GetProjectileCurve(ProjectileType type)
@@ -2291,8 +2291,8 @@ public class BattleField
 		{
 			this.m_indicatedGridCellGlowTime -= 1f;
 		}
-		float a = 0.6f + 0.4f * Mathf.Sin(6.28318548f * this.m_indicatedGridCellGlowTime);
-		Color color = new Color(1f, 1f, 1f, a);
+		float alpha = 0.6f + 0.4f * Mathf.Sin(6.28318548f * this.m_indicatedGridCellGlowTime);
+		Color color = new Color(1f, 1f, 1f, alpha);
 		foreach (Transform transform in this.m_indicatedGridCellModels)
 		{
 			transform.renderer.material.color = color;
@@ -2301,38 +2301,38 @@ public class BattleField
 
 	private IEnumerable<BuildingUnit> GetAdjacentNonOrphanedParents(BuildingUnit unit)
 	{
-		HashSet<BuildingUnit> hashSet = new HashSet<BuildingUnit>();
+		HashSet<BuildingUnit> parents = new HashSet<BuildingUnit>();
 		UnitType needsRelation = unit.GetNeedsRelation();
-		IEnumerable<GridCell> enumerable = this.GetAdjacentCells(unit.Shape);
-		foreach (GridCell gridCell in enumerable)
+		IEnumerable<GridCell> adjacentCells = this.GetAdjacentCells(unit.Shape);
+		foreach (GridCell gridCell in adjacentCells)
 		{
 			if (gridCell != null && gridCell.BuildingUnit != null && gridCell.BuildingUnit.Side == unit.Side)
 			{
 				if (gridCell.BuildingUnit != unit && gridCell.BuildingUnit.Type == needsRelation && !gridCell.BuildingUnit.IsOrphaned)
 				{
-					hashSet.Add(gridCell.BuildingUnit);
+					parents.Add(gridCell.BuildingUnit);
 				}
 			}
 		}
-		return hashSet;
+		return parents;
 	}
 
 	private IEnumerable<BuildingUnit> GetAdjacentNonOrphanedChildren(BuildingUnit unit)
 	{
-		HashSet<BuildingUnit> hashSet = new HashSet<BuildingUnit>();
-		IEnumerable<GridCell> enumerable = this.GetAdjacentCells(unit.Shape);
-		foreach (GridCell gridCell in enumerable)
+		HashSet<BuildingUnit> children = new HashSet<BuildingUnit>();
+		IEnumerable<GridCell> adjacentCells = this.GetAdjacentCells(unit.Shape);
+		foreach (GridCell gridCell in adjacentCells)
 		{
 			if (gridCell != null && gridCell.BuildingUnit != null && gridCell.BuildingUnit.Side == unit.Side)
 			{
 				UnitType needsRelation = gridCell.BuildingUnit.GetNeedsRelation();
 				if (gridCell.BuildingUnit != unit && unit.Type == needsRelation && !unit.IsOrphaned)
 				{
-					hashSet.Add(gridCell.BuildingUnit);
+					children.Add(gridCell.BuildingUnit);
 				}
 			}
 		}
-		return hashSet;
+		return children;
 	}
 
 	private int GetRightCampLimit(int rowIndex)
@@ -2347,7 +2347,7 @@ public class BattleField
 
 	public IEnumerable<BattleUnit> GetAttackers(Unit targetUnit)
 	{
-		List<BattleUnit> list = new List<BattleUnit>();
+		List<BattleUnit> attackers = new List<BattleUnit>();
 		foreach (BattleUnit battleUnit in this.m_battleUnits)
 		{
 			if (battleUnit.IsAlive)
@@ -2356,12 +2356,12 @@ public class BattleField
 				{
 					if (targetUnit == unit)
 					{
-						list.Add(battleUnit);
+						attackers.Add(battleUnit);
 					}
 				}
 			}
 		}
-		return list;
+		return attackers;
 	}
 
 	private void ProcessCampLimits(string tagName, string tagNameDestroy, int defaultLimit, out int[] campLimits)
@@ -2377,10 +2377,10 @@ public class BattleField
 
 	private void ProcessCampLimits(string tagName, int[] campLimits, bool destroyObjects)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag(tagName);
-		foreach (GameObject gameObject in array)
+		GameObject[] limitMarkers = GameObject.FindGameObjectsWithTag(tagName);
+		foreach (GameObject limitMarker in limitMarkers)
 		{
-			Vector3 position = gameObject.transform.position;
+			Vector3 position = limitMarker.transform.position;
 			GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
 			if (containingCell != null)
 			{
@@ -2388,7 +2388,7 @@ public class BattleField
 			}
 			if (destroyObjects)
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(limitMarker);
 			}
 		}
 	}
@@ -2397,22 +2397,22 @@ public class BattleField
 	{
 		for (int i = 1; i <= 12; i++)
 		{
-			string text = "SpawnPoint" + i;
-			GameObject[] array = GameObject.FindGameObjectsWithTag(text);
-			if (array.Length != 0)
+			string tagName = "SpawnPoint" + i;
+			GameObject[] spawnPointObjects = GameObject.FindGameObjectsWithTag(tagName);
+			if (spawnPointObjects.Length != 0)
 			{
-				Vector3 position = array[0].transform.position;
+				Vector3 position = spawnPointObjects[0].transform.position;
 				position.y = 0f;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
-				SpawnPoint item = new SpawnPoint
+				SpawnPoint spawnPoint = new SpawnPoint
 				{
-					Name = text,
+					Name = tagName,
 					Cell = containingCell
 				};
-				this.m_spawnPoints.Add(item);
-				foreach (GameObject o in array)
+				this.m_spawnPoints.Add(spawnPoint);
+				foreach (GameObject spawnPointObject in spawnPointObjects)
 				{
-					UnityEngine.Object.Destroy(o);
+					UnityEngine.Object.Destroy(spawnPointObject);
 				}
 			}
 		}
@@ -2422,18 +2422,18 @@ public class BattleField
 	{
 		for (int i = 1; i <= 10; i++)
 		{
-			string text = "HexTag" + i;
-			GameObject[] array = GameObject.FindGameObjectsWithTag(text);
-			if (array.Length != 0)
+			string tagName = "HexTag" + i;
+			GameObject[] hexTagObjects = GameObject.FindGameObjectsWithTag(tagName);
+			if (hexTagObjects.Length != 0)
 			{
-				Vector3 position = array[0].transform.position;
+				Vector3 position = hexTagObjects[0].transform.position;
 				position.y = 0f;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
-				HexTag item = new HexTag(containingCell.X, containingCell.Y, text);
-				this.m_hexTags.Add(item);
-				foreach (GameObject o in array)
+				HexTag hexTag = new HexTag(containingCell.X, containingCell.Y, tagName);
+				this.m_hexTags.Add(hexTag);
+				foreach (GameObject hexTagObject in hexTagObjects)
 				{
-					UnityEngine.Object.Destroy(o);
+					UnityEngine.Object.Destroy(hexTagObject);
 				}
 			}
 		}
@@ -2441,13 +2441,13 @@ public class BattleField
 
 	private void ProcessDefencePoints()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("DefencePoint");
-		foreach (GameObject gameObject in array)
+		GameObject[] pointObjects = GameObject.FindGameObjectsWithTag("DefencePoint");
+		foreach (GameObject pointObject in pointObjects)
 		{
-			StrategyPoint component = gameObject.GetComponent<StrategyPoint>();
-			if (!(component == null))
+			StrategyPoint strategyPoint = pointObject.GetComponent<StrategyPoint>();
+			if (!(strategyPoint == null))
 			{
-				Vector3 position = gameObject.transform.position;
+				Vector3 position = pointObject.transform.position;
 				position.y = 0f;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
 				if (containingCell != null)
@@ -2460,22 +2460,22 @@ public class BattleField
 					{
 						this.m_rightDefencePoints.Add(containingCell);
 					}
-					containingCell.DefenceWeight = component.Weight;
+					containingCell.DefenceWeight = strategyPoint.Weight;
 				}
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(pointObject);
 			}
 		}
 	}
 
 	private void ProcessAttackPoints()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("AttackPoint");
-		foreach (GameObject gameObject in array)
+		GameObject[] pointObjects = GameObject.FindGameObjectsWithTag("AttackPoint");
+		foreach (GameObject pointObject in pointObjects)
 		{
-			StrategyPoint component = gameObject.GetComponent<StrategyPoint>();
-			if (!(component == null))
+			StrategyPoint strategyPoint = pointObject.GetComponent<StrategyPoint>();
+			if (!(strategyPoint == null))
 			{
-				Vector3 position = gameObject.transform.position;
+				Vector3 position = pointObject.transform.position;
 				position.y = 0f;
 				GridCell containingCell = this.m_hexGrid.GetContainingCell(position);
 				if (containingCell != null)
@@ -2488,9 +2488,9 @@ public class BattleField
 					{
 						this.m_rightAttackPoints.Add(containingCell);
 					}
-					containingCell.AttackWeight = component.Weight;
+					containingCell.AttackWeight = strategyPoint.Weight;
 				}
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(pointObject);
 			}
 		}
 	}
@@ -2500,7 +2500,7 @@ public class BattleField
 		WarbannerBattleUnit warbannerBattleUnit = param as WarbannerBattleUnit;
 		if (warbannerBattleUnit != null && !warbannerBattleUnit.Destroyed)
 		{
-			this.m_level.SellUnit(param as WarbannerBattleUnit);
+			this.m_level.SellUnit(warbannerBattleUnit);
 		}
 	}
 
@@ -2523,8 +2523,8 @@ public class BattleField
 		i = 0;
 		while (i < this.m_destroyedNoisyProjectiles.Count)
 		{
-			Projectile projectile2 = this.m_destroyedNoisyProjectiles[i];
-			if (projectile2.PostDestroyTimeStepUpdate() == UpdateResult.DestroyMe)
+			Projectile noisyProjectile = this.m_destroyedNoisyProjectiles[i];
+			if (noisyProjectile.PostDestroyTimeStepUpdate() == UpdateResult.DestroyMe)
 			{
 				this.m_destroyedNoisyProjectiles.RemoveAt(i);
 			}
@@ -2541,8 +2541,7 @@ public class BattleField
 		while (i < this.m_atomFights.Count)
 		{
 			AtomFight atomFight = this.m_atomFights[i];
-			UpdateResult updateResult = atomFight.Update();
-			if (updateResult == UpdateResult.DestroyMe)
+			if (atomFight.Update() == UpdateResult.DestroyMe)
 			{
 				this.m_atomFights.RemoveAt(i);
 			}
@@ -2555,8 +2554,7 @@ public class BattleField
 		while (i < this.m_units.Count)
 		{
 			Unit unit = this.m_units[i];
-			UpdateResult updateResult2 = unit.TimeStepUpdate(deltaTime);
-			if (updateResult2 == UpdateResult.DestroyMe)
+			if (unit.TimeStepUpdate(deltaTime) == UpdateResult.DestroyMe)
 			{
 				this.DestroyUnit(unit);
 			}
