@@ -212,6 +212,7 @@ public class DataTests
 
         Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.Footstep, SurfaceType.Earth, ProjectileType.None, ProjectileRange.None));
         Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.FireProjectile, SurfaceType.None, ProjectileType.Bullet, ProjectileRange.Far));
+        Assert.NotNull(audioSystem.GetAnimationEventSoundVariation(AnimationEventType.AnimWeaponSpearHitFlesh, SurfaceType.None, ProjectileType.None, ProjectileRange.None));
         Assert.NotNull(audioSystem.GetProjectileImpactSoundVariation(ProjectileType.Arrow, SurfaceType.None, ProjectileOutcome.Kill));
     }
 
