@@ -56,6 +56,14 @@ public class SaveTests
             Assert.Equal(50f, level.GetResourceAmount(Side.Left, ResourceType.Wood));
             Assert.True(level.UnitsBarContainsUnitType(UnitType.Market, true));
             Assert.False(File.Exists(SaveFile));   // used once
+
+            // The trading post keeps its cost: packing it up from its tooltip gives the wood back
+            Host.MouseMove(94, Screen.height - 636);
+            Host.MouseDown(0);
+            Host.RunFrames(60);
+            Host.MouseUp(0);
+            Play.Click(88, 634, 5);
+            Assert.Equal(100f, level.GetResourceAmount(Side.Left, ResourceType.Wood));
             Play.AssertNoException();
         }
         finally

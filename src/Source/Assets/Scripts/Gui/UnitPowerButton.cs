@@ -222,7 +222,8 @@ public class UnitPowerButton : UIButton
 		}
 
         if(!done)
-            writer.WriteLine(" " + this.FractionComplete);
+            writer.WriteLine(" " + this.FractionComplete + " " + this.UnitBuildCost.ResourceType1 + " " + this.UnitBuildCost.ResourceAmount1 + " " + this.UnitBuildCost.ResourceType2 + " " + this.UnitBuildCost.ResourceAmount2
+                + " " + this.ShowCosts + " " + this.SavedHealthAmount + " " + this.AutoBuild + " " + this.AutoBuildProductionTime);
 
 		writer.WriteLine("unitpowerbutton end");
 		base.SaveState(writer);
@@ -241,14 +242,16 @@ public class UnitPowerButton : UIButton
 	                {
                         UnitType unit = (UnitType)Enum.Parse(typeof(UnitType), words[1]);
                         float fraction = float.Parse(words[2]);
-                        this.MakeUnitButton(unit, UnitCost.Zero, false, fraction, 1.0f, true, false, -1f);
+                        UnitCost cost = new UnitCost { ResourceType1 = (ResourceType)Enum.Parse(typeof(ResourceType), words[3]), ResourceAmount1 = int.Parse(words[4]),
+                                                       ResourceType2 = (ResourceType)Enum.Parse(typeof(ResourceType), words[5]), ResourceAmount2 = int.Parse(words[6]) };
+                        this.MakeUnitButton(unit, cost, bool.Parse(words[7]), fraction, float.Parse(words[8]), true, bool.Parse(words[9]), float.Parse(words[10]));
                         break;
 	                }
 	            case "power":
 	                {
                         PowerType power = (PowerType)Enum.Parse(typeof(PowerType), words[1]);
                         float fraction = float.Parse(words[2]);
-                        this.MakePowerButton(power, fraction, true, false, -1f);
+                        this.MakePowerButton(power, fraction, true, bool.Parse(words[9]), float.Parse(words[10]));
                         break;
 	                }
 	            default:
