@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using System;
+using System.Globalization;
 
 /// <summary>Unit tuning params loader.
 /// 
@@ -84,70 +85,70 @@ public static class UnitTuningParametersLoader
 					skillTuningParameters.ArrowsRangeMax = int.Parse(words[1]);
 					break;
 				case SkillType.ContactAttackBuff:
-					skillTuningParameters.ContactAttackMissChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.ContactAttackMissChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.ContactDefendBuff:
-					skillTuningParameters.ContactDefendMissChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.ContactDefendMissChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Cannon:
 					skillTuningParameters.CannonRangeMax = int.Parse(words[1]);
 					break;
 				case SkillType.Expendable:
-					skillTuningParameters.ExpendableDisbandCostFactor = (float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.ExpendableDisbandCostFactor = (float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Focus:
-					skillTuningParameters.FocusBuffIncreaseFactor = (1.0f + float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.FocusBuffIncreaseFactor = (1.0f + float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Guns:
 					skillTuningParameters.GunRangeMax = int.Parse(words[1]);
 					break;
 				case SkillType.HeavyArmour:
-					skillTuningParameters.HeavyArmourHitReductionFactor = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.HeavyArmourHitReductionFactor = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Kenmaster:
-					skillTuningParameters.KenMasterParryReductionFactor = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.KenMasterParryReductionFactor = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Kensai:
-					skillTuningParameters.KensaiParryReductionFactor = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.KensaiParryReductionFactor = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.LineAttackBuff:
-					skillTuningParameters.AttackMissChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.AttackMissChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Mounted:
-					skillTuningParameters.MountedSwordDefendReductionFactor = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.MountedSwordDefendReductionFactor = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.PiercingArrows:
-					skillTuningParameters.PiercingArrowsArmourMissChanceReductionFactor = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.PiercingArrowsArmourMissChanceReductionFactor = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.RangeAttackBuff:
-					skillTuningParameters.RangeAttackMissChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.RangeAttackMissChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.RangeDefendBuff:
-					skillTuningParameters.RangeDefendMissChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.RangeDefendMissChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Shurikens:
 					skillTuningParameters.ShurikensRangeMax = int.Parse(words[1]);
 					break;
 				case SkillType.SlowProd:
-					skillTuningParameters.SlowProdUnitProductionTime = float.Parse(words[1]);
+					skillTuningParameters.SlowProdUnitProductionTime = float.Parse(words[1], CultureInfo.InvariantCulture);
 					break;
 				case SkillType.Spear:
-					skillTuningParameters.SpearMountedDefendChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.SpearMountedDefendChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Stealth:
-					skillTuningParameters.StealthBuildingAttackChance = (float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.StealthBuildingAttackChance = (float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Sword:
-					skillTuningParameters.SwordSpearDefendChanceReduction = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.SwordSpearDefendChanceReduction = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.Taiko:
 					skillTuningParameters.TaikoRangeMax = int.Parse(words[1]);
 					break;
 				case SkillType.TwoContactEnemies:
-					skillTuningParameters.TwoContactEnemiesDebuff = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.TwoContactEnemiesDebuff = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 				case SkillType.ThreeContactEnemies:
-					skillTuningParameters.ThreeContactEnemiesDebuff = (1.0f - float.Parse(words[1]) / 100.0f);
+					skillTuningParameters.ThreeContactEnemiesDebuff = (1.0f - float.Parse(words[1], CultureInfo.InvariantCulture) / 100.0f);
 					break;
 			}
 		}
@@ -176,10 +177,10 @@ public static class UnitTuningParametersLoader
 			}
 
 			int wordsIndex = 0x1;
-			tuningParameters.TimeToFocus = float.Parse(words[wordsIndex++]);
-			tuningParameters.Duration = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex]);
+			tuningParameters.TimeToFocus = float.Parse(words[wordsIndex++], CultureInfo.InvariantCulture);
+			tuningParameters.Duration = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex], CultureInfo.InvariantCulture);
 			wordsIndex++;
-			tuningParameters.Value = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex]);
+			tuningParameters.Value = words[wordsIndex].ToLower() == "x" ? -1.0f : float.Parse(words[wordsIndex], CultureInfo.InvariantCulture);
 
 			switch(powerType)
 			{
@@ -346,15 +347,15 @@ public static class UnitTuningParametersLoader
 	{
 		int parameterValuesArrayIndex = 0x1;
 		int battleUnitInputParamsMaximumAtoms = int.Parse(parameterValues[parameterValuesArrayIndex++]);
-		float damagePerHit = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++]));
+		float damagePerHit = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++], CultureInfo.InvariantCulture));
 		string damageMissReductionFactor = parameterValues[parameterValuesArrayIndex++].Trim();
-		float defendParryChance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++]));
+		float defendParryChance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++], CultureInfo.InvariantCulture));
 		int maximumDefendSteps = int.Parse(parameterValues[parameterValuesArrayIndex++]);
-		float defenseHitChance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++]));
+		float defenseHitChance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++], CultureInfo.InvariantCulture));
 		string defendHitChance = parameterValues[parameterValuesArrayIndex++].Trim();
-		float damageResistance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++]));
+		float damageResistance = (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex++], CultureInfo.InvariantCulture));
 		int buildingDamagePerHit = int.Parse(parameterValues[parameterValuesArrayIndex++]);
-		float armourHitChance = (parameterValues[parameterValuesArrayIndex] == "HP") ? 1f : (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex]));
+		float armourHitChance = (parameterValues[parameterValuesArrayIndex] == "HP") ? 1f : (0.01f * float.Parse(parameterValues[parameterValuesArrayIndex], CultureInfo.InvariantCulture));
 
 		++parameterValuesArrayIndex;
 		if(isElite)
@@ -436,9 +437,9 @@ public static class UnitTuningParametersLoader
 		parameters.ResourceProduced = ParseResourceName(parameterValues[parameter++]);
 		if(parameters.ResourceProduced != ResourceType.None)
 		{
-			parameters.ResourceProductionCycleLength = float.Parse(parameterValues[parameter++]);
-			parameters.ResourceProductionPerCycleNormal = float.Parse(parameterValues[parameter++]);
-			parameters.ResourceProductionPerCycleFlag = float.Parse(parameterValues[parameter++]);
+			parameters.ResourceProductionCycleLength = float.Parse(parameterValues[parameter++], CultureInfo.InvariantCulture);
+			parameters.ResourceProductionPerCycleNormal = float.Parse(parameterValues[parameter++], CultureInfo.InvariantCulture);
+			parameters.ResourceProductionPerCycleFlag = float.Parse(parameterValues[parameter++], CultureInfo.InvariantCulture);
 		}
 		else
 		{
@@ -447,8 +448,8 @@ public static class UnitTuningParametersLoader
 		parameters.BonusClutterType = ParseClutterName(parameterValues[parameter++]);
 		if(parameters.BonusClutterType != ClutterType.None)
 		{
-			parameters.ClutterPickupResourceQuantity = float.Parse(parameterValues[parameter++]);
-			parameters.ClutterPickupSpawnTime = float.Parse(parameterValues[parameter++]);
+			parameters.ClutterPickupResourceQuantity = float.Parse(parameterValues[parameter++], CultureInfo.InvariantCulture);
+			parameters.ClutterPickupSpawnTime = float.Parse(parameterValues[parameter++], CultureInfo.InvariantCulture);
 		}
 		else
 		{
