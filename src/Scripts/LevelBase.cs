@@ -954,8 +954,7 @@ public class LevelBase : MonoBehaviour
         CreateLevelNamePresentation(LocalizedLevelName(LanguageManager, levelName), true);
         if (fadeoutAudio)
         { }
-        else
-            LoadLevel(levelName, completed);
+        LoadLevel(levelName, completed);
     }
    
     public static void LoadLevel(string levelName, bool showLevelLetter)
